@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DeathFX : MonoBehaviour
+{
+    public GameObject deathPrefab;
+}

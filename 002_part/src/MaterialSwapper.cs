@@ -1,0 +1,81 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class MaterialSwapper : MonoBehaviour
+{
+    [System.Serializable]
+    public class MatSwapData
+    {
+        public string rendererObjectName;
+        public Material[] materials;
+
+        public MatSwapData(string objName, Material[] Mats)
+        {
+            rendererObjectName = objName;
+            materials = Mats;
+        }
+    }
+
+    public List<MatSwapData> matSwaps = new List<MatSwapData>();
+
+    
+    public void SetSkin(GameObject parent)
+    {
+        SetSkin(parent, true);
+    }
+    /// <summary>
+    /// Each entry is looked up as a direct child first, then by recursive search. Reading
+    /// r.materials yields fresh per-renderer instances, so the shared materials are not changed;
+    /// their name, shader and properties are copied from the swap set.
+    /// </summary>
+    public void SetSkin(GameObject parent, bool printIfNotFound)
+    {
+        if (parent == null)
+        {
+            Debug.LogError(string.Format("Material Swapper '{0}' cannot apply materials to a null object", name));
+            return;
+        }
+
+        foreach (MatSwapData swap in matSwaps)
+        {
+            Transform t = parent.transform.FindChild(swap.rendererObjectName);
+
+            // try the recursive one
+            if (t == null)
+                t = parent.FindRecursive(swap.rendererObjectName);
+
+            if (t != null)
+            {
+                Renderer r = t.GetComponent<Renderer>();
+                if (r != null)
+                {
+                    // Sizes the renderer's array to match the swap list, so submesh slots beyond
+                    // it are dropped. A null entry leaves its slot unfilled.
+                    r.materials = new Material[swap.materials.Length];
+
+                    for (int i = 0; i < swap.materials.Length; ++i)
+                    {
+                        if (swap.materials[i] != null)
+                        {
+                            r.materials[i].name = swap.materials[i].name;
+                            r.materials[i].shader = swap.materials[i].shader;
+                            r.materials[i].CopyPropertiesFromMaterial(swap.materials[i]);
+                        }
+                        else if (printIfNotFound)
+                        {
+                            Debug.LogWarning(name + " is missing a material for " + swap.rendererObjectName);
+                        }
+                    }
+                }
+                else if (printIfNotFound)
+                {
+                    Debug.LogWarning(name + ": Renderer not found on '" + t.name + "', parent = " + parent.name);
+                }
+            }
+            else if (printIfNotFound)
+            {
+                Debug.LogWarning(name + ": child '" + swap.rendererObjectName + "' not found on " + parent.name);
+            }
+        }
+    }
+}

@@ -1,0 +1,3 @@
+public class ObjectArray : UnityEngine.MonoBehaviour {
+    public System.Collections.Generic.List<UnityEngine.Object> objects = new System.Collections.Generic.List<UnityEngine.Object>();
+}

@@ -1,0 +1,15 @@
+public class iOsOnly : UnityEngine.MonoBehaviour {
+    public System.Boolean destroyIfNotIOS;
+
+    private void Awake()
+    {
+        if (destroyIfNotIOS)
+        {
+            UnityEngine.Object.Destroy(gameObject);
+        }
+        else
+        {
+            gameObject.SetActive(false);
+        }
+    }
+}
