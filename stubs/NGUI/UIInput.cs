@@ -1,0 +1,221 @@
+// Stand-in for the NGUI plug-in (not the real NGUI): the UI camera's event delivery (driven by the host), event listener,
+// slider, scroll bar, draggable panel, centring and spring, and the NGUITools helpers the game calls.
+using System;
+using System.Linq;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+	public bool useMouse = true, useTouch = true, useKeyboard = true;
+	public static Vector2 lastTouchPosition;
+	public static GameObject hoveredObject, selectedObject;
+
+	// Input is off when the scene has UI cameras and none of them takes mouse or touch.
+	static bool Ready(GameObject go)
+	{
+		if (go == null || !go.activeInHierarchy) return false;
+		var cams = FindObjectsOfType<UICamera>();
+		return cams.Length == 0 || cams.Any(c => c.enabled && (c.useMouse || c.useTouch));
+	}
+
+	static void Notify(GameObject go, string msg, object arg)
+	{
+		if (go == null) return;
+		if (arg == null) go.SendMessage(msg, SendMessageOptions.DontRequireReceiver);
+		else go.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
+	}
+
+	static void Press(GameObject go)
+	{
+		Camera cam = Camera.main;
+		if (cam != null) lastTouchPosition = cam.WorldToScreenPoint(go.transform.position);
+		hoveredObject = go;
+		if (selectedObject != go)
+		{
+			if (selectedObject != null) Notify(selectedObject, "OnSelect", false);
+			selectedObject = go;
+			Notify(go, "OnSelect", true);
+		}
+		Notify(go, "OnPress", true);
+	}
+
+	// Host entry: a tap on go, delivered as NGUI's camera does (press, release, click). False when it can't be delivered.
+	public static bool Click(GameObject go)
+	{
+		if (!Ready(go)) return false;
+		Press(go);
+		Notify(go, "OnPress", false);
+		Notify(go, "OnClick", null);
+		return true;
+	}
+
+	// Host entry: press on go, drag by delta screen pixels (moving a draggable panel it sits in), release; no click.
+	public static bool Drag(GameObject go, Vector2 delta)
+	{
+		if (!Ready(go)) return false;
+		Press(go);
+		lastTouchPosition += delta;
+		Notify(go, "OnDrag", delta);
+		UIDraggablePanel panel = NGUITools.FindInParents<UIDraggablePanel>(go);
+		if (panel != null) panel.MoveRelative(Vector3.Scale(delta, panel.scale));
+		Notify(go, "OnPress", false);
+		if (panel != null && panel.onDragFinished != null) panel.onDragFinished();
+		return true;
+	}
+}
+
+// Forwards the UI events its object receives to delegates.
+public class UIEventListener : MonoBehaviour
+{
+	public delegate void VoidDelegate(GameObject go);
+	public delegate void BoolDelegate(GameObject go, bool state);
+	public delegate void VectorDelegate(GameObject go, Vector2 delta);
+	public VoidDelegate onClick;
+	public BoolDelegate onPress, onSelect;
+	public VectorDelegate onDrag;
+
+	void OnClick() { onClick?.Invoke(gameObject); }
+	void OnPress(bool isPressed) { onPress?.Invoke(gameObject, isPressed); }
+	void OnSelect(bool selected) { onSelect?.Invoke(gameObject, selected); }
+	void OnDrag(Vector2 delta) { onDrag?.Invoke(gameObject, delta); }
+
+	public static UIEventListener Get(GameObject go)
+	{
+		UIEventListener l = go.GetComponent<UIEventListener>();
+		return l != null ? l : go.AddComponent<UIEventListener>();
+	}
+}
+
+// Setting the value tells eventReceiver.functionName (NGUI 2.x style) when it changes.
+public class UISlider : MonoBehaviour
+{
+	public GameObject eventReceiver;
+	public string functionName = "OnSliderChange";
+	float value = 1f;
+	public float sliderValue
+	{
+		get { return value; }
+		set
+		{
+			float v = Mathf.Clamp01(value);
+			if (v == this.value) return;
+			this.value = v;
+			if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) eventReceiver.SendMessage(functionName, v, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+}
+
+public class UIScrollBar : MonoBehaviour
+{
+	public float scrollValue, barSize = 1f;
+}
+
+// A clipped panel that scrolls by moving its transform while shifting the clip the other way.
+public class UIDraggablePanel : MonoBehaviour
+{
+	public delegate void OnDragFinished();
+	public OnDragFinished onDragFinished;
+	public Vector3 scale = Vector3.one;
+	public UIScrollBar horizontalScrollBar, verticalScrollBar;
+	public bool repositionClipping;
+	Vector3 startPos;
+	Vector4 startClip;
+
+	void Awake()
+	{
+		startPos = transform.localPosition;
+		var p = GetComponent<UIPanel>();
+		if (p != null) startClip = p.clipRange;
+	}
+
+	// The flag asks for the clipping to be worked out again after the content changed: scroll back to the start.
+	void LateUpdate()
+	{
+		if (!repositionClipping) return;
+		repositionClipping = false;
+		ResetPosition();
+	}
+
+	public void MoveRelative(Vector3 relative)
+	{
+		transform.localPosition += relative;
+		var p = GetComponent<UIPanel>();
+		if (p != null) { Vector4 cr = p.clipRange; cr.x -= relative.x; cr.y -= relative.y; p.clipRange = cr; }
+	}
+
+	public void ResetPosition() => SetDragAmount(0f, 0f, true);
+
+	// Only the start of the content (0, 0) is known without drawing: that goes back to where the panel began.
+	public void SetDragAmount(float x, float y, bool updateScrollbars)
+	{
+		if (x == 0f && y == 0f) MoveRelative(startPos - transform.localPosition);
+		if (!updateScrollbars) return;
+		if (horizontalScrollBar != null) horizontalScrollBar.scrollValue = x;
+		if (verticalScrollBar != null) verticalScrollBar.scrollValue = y;
+	}
+}
+
+// The centred child is the active child nearest the centre of the clipped panel above it.
+public class UICenterOnChild : MonoBehaviour
+{
+	public GameObject centeredObject
+	{
+		get
+		{
+			UIPanel panel = NGUITools.FindInParents<UIPanel>(gameObject);
+			Vector3 centre = panel != null ? panel.transform.TransformPoint(new Vector3(panel.clipRange.x, panel.clipRange.y, 0f)) : transform.position;
+			GameObject best = null;
+			float bestDist = float.MaxValue;
+			foreach (Transform t in transform)
+			{
+				if (!t.gameObject.activeSelf) continue;
+				float d = (t.position - centre).sqrMagnitude;
+				if (d < bestDist) { bestDist = d; best = t.gameObject; }
+			}
+			return best;
+		}
+	}
+}
+
+// Springs a panel to a local position, shifting its clip so the clipped area stays put.
+public class SpringPanel : MonoBehaviour
+{
+	public Vector3 target;
+	public float strength = 10f;
+
+	void Update()
+	{
+		float f = 1f - Mathf.Exp(-strength * Time.unscaledDeltaTime);
+		Vector3 now = transform.localPosition;
+		Vector3 next = (target - now).sqrMagnitude < 0.0001f || float.IsNaN(f) ? target : Vector3.Lerp(now, target, f);
+		UIDraggablePanel drag = GetComponent<UIDraggablePanel>();
+		if (drag != null) drag.MoveRelative(next - now);
+		else transform.localPosition = next;
+		if (next == target) enabled = false;
+	}
+
+	public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
+	{
+		SpringPanel sp = go.GetComponent<SpringPanel>();
+		if (sp == null) sp = go.AddComponent<SpringPanel>();
+		sp.target = pos;
+		sp.strength = strength;
+		sp.enabled = true;
+		return sp;
+	}
+}
+
+public static class NGUITools
+{
+	public static bool GetActive(GameObject go) => go != null && go.activeInHierarchy;
+
+	public static T FindInParents<T>(GameObject go) where T : Component
+	{
+		for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+		{
+			T c = t.GetComponent<T>();
+			if (c != null) return c;
+		}
+		return null;
+	}
+}
