@@ -1611,7 +1611,7 @@ public partial class AnimalAi : MonoBehaviour
 			}
 			else
 			{
-				if(HuntController.m.state != HuntController.levelStates.start)
+				if(HuntController.m.state != HuntController.HuntState.initializing)
 				{
 					if(StartAttack())
 					{

@@ -119,7 +119,7 @@ public class AnimalData : UniqueToolItem
 				break;
 			case "None":
 			default:
-				antlers = AntlerTypes.None;
+				antlers = AntlerTypes.none;
 				break;
 		}
 		

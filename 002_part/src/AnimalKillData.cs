@@ -46,7 +46,7 @@ public class AnimalKillData
 	public void Save()
 	{
 		// Only save kills from normal missions.
-		if (PlayerData.m.currentMission.missionType != Mission.MissionType.Normal)
+		if (PlayerData.m.currentMission.missionType != MissionType.Normal)
 		{
 			return;
 		}

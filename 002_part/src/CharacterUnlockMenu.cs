@@ -245,7 +245,7 @@ public class CharacterUnlockMenu : MenuScript
 			 
             ViewableItem itemUsed = GenericEditor.GetItem(unlockData["ID"]);
 		
-		Plugins.m.LogMetricOBMELIA2("Item_Submitted",data["Display Name"], itemUsed["Display Name"],amountToConsume.ToString(),string.Empty,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty,MainControlScript.Instance.PlayerLevel.ToString(),string.Empty);
+		Plugins.m.LogMetricGPC2("Item_Submitted",data["Display Name"], itemUsed["Display Name"],amountToConsume.ToString(),string.Empty,string.Empty,string.Empty,string.Empty,string.Empty,string.Empty,MainControlScript.Instance.PlayerLevel.ToString(),string.Empty);
 		
 
 

@@ -549,7 +549,7 @@ public class CheatsUI : MonoBehaviour
                 // Money steps by 20% of the experience table entry at the current level, except at
                 // the final table entry or beyond, where the 10000 default applies. Example: an
                 // entry of 5000 gives a step of 1000.
-                if (type == MainControlScript.CurrencyTypes.Money && MainControlScript.Instance.PlayerLevel < MainControlScript.Instance.ExpTable.Count - 1)
+                if (type == MainControlScript.CurrencyTypes.XP && MainControlScript.Instance.PlayerLevel < MainControlScript.Instance.ExpTable.Count - 1)
                 {
                     incrementValue = (int)(MainControlScript.Instance.ExpTable[MainControlScript.Instance.PlayerLevel] * 0.2f);
                 }

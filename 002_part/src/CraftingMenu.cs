@@ -428,7 +428,7 @@ public class CraftingMenu : MenuScript
                 MainControlScript.Instance.craftItems.Add(craftItem);
             // Saved right after the timer starts so a restart does not lose the spent ingredients.
             MainControlScript.Save();
-            Plugins.m.LogMetricOBMELIA2("Item_Engage", "Craft", this.data["Display Name"], craftItem.data["Display Name"], string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, MainControlScript.Instance.PlayerLevel.ToString(), string.Empty);
+            Plugins.m.LogMetricGPC2("Item_Engage", "Craft", this.data["Display Name"], craftItem.data["Display Name"], string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, MainControlScript.Instance.PlayerLevel.ToString(), string.Empty);
         }
         if (mDataChanged)
             this.RefreshItems();
@@ -551,7 +551,7 @@ public class CraftingMenu : MenuScript
                     this.RefreshItems();
                 }
                 // The metric and OnConsumedRecipe fire even when the recipe has no bonus group.
-                Plugins.m.LogMetricOBMELIA2("Item_Engage", "Consumed", this.data["Display Name"], itemEntry.data["Display Name"], string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, MainControlScript.Instance.PlayerLevel.ToString(), string.Empty);
+                Plugins.m.LogMetricGPC2("Item_Engage", "Consumed", this.data["Display Name"], itemEntry.data["Display Name"], string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, MainControlScript.Instance.PlayerLevel.ToString(), string.Empty);
                 if (this.OnConsumedRecipe != null)
                     this.OnConsumedRecipe(itemEntry);
                 break;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class destroyTimer : MonoBehaviour {
+public class DestroyTimer : MonoBehaviour {
 	public float disableTime=3.0f;
 	public bool disableVFXEmit;
 	public float destroyTime=5.0f;

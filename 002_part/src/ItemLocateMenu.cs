@@ -160,7 +160,7 @@ public class ItemLocateMenu : MenuScript
 			purchaseQuantity, true);
 	}
 
-	public void OpenMenu(ViewableItem ItemToBeLocated, string metricData_Task_Go_Parameter, string metricData_Task_Go_Param_1, Action OnCloseCallback, Func<IEnumerator> OnGoToItemLocationCallback)
+	public void OpenMenu(ViewableItem ItemToBeLocated, string metricData_Task_Go_Parameter = null, string metricData_Task_Go_Param_1 = null, Action OnCloseCallback = null, Func<IEnumerator> OnGoToItemLocationCallback = null)
 	{
 		// Returns before the callbacks and metric parameters are stored.
 		if (doNotActivateMenuRootOnOpen)

@@ -1,18 +1,18 @@
 public class LodObject : UnityEngine.MonoBehaviour {
-    public _LOD lod;
+    public LOD lod;
 
-    public static System.Int32 LodToInt(_LOD lod)
+    public static System.Int32 LodToInt(LOD lod)
     {
         int level = 0;
         switch (lod)
         {
-            case _LOD.high:
+            case LOD.high:
                 level = 0;
                 break;
-            case _LOD.med:
+            case LOD.med:
                 level = 1;
                 break;
-            case _LOD.low:
+            case LOD.low:
                 level = 2;
                 break;
         }

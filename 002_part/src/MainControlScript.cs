@@ -617,7 +617,7 @@ public class MainControlScript : MonoBehaviour
 	/// <summary>
 	/// The default keeps the current height, unlike lookHereSmooth's default.
 	/// </summary>
-	public void camLookHere(Vector3 targPos, bool lerpHere, bool keepCurrentHeight = true, float speedMul = 1.0f) 
+	public void camLookHere(Vector3 targPos, bool lerpHere = true, bool keepCurrentHeight = true, float speedMul = 1.0f) 
 	{
 		if (lerpHere) 
 		{

@@ -484,7 +484,7 @@ public class Mission : UniqueToolItem
                 {
                     // Progress is saved if any objective completed this run; the state is read
                     // before objective.MissionEnded() can change it.
-                    if (objective.state == MissionObjective.State.completed)
+                    if (objective.state == MissionObjective.State.complete)
                     {
                         saveData = true;
                     }

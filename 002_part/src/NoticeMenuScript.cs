@@ -5,7 +5,7 @@ public class NoticeMenuScript : MenuScript
     public UILabel messageText;
     private float fadeTime;
 
-    public void SetMessage(MainControlScript.CurrencyTypes curType, float seconds, string eventCurrencyID)
+    public void SetMessage(MainControlScript.CurrencyTypes curType, float seconds = 3f, string eventCurrencyID = null)
     {
         if (curType != MainControlScript.CurrencyTypes.EventCurrency)
             SetMessage(string.Format("You don't have enough {0} to buy this", ToolHelper.GetCurrencyName(2, curType)), seconds);

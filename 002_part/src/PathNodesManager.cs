@@ -794,7 +794,7 @@ public class PathNodesManager : MonoBehaviour {
         ClickControllerScript clickScript = UpdateDragNode(initialNode);// prepare click reading on intial node dragging
 
         // maybe check if it is pressed to turn off camera manipulation
-        if (clickScript == null || clickScript.state == ClickControllerScript.ClickStates.Empty) {
+        if (clickScript == null || clickScript.state == ClickControllerScript.ClickStates.Idle) {
             MainControlScript.Instance.camState = MainControlScript.CamState.Normal;
         } else {
             MainControlScript.Instance.camState = MainControlScript.CamState.NoControl;

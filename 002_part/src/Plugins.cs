@@ -389,7 +389,7 @@ public class Plugins : MonoBehaviour
 	}
 
 	public void LogMetricGPC2(string eventName, string Parameter, string Param_1, string Param_2, string Param_3, string Param_4, string Param_5,
-									 string Param_6, string Param_7, string Param_8, string Param_9, string Param_10)
+									 string Param_6, string Param_7, string Param_8, string Param_9, string Param_10 = null)
 	{
 		// Every analytics sender returns early while the game is being reloaded, so no event is
 		// sent twice for the same session.
@@ -430,7 +430,7 @@ public class Plugins : MonoBehaviour
 	}
 
 	public void LogMetricGPC2(string eventName, string Parameter, string Param_1, string Param_2, string Param_3, string Param_4, string Param_5,
-		string Param_6, string Param_7, string Param_8, string Param_9, string Param_10, MainControlScript.CurrencyTypes currencyType, int currencyValue, string EventCurrencyID, int balance = -9999)
+		string Param_6, string Param_7, string Param_8, string Param_9, string Param_10, MainControlScript.CurrencyTypes currencyType, int currencyValue, string EventCurrencyID = null, int balance = -9999)
 	{
 		if (RG_AsyncMenu.IsGameReloaded)
 		{

@@ -179,7 +179,7 @@ public class PurchaseConfirmMenu : MenuScript
                              , ((int)printCurrencyType).ToString(), printCost.ToString(), printCurrencyRemain.ToString());
                     }
                     else {
-                        Plugins.m.LogMetricOBMELIA2("Event_Store", EventManager.m.GetEventFromCurrency(item["Event Currency"]).data["Display Name"], item["Display Name"], null, null, null, null, null, null,
+                        Plugins.m.LogMetricGPC2("Event_Store", EventManager.m.GetEventFromCurrency(item["Event Currency"]).data["Display Name"], item["Display Name"], null, null, null, null, null, null,
                                                 MainControlScript.Instance.PlayerXP.ToString(),
                                                 MainControlScript.Instance.PlayerLevel.ToString(),
                                                 "Sink", printCurrencyType, printCost, item["Event Currency"], printCurrencyRemain);
@@ -210,7 +210,7 @@ public class PurchaseConfirmMenu : MenuScript
                              , ((int)printCurrencyType).ToString(), printCost.ToString(), printCurrencyRemain.ToString());
                     }
                     else {
-                        Plugins.m.LogMetricOBMELIA2("Event_Store", EventManager.m.GetEventFromCurrency(item["Event Currency"]).data["Display Name"], item["Display Name"], null, null, null, null, null, null,
+                        Plugins.m.LogMetricGPC2("Event_Store", EventManager.m.GetEventFromCurrency(item["Event Currency"]).data["Display Name"], item["Display Name"], null, null, null, null, null, null,
                                                 MainControlScript.Instance.PlayerXP.ToString(),
                                                 MainControlScript.Instance.PlayerLevel.ToString(),
                                                 "Sink", printCurrencyType, printCost, item["Event Currency"], printCurrencyRemain);

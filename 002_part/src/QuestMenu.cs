@@ -146,7 +146,7 @@ public class QuestMenu : MenuScript
 			Plugins.m.sendRGA("Home", "Quest;;;;;;;;;" + MainControlScript.Instance.PlayerLevel + ";");
 	}
 
-	public void SetQuestsVisible(bool state, bool animate)
+	public void SetQuestsVisible(bool state, bool animate = true)
 	{
 		// While an animation runs, every call is dropped, including the visible flag, so a fast
 		// double tap leaves the state as it was before the second tap.

@@ -60,7 +60,7 @@ public class SplashDooberScript : MonoBehaviour
     int order;
     bool setup;
 
-    public static void QueueSplashDoobers(List<SerializableSortedStrings> uiData, GameObject attachObject, SplashDooberScript template = null)
+    public static void QueueSplashDoobers(List<SerializableSortedStrings> uiData, GameObject attachObject = null, SplashDooberScript template = null)
     {
         if (queuedDoobers == null)
             queuedDoobers = new LinkedList<SplashDooberScript>();

@@ -764,7 +764,7 @@ public class ToolHelper
 	/// item's prerequisites flags are set to be true (e.g. Vehicles need to have their item in inventory to be unlocked).
 	/// This operation is faster if cachedPrereqs is non-null.
 	/// </summary>
-	public static List<SerializableSortedStrings> GetPrerequisitesNeeded(string id, bool vehicleMustBeFueled, List<SerializableSortedStrings> cachedPrereqs=null, QuestState questPrereqMetState=(QuestState.accepted | QuestState.completed))
+	public static List<SerializableSortedStrings> GetPrerequisitesNeeded(string id, bool vehicleMustBeFueled = false, List<SerializableSortedStrings> cachedPrereqs=null, QuestState questPrereqMetState=(QuestState.accepted | QuestState.completed))
 	{
 		List<SerializableSortedStrings> prereqs;
 		// A supplied list is used as is, so it has to belong to the same id.

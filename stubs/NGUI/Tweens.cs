@@ -1,28 +1,22 @@
-// Stand-in for the NGUI plug-in (not the real NGUI): tweens that move their value over time and report when finished.
+// Stand-in for the NGUI plug-in (not the real NGUI): tweens that move their value over time (once, looping or ping-pong).
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
 	public enum Style { Once, Loop, PingPong }
-	public delegate void OnFinished(UITweener tween);
 	public Style style = Style.Once;
 	public bool ignoreTimeScale = true;
 	public float delay, duration = 1f;
-	public GameObject eventReceiver;
-	public string callWhenFinished;
-	public OnFinished onFinished;
 	float factor, direction = 1f, delayLeft;
-	bool started;
-
-	public float tweenFactor => factor;
+	bool begun;
 
 	void Update()
 	{
 		float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		if (!started) { started = true; delayLeft = delay; }
+		if (!begun) { begun = true; delayLeft = delay; }
 		if (delayLeft > 0f) { delayLeft -= dt; return; }
 		factor += (duration > 0f ? dt / duration : 1f) * direction;
-		if (style == Style.Loop && factor > 1f) factor -= Mathf.Floor(factor);
+		if (style == Style.Loop && (factor > 1f || factor < 0f)) factor -= Mathf.Floor(factor);
 		else if (style == Style.PingPong && (factor > 1f || factor < 0f))
 		{
 			factor = factor > 1f ? 2f - factor : -factor;
@@ -33,8 +27,6 @@ public abstract class UITweener : MonoBehaviour
 			factor = Mathf.Clamp01(factor);
 			OnUpdate(factor);
 			enabled = false;
-			onFinished?.Invoke(this);
-			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished)) eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 		}
 		else OnUpdate(factor);
 	}
@@ -48,7 +40,7 @@ public abstract class UITweener : MonoBehaviour
 	// Back to the start of the current direction, the value set to match.
 	public void Reset()
 	{
-		started = false;
+		begun = false;
 		factor = direction < 0f ? 1f : 0f;
 		OnUpdate(factor);
 	}

@@ -8,7 +8,6 @@ public class UICamera : MonoBehaviour
 {
 	public bool useMouse = true, useTouch = true, useKeyboard = true;
 	public static Vector2 lastTouchPosition;
-	public static GameObject hoveredObject, selectedObject;
 
 	// Input is off when the scene has UI cameras and none of them takes mouse or touch.
 	static bool Ready(GameObject go)
@@ -29,13 +28,6 @@ public class UICamera : MonoBehaviour
 	{
 		Camera cam = Camera.main;
 		if (cam != null) lastTouchPosition = cam.WorldToScreenPoint(go.transform.position);
-		hoveredObject = go;
-		if (selectedObject != go)
-		{
-			if (selectedObject != null) Notify(selectedObject, "OnSelect", false);
-			selectedObject = go;
-			Notify(go, "OnSelect", true);
-		}
 		Notify(go, "OnPress", true);
 	}
 
@@ -67,16 +59,12 @@ public class UICamera : MonoBehaviour
 // Forwards the UI events its object receives to delegates.
 public class UIEventListener : MonoBehaviour
 {
-	public delegate void VoidDelegate(GameObject go);
 	public delegate void BoolDelegate(GameObject go, bool state);
 	public delegate void VectorDelegate(GameObject go, Vector2 delta);
-	public VoidDelegate onClick;
-	public BoolDelegate onPress, onSelect;
+	public BoolDelegate onPress;
 	public VectorDelegate onDrag;
 
-	void OnClick() { onClick?.Invoke(gameObject); }
 	void OnPress(bool isPressed) { onPress?.Invoke(gameObject, isPressed); }
-	void OnSelect(bool selected) { onSelect?.Invoke(gameObject, selected); }
 	void OnDrag(Vector2 delta) { onDrag?.Invoke(gameObject, delta); }
 
 	public static UIEventListener Get(GameObject go)
@@ -91,15 +79,15 @@ public class UISlider : MonoBehaviour
 {
 	public GameObject eventReceiver;
 	public string functionName = "OnSliderChange";
-	float value = 1f;
+	float current = 1f;
 	public float sliderValue
 	{
-		get { return value; }
+		get { return current; }
 		set
 		{
 			float v = Mathf.Clamp01(value);
-			if (v == this.value) return;
-			this.value = v;
+			if (v == current) return;
+			current = v;
 			if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) eventReceiver.SendMessage(functionName, v, SendMessageOptions.DontRequireReceiver);
 		}
 	}
@@ -119,14 +107,11 @@ public class UIDraggablePanel : MonoBehaviour
 	public UIScrollBar horizontalScrollBar, verticalScrollBar;
 	public bool repositionClipping;
 	Vector3 startPos;
-	Vector4 startClip;
+	bool hasStart;
 
-	void Awake()
-	{
-		startPos = transform.localPosition;
-		var p = GetComponent<UIPanel>();
-		if (p != null) startClip = p.clipRange;
-	}
+	// Where the content starts: taken once the view is set up (Start), or before the first move.
+	void KeepStart() { if (!hasStart) { hasStart = true; startPos = transform.localPosition; } }
+	void Start() { KeepStart(); }
 
 	// The flag asks for the clipping to be worked out again after the content changed: scroll back to the start.
 	void LateUpdate()
@@ -138,16 +123,20 @@ public class UIDraggablePanel : MonoBehaviour
 
 	public void MoveRelative(Vector3 relative)
 	{
+		KeepStart();
 		transform.localPosition += relative;
 		var p = GetComponent<UIPanel>();
 		if (p != null) { Vector4 cr = p.clipRange; cr.x -= relative.x; cr.y -= relative.y; p.clipRange = cr; }
 	}
+
+	public void UpdateScrollbars(bool recalculateBounds) { }
 
 	public void ResetPosition() => SetDragAmount(0f, 0f, true);
 
 	// Only the start of the content (0, 0) is known without drawing: that goes back to where the panel began.
 	public void SetDragAmount(float x, float y, bool updateScrollbars)
 	{
+		KeepStart();
 		if (x == 0f && y == 0f) MoveRelative(startPos - transform.localPosition);
 		if (!updateScrollbars) return;
 		if (horizontalScrollBar != null) horizontalScrollBar.scrollValue = x;
@@ -217,5 +206,18 @@ public static class NGUITools
 			if (c != null) return c;
 		}
 		return null;
+	}
+}
+
+// A button wired in a view: on click it sends functionName (with the button's object) to target, or to itself.
+public class UIButtonMessage : MonoBehaviour
+{
+	public GameObject target;
+	public string functionName;
+
+	void OnClick()
+	{
+		if (!enabled || string.IsNullOrEmpty(functionName)) return;
+		(target != null ? target : gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -6,9 +6,7 @@ using UnityEngine;
 public class UIWidget : MonoBehaviour
 {
 	public Color color = Color.white;
-	public float alpha { get { return color.a; } set { color.a = value; } }
 	public Transform cachedTransform => transform;
-	public virtual void MakePixelPerfect() { }
 }
 
 public class UILabel : UIWidget
@@ -38,6 +36,7 @@ public class UISprite : UIWidget
 	public UIAtlas atlas;
 	public string spriteName = "";
 	public float fillAmount = 1f;
+	public void MakePixelPerfect() { }
 }
 
 public class UIFilledSprite : UISprite { }
@@ -57,11 +56,8 @@ public class UIAtlas : MonoBehaviour
 
 public class UIPanel : MonoBehaviour
 {
-	public enum Clipping { None, HardClip, AlphaClip, SoftClip }
-	public Clipping clipping;
 	public Vector4 clipRange;
 	public float alpha = 1f;
-	public void Refresh() { }
 }
 
 public class UIRoot : MonoBehaviour
@@ -75,12 +71,9 @@ public class UIAnchor : MonoBehaviour
 	public Camera uiCamera;
 }
 
-// Swaps its target sprite between the normal and pressed names as it is pressed.
 public class UIImageButton : MonoBehaviour
 {
 	public UISprite target;
 	public string normalSprite, hoverSprite, pressedSprite;
 	void Awake() { if (target == null) target = GetComponentInChildren<UISprite>(); }
-	void OnEnable() { if (target != null && !string.IsNullOrEmpty(normalSprite)) target.spriteName = normalSprite; }
-	void OnPress(bool pressed) { if (enabled && target != null) target.spriteName = pressed ? pressedSprite : normalSprite; }
 }

@@ -64,7 +64,11 @@ namespace UnityEngine
 			foreach (var g in Engine.Live())
 				if (g.activeInHierarchy) foreach (var c in g.comps) if (!c.destroyed && t.IsInstanceOfType(c)) r.Add(c);
 			if (t == typeof(Object) || typeof(ScriptableObject).IsAssignableFrom(t)) foreach (var s in ScriptableObject.all) if (Alive(s) && t.IsInstanceOfType(s)) r.Add(s);
-			return r.ToArray();
+			// Like Unity, the array is of the asked type, so "as T[]" works on it.
+			if (!typeof(Object).IsAssignableFrom(t)) return r.ToArray();
+			Object[] typed = (Object[])Array.CreateInstance(t, r.Count);
+			r.CopyTo(typed);
+			return typed;
 		}
 		public static Object[] FindSceneObjectsOfType(Type t) => FindObjectsOfType(t);
 		public static Object[] FindObjectsOfTypeAll(Type t) => FindObjectsOfType(t);

@@ -90,8 +90,17 @@ namespace UnityEngine
 	{
 		public float radius = .5f, height = 2, slopeLimit = 45, stepOffset = .3f; public Vector3 center = Vector3.zero, velocity;
 		public bool isGrounded { get; private set; } = true;
-		public CollisionFlags collisionFlags => CollisionFlags.None;
-		public CollisionFlags Move(Vector3 motion) { velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero; transform.position += motion; return CollisionFlags.None; }
+		public CollisionFlags collisionFlags { get; private set; }
+		// The park's ground is the plane y = 0: a move never goes below it, and landing on it reports Below.
+		public CollisionFlags Move(Vector3 motion)
+		{
+			velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
+			Vector3 p = transform.position + motion;
+			collisionFlags = p.y <= 0 ? CollisionFlags.Below : CollisionFlags.None;
+			if (p.y < 0) p.y = 0;
+			transform.position = p;
+			return collisionFlags;
+		}
 		public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return true; }
 		public override Bounds bounds { get { var s = new Vector3(radius * 2, height, radius * 2); return Box(transform, center, s); } }
 	}

@@ -1,0 +1,4 @@
+// Loot that refills hard currency (LootItem tells the menus to refresh).
+public class HardCurrencyPack : StoreItem
+{
+}

@@ -1,0 +1,77 @@
+// The start: plays the engine's host. Loads the first scene view, runs the player loop and reads
+// commands on standard input, one a line (see README "Start the game").
+using System;
+using System.Globalization;
+using System.Linq;
+using LocalServices;
+using UnityEngine;
+
+public static class Program
+{
+	public const string FirstScene = "0LoadFirst";
+
+	public static void Main(string[] args)
+	{
+		LocalServer.Start();
+		EngineHost.Boot(FirstScene);
+		EngineHost.Run(1f);
+		string line;
+		while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			try { if (!Command(line.Trim())) break; }
+			catch (Exception e) { Console.WriteLine("! " + e.Message); }
+		}
+		EngineHost.Quit();
+		LocalServer.Stop();
+	}
+
+	/// <summary>Runs one command; false ends the run.</summary>
+	public static bool Command(string line)
+	{
+		string[] word = line.Split(' ', 2);
+		string rest = word.Length > 1 ? word[1].Trim() : "";
+		float[] n = word[0] == "click" ? new float[0] : rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+			.Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+		switch (word[0])
+		{
+			case "": break;
+			case "wait": EngineHost.Run(n.Length > 0 ? n[0] : 1f); break;
+			case "click":
+				GameObject target = EngineHost.Find(rest);
+				if (target == null) Console.WriteLine("! nothing at " + rest);
+				else { UICamera.Click(target); EngineHost.Run(0.5f); }
+				break;
+			case "tap": EngineHost.Touch(n[0], n[1]); EngineHost.Run(0.5f); break;
+			case "drag": EngineHost.Drag(n[0], n[1], n[2], n[3]); EngineHost.Run(0.5f); break;
+			case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); EngineHost.Run(0.5f); break;
+			case "pause": EngineHost.Pause(true); break;
+			case "resume": EngineHost.Pause(false); EngineHost.Run(0.5f); break;
+			case "server": if (rest == "stop") LocalServer.Stop(); else LocalServer.Start(); break;
+			case "screen": Console.Write(Screen()); break;
+			case "quit": return false;
+			default: Console.WriteLine("! unknown command " + word[0]); break;
+		}
+		return true;
+	}
+
+	/// <summary>What the screen would show: the open menus and the texts of the active labels.</summary>
+	public static string Screen()
+	{
+		var text = new System.Text.StringBuilder();
+		text.AppendLine("== scene " + Application.loadedLevelName);
+		foreach (GameObject go in EngineHost.AllObjects().Where(g => g.activeInHierarchy))
+		{
+			if (go.GetComponents<MonoBehaviour>().Any(c => c != null && c.enabled && c.GetType().Name.EndsWith("Menu") || c != null && c.GetType().Name.EndsWith("MenuScript")))
+				text.AppendLine("[menu] " + Path(go));
+			foreach (UILabel label in go.GetComponents<UILabel>())
+				if (label.enabled && !string.IsNullOrEmpty(label.text))
+					text.AppendLine(Path(go) + ": " + label.text.Replace("\n", " / "));
+		}
+		return text.ToString();
+	}
+
+	static string Path(GameObject go)
+	{
+		return go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
+	}
+}
