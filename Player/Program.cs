@@ -12,9 +12,8 @@ public static class Program
 
 	public static void Main(string[] args)
 	{
-		LocalServer.Start();
+		if (!args.Contains("--offline")) LocalServer.Start();
 		EngineHost.Boot(FirstScene);
-		EngineHost.Run(1f);
 		string line;
 		while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
 		{
@@ -30,7 +29,7 @@ public static class Program
 	{
 		string[] word = line.Split(' ', 2);
 		string rest = word.Length > 1 ? word[1].Trim() : "";
-		float[] n = word[0] == "click" ? new float[0] : rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+		float[] n = word[0] is "click" or "key" or "server" ? new float[0] : rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
 			.Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
 		switch (word[0])
 		{
@@ -61,8 +60,9 @@ public static class Program
 		text.AppendLine("== scene " + Application.loadedLevelName);
 		foreach (GameObject go in EngineHost.AllObjects().Where(g => g.activeInHierarchy))
 		{
-			if (go.GetComponents<MonoBehaviour>().Any(c => c != null && c.enabled && c.GetType().Name.EndsWith("Menu") || c != null && c.GetType().Name.EndsWith("MenuScript")))
-				text.AppendLine("[menu] " + Path(go));
+			foreach (MonoBehaviour menu in go.GetComponents<MonoBehaviour>())
+				if (menu.GetType().GetProperty("isOpen")?.GetValue(menu) is true)
+					text.AppendLine("[menu] " + menu.GetType().Name + " open");
 			foreach (UILabel label in go.GetComponents<UILabel>())
 				if (label.enabled && !string.IsNullOrEmpty(label.text))
 					text.AppendLine(Path(go) + ": " + label.text.Replace("\n", " / "));

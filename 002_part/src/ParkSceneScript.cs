@@ -136,6 +136,8 @@ public class ParkSceneScript : MonoBehaviour
 		if (CraftingMenu.Ref) QuestManager.SetupParksceneCallbacks();
 		QuestManager.RefreshQuests(true);
 		loadedPark = true;
+		// The splash loads the park with delayed hiding: the loading screen goes once the park is set up.
+		LoadingScreenScript.HideLoadingScreen();
 		Debug.Log("[ParkSceneScript] park loaded: " + MainControlScript.Instance.decorations.Count + " objects, " + ddCharacters.Count + " characters");
 	}
 

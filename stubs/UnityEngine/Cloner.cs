@@ -79,6 +79,20 @@ namespace UnityEngine
 				f.SetValue(b, CopyValue(f.GetValue(a), map, depth, all));
 			}
 		}
+		// Like Unity, a game script's serialized strings, arrays, lists and serializable classes are never null.
+		internal static void FillSerializedDefaults(Component c)
+		{
+			if (c.GetType().Assembly == engineAsm) return;
+			for (Type t = c.GetType(); t != null && t.Assembly != engineAsm; t = t.BaseType)
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || !Serialized(f) || f.GetValue(c) != null || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) f.SetValue(c, "");
+					else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(ft));
+				}
+		}
 		static bool Serialized(FieldInfo f) =>
 			(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsDefined(typeof(NonSerializedAttribute), false) && SerializableType(f.FieldType);
 		static bool SerializableType(Type t)

@@ -239,6 +239,7 @@ namespace UnityEngine
 		public static void Attach(GameObject g, Component c)
 		{
 			c.go = g; g.comps.Add(c);
+			Cloner.FillSerializedDefaults(c);
 			if (c is Behaviour b) behaviours.Add(b);
 		}
 		static void Wake(Behaviour b)
@@ -275,7 +276,7 @@ namespace UnityEngine
 		{
 			if (!Object.Alive(o)) return;
 			toDestroy.Add((o, Time.time + Math.Max(0, t)));
-			if (!inFrame && t <= 0) DestroyNow(o);
+			if (!inFrame && !Application.loading && t <= 0) DestroyNow(o);
 		}
 		public static void DestroyNow(Object o)
 		{
