@@ -29,7 +29,7 @@ public static class Program
 	{
 		string[] word = line.Split(' ', 2);
 		string rest = word.Length > 1 ? word[1].Trim() : "";
-		float[] n = word[0] is "click" or "key" or "server" ? new float[0] : rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+		float[] n = word[0] is "click" or "tapon" or "key" or "server" ? new float[0] : rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
 			.Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
 		switch (word[0])
 		{
@@ -41,6 +41,12 @@ public static class Program
 				else { UICamera.Click(target); EngineHost.Run(0.5f); }
 				break;
 			case "tap": EngineHost.Touch(n[0], n[1]); EngineHost.Run(0.5f); break;
+			case "tapon":
+				GameObject seen = EngineHost.Find(rest);
+				if (seen == null) { Console.WriteLine("! nothing at " + rest); break; }
+				Vector3 point = Camera.main.WorldToScreenPoint(seen.transform.position);
+				EngineHost.Touch(point.x, point.y); EngineHost.Run(0.5f);
+				break;
 			case "drag": EngineHost.Drag(n[0], n[1], n[2], n[3]); EngineHost.Run(0.5f); break;
 			case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); EngineHost.Run(0.5f); break;
 			case "pause": EngineHost.Pause(true); break;

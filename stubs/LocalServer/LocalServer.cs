@@ -21,7 +21,8 @@ namespace LocalServices
 			if (listener != null) return;
 			listener = new HttpListener();
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
+			try { listener.Start(); }
+			catch (HttpListenerException) { Console.WriteLine("[LocalServer] port " + port + " is taken: another local server answers there"); listener = null; return; }
 			HttpListener own = listener;
 			new Thread(() => Serve(own)) { IsBackground = true }.Start();
 		}
