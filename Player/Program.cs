@@ -29,7 +29,7 @@ public static class Program
 	{
 		string[] word = line.Split(' ', 2);
 		string rest = word.Length > 1 ? word[1].Trim() : "";
-		float[] n = word[0] is "click" or "tapon" or "key" or "server" ? new float[0] : rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+		float[] n = word[0] is "click" or "tapon" or "dragon" or "key" or "server" ? new float[0] : rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
 			.Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
 		switch (word[0])
 		{
@@ -48,6 +48,14 @@ public static class Program
 				EngineHost.Touch(point.x, point.y); EngineHost.Run(0.5f);
 				break;
 			case "drag": EngineHost.Drag(n[0], n[1], n[2], n[3]); EngineHost.Run(0.5f); break;
+			case "dragon": // dragon PATH -> PATH2, or dragon PATH by DX DY (pixels)
+				string[] ends = rest.Split(new[] { " -> ", " by " }, StringSplitOptions.None);
+				GameObject from = EngineHost.Find(ends[0].Trim()), to = ends.Length > 1 && rest.Contains(" -> ") ? EngineHost.Find(ends[1].Trim()) : null;
+				if (from == null || ends.Length < 2 || to == null && rest.Contains(" -> ")) { Console.WriteLine("! nothing at " + rest); break; }
+				Vector3 a = Camera.main.WorldToScreenPoint(from.transform.position), b = to != null ? Camera.main.WorldToScreenPoint(to.transform.position)
+					: a + new Vector3(float.Parse(ends[1].Split(' ')[0], CultureInfo.InvariantCulture), float.Parse(ends[1].Split(' ')[1], CultureInfo.InvariantCulture), 0f);
+				EngineHost.Drag(a.x, a.y, b.x, b.y); EngineHost.Run(0.5f);
+				break;
 			case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); EngineHost.Run(0.5f); break;
 			case "pause": EngineHost.Pause(true); break;
 			case "resume": EngineHost.Pause(false); EngineHost.Run(0.5f); break;
@@ -72,6 +80,9 @@ public static class Program
 			foreach (UILabel label in go.GetComponents<UILabel>())
 				if (label.enabled && !string.IsNullOrEmpty(label.text))
 					text.AppendLine(Path(go) + ": " + label.text.Replace("\n", " / "));
+			foreach (tk2dTextMesh mesh in go.GetComponents<tk2dTextMesh>())
+				if (mesh.enabled && !string.IsNullOrEmpty(mesh.text))
+					text.AppendLine(Path(go) + ": " + mesh.text.Replace("\n", " / "));
 		}
 		return text.ToString();
 	}

@@ -680,6 +680,7 @@ public class ConcessionScript : MonoBehaviour
 									MainControlScript.parkSceneController.ConcessionMenu.OpenMenu(concessionData);
 									break;
 								
+								case "Duck Hunting":
 								case "Varmint Hunting":
 								case "Spin Game":
 									var miniGames = GenericEditor.GetGroup("Group_MiniGames");

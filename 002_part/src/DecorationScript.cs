@@ -2,6 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A placed decoration. Its spawned model reports through AnimReady; the object then plays its "Idle" clip.
+/// PlaceInStorage removes it from the park.
 /// </summary>
 public class DecorationScript : MonoBehaviour
 {
@@ -10,6 +11,12 @@ public class DecorationScript : MonoBehaviour
 	public void LayoutSetup(Decoration decor)
 	{
 		decoration = decor;
+	}
+
+	// Sent to storage (InventoryStorageMenu): the decoration leaves the park.
+	public void PlaceInStorage()
+	{
+		LayoutScript.Ref.destroyObject(gameObject);
 	}
 
 	public void AnimReady()

@@ -97,20 +97,24 @@ public class LayoutScript : MonoBehaviour
 
 	void Update()
 	{
-		// In edit mode a tap on a placed decoration selects it (buildings select themselves).
+		// In edit mode a tap on a placed decoration selects it, and the selected one follows a drag and snaps
+		// where it is released (buildings do both themselves).
 		ParkSceneScript park = MainControlScript.parkSceneController;
 		if (!park || park.parkState != ParkSceneScript.ParkSceneStates.Edit || (PathNodesManager.Ref && PathNodesManager.Ref.enabled)) return;
-		foreach (Decoration dec in MainControlScript.Instance.decorations)
+		foreach (Decoration dec in MainControlScript.Instance.decorations.ToArray())
 		{
-			if (dec.toolData == null || dec.toolData.type != DecorationInfo.DecorationType.Decoration || !dec.sceneObject || dec.sceneObject == park.CurrentEditObject) continue;
+			if (dec.toolData == null || dec.toolData.type != DecorationInfo.DecorationType.Decoration || !dec.sceneObject) continue;
 			ClickControllerScript ccs = dec.sceneObject.GetComponent<ClickControllerScript>();
 			if (ccs == null) continue;
 			ccs.check = true;
-			if (ccs.state == ClickControllerScript.ClickStates.Released && (park.CurrentEditObject == null || !IsPurchase(park.CurrentEditObject)))
-			{
+			bool current = dec.sceneObject == park.CurrentEditObject;
+			ccs.dragPlane = current ? MainControlScript.Instance.CameraDragPlane.collider : null;
+			if (current && (ccs.state == ClickControllerScript.ClickStates.Released || ccs.state == ClickControllerScript.ClickStates.ReleasedOff))
+				checkObjectMove(dec.sceneObject);
+			else if (!current && ccs.state == ClickControllerScript.ClickStates.Released && (park.CurrentEditObject == null || !IsPurchase(park.CurrentEditObject)))
 				park.SelectEditObject(dec.sceneObject);
-				break;
-			}
+			if (ccs.state == ClickControllerScript.ClickStates.Released || ccs.state == ClickControllerScript.ClickStates.ReleasedOff)
+				ccs.state = ClickControllerScript.ClickStates.Idle;
 		}
 	}
 

@@ -68,7 +68,8 @@ public class MainControlScript : MonoBehaviour
 					Debug.LogError("crashAbortApplication _PlayerXP valid " + anitHackXp.IsValid());
 				}
 			}
-			return _PlayerXP;
+			// The field holds XP plus 159, as the level holds its 213.
+			return _PlayerXP - 159;
 		}
 	}
 	public int PlayerSoftCurrency

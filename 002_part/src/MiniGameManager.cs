@@ -65,12 +65,17 @@ public class MiniGameManager : MonoBehaviour
 
     void getToolWeaponsData()
 	{
+		// The guns of this mini-game's type, and the duck calls that can be taken along as boosts.
+		toolWeapons = GenericEditor.GetGroup("Group_Weapons") ?? new List<ViewableItem>();
+		validMiniGameWeapons = toolWeapons.FindAll(w => w["Mini Game Type"] == currentMiniGameData["Mini Game Type"]);
+		validBoosts = (GenericEditor.GetGroup(ToolHelper.Group_Items) ?? new List<ViewableItem>()).FindAll(i => !string.IsNullOrEmpty(i["Duck Call Type"]));
     }
 
 
 	public void StartMiniGame(ViewableItem MiniGameData)
 	{
     	currentMiniGameData = MiniGameData;
+		getToolWeaponsData();
 			
 		StoreMenuScript sms = ParkSceneScript.m.StoreMenu;
 #if UNITY_WEBPLAYER		  
@@ -80,7 +85,7 @@ public class MiniGameManager : MonoBehaviour
 		DontDestroyOnLoad(Popup.Ref.gameObject);
 		Popup.Ref.transform.parent = null;
 #endif
-		LoadingScreenScript.LoadLevel(miniGameLevelName, false);
+		LoadingScreenScript.LoadLevel(miniGameLevelName, false, () => LoadingFinished(miniGameLevelName));
 	}
 	
 

@@ -119,7 +119,6 @@ public class ParkSceneScript : MonoBehaviour
 		WireButton(btnEdit_Sell, EditSellButton);
 		WireButton(btnEdit_Rotate, EditRotateButton);
 		WireButton(btnEdit_EditPaths, EditPathsButton);
-		ConcessionScript.OnConstructionFinishedCallback += QuestManager.OnBuildingConstructionFinished;
 
 		bool visiting = RG_AsyncMenu.Instance != null && !RG_AsyncMenu.Instance.IsOwnScene;
 		SetState(visiting ? ParkSceneStates.Visit : ParkSceneStates.Normal);
@@ -133,8 +132,10 @@ public class ParkSceneScript : MonoBehaviour
 
 		foreach (ddCharacter ddChar in ddCharacters.ToArray())
 			ddChar.SetupTask();
-		if (CraftingMenu.Ref) QuestManager.SetupParksceneCallbacks();
+		if (CraftingMenu.Ref) { QuestManager.SetupParksceneCallbacks(); Achievements.SetupParksceneCallbacks(); }
 		QuestManager.RefreshQuests(true);
+		// The live events take their map locations and restart the ones already running.
+		if (EventManager.m) EventManager.m.ParkSceneLoaded();
 		loadedPark = true;
 		// The splash loads the park with delayed hiding: the loading screen goes once the park is set up.
 		LoadingScreenScript.HideLoadingScreen();
@@ -143,7 +144,6 @@ public class ParkSceneScript : MonoBehaviour
 
 	void OnDestroy()
 	{
-		ConcessionScript.OnConstructionFinishedCallback -= QuestManager.OnBuildingConstructionFinished;
 		if (m == this) m = null;
 	}
 
@@ -155,6 +155,9 @@ public class ParkSceneScript : MonoBehaviour
 	void Update()
 	{
 		if (MainControlScript.Instance == null) return;
+		// New recurring quests come every "New Quest Added Frequency in Minutes" (QuestManager's static
+		// constructor already listens for finished constructions).
+		if (loadedPark) QuestManager.TryUpdateRecurringQuestPool();
 		// Tasks finish on the clock; the finished task waits on its character for collection.
 		DateTime now = InternetChecker.dateTimeNow;
 		foreach (TaskData task in MainControlScript.Instance.taskDatas.ToArray())

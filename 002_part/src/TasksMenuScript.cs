@@ -115,7 +115,7 @@ public class TasksMenuScript : MenuScript
 			SetRowText(row, "Time", GameUtil.FormatTimeSpan(TimeSpan.FromMinutes(task["Minutes to Complete"].Float())));
 			SetRowText(row, "XP", task["XP Reward"]);
 			SetRowText(row, "Coins", task["Soft Currency Reward"]);
-			SetRowText(row, "Unlock Level", "Level " + task["Level Unlocked"]);
+			SetRowText(row, "Unlock Level", string.IsNullOrEmpty(task["Level Unlocked"]) ? string.Empty : "Level " + task["Level Unlocked"]);
 			Transform unlocked = row.FindRecursive("uiUnLocked"), locked = row.FindRecursive("uiLocked");
 			if (unlocked) unlocked.gameObject.SetActive(canDo);
 			if (locked) locked.gameObject.SetActive(!canDo);

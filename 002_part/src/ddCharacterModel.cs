@@ -5,6 +5,7 @@ using System;
 /// A character's visual model: an object holding the character's prefab (Character Prefabs/&lt;Prefab&gt;,
 /// child "&lt;Prefab&gt;(Clone)") and driving its Animator by ddCharAnims state names. One-shot states
 /// (anything but Idle, Walk, Run) go back to Idle after their length, raising the transition events.
+/// Walk and Run are locomotion: asked for, the animator stays in Idle until the walker's speed rises.
 /// </summary>
 public class ddCharacterModel : MonoBehaviour
 {
@@ -19,7 +20,9 @@ public class ddCharacterModel : MonoBehaviour
 	public event Action<AnimatorStateInfo, AnimatorStateInfo> OnTransitionStarted;
 	public event Action<ddCharAnims, ddCharAnims> OnTransitionEnded;
 
+	const float moveThreshold = 0.05f;
 	float stateTime;
+	ddCharAnims requested = ddCharAnims.unset;
 
 	// matchParentLayer: the model takes its parent's layer (dialog and menu cameras).
 	public static ddCharacterModel CreateModel(ViewableItem data, Transform parent, bool matchParentLayer = false)
@@ -52,11 +55,19 @@ public class ddCharacterModel : MonoBehaviour
 	public void SetAnim(ddCharAnims state, ddCharAnimVariationData[] variations = null)
 	{
 		if (state == ddCharAnims.unset || anim == null) return;
-		ddCharAnims old = currentAnim;
-		AnimatorStateInfo from = anim.GetCurrentAnimatorStateInfo(0);
 		if (variations != null)
 			foreach (ddCharAnimVariationData v in variations)
 				if (v != null && !string.IsNullOrEmpty(v.name)) anim.SetInteger(v.name, v.variation);
+		requested = state;
+		Enter(IsLocomotion(state) && SpeedNormalized < moveThreshold ? ddCharAnims.Idle : state);
+	}
+
+	static bool IsLocomotion(ddCharAnims state) { return state == ddCharAnims.Walk || state == ddCharAnims.Run; }
+
+	void Enter(ddCharAnims state)
+	{
+		ddCharAnims old = currentAnim;
+		AnimatorStateInfo from = anim.GetCurrentAnimatorStateInfo(0);
 		anim.Play(state.ToString());
 		currentAnim = state;
 		stateTime = 0f;
@@ -67,7 +78,10 @@ public class ddCharacterModel : MonoBehaviour
 	public void SetSpeedNormalized(float speed)
 	{
 		SpeedNormalized = speed;
-		if (anim) anim.SetFloat("Speed", speed);
+		if (!anim) return;
+		anim.SetFloat("Speed", speed);
+		ddCharAnims state = speed < moveThreshold ? ddCharAnims.Idle : requested;
+		if (IsLocomotion(requested) && state != currentAnim) Enter(state);
 	}
 
 	void Update()

@@ -372,7 +372,14 @@ public class zombieEventManager : MicroEventBase
     void Update()
     {
         GameObject toCollect = null; ;
-        // Detect any clicks (currently zero code to do this.)
+        // Detect any clicks: a tap released on a creature collects it.
+        if (Input.GetMouseButtonUp(0) && MainControlScript.Instance)
+        {
+            Ray ray = MainControlScript.Instance.CameraToDrag.ScreenPointToRay(Input.mousePosition);
+            RaycastHit hit;
+            foreach (GameObject zom in zombies)
+                if (zom && zom.collider && zom.collider.Raycast(ray, out hit, Mathf.Infinity)) toCollect = zom;
+        }
 
         if(toCollect != null)
         {

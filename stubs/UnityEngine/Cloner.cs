@@ -79,8 +79,8 @@ namespace UnityEngine
 				f.SetValue(b, CopyValue(f.GetValue(a), map, depth, all));
 			}
 		}
-		// Like Unity, a game script's serialized strings, arrays, lists and serializable classes are never null.
-		internal static void FillSerializedDefaults(Component c)
+		// Like Unity, the serialized strings, arrays, lists and serializable classes of a game script (or of a class nested in one) are never null.
+		internal static void FillSerializedDefaults(object c)
 		{
 			if (c.GetType().Assembly == engineAsm) return;
 			for (Type t = c.GetType(); t != null && t.Assembly != engineAsm; t = t.BaseType)

@@ -58,7 +58,7 @@ namespace UnityEngine
 		}
 		public static void Run(float seconds)
 		{
-			for (float t = 0; t < seconds - 1e-4f && !QuitRequested; t += FrameTime) Step();
+			for (double t = 0; t < seconds - 1e-4 && !QuitRequested; t += FrameTime) Step();
 		}
 		public static bool QuitRequested => Application.quitRequested;
 		public static void Quit()
@@ -78,7 +78,7 @@ namespace UnityEngine
 		public static GameObject Find(string path)
 		{
 			if (string.IsNullOrEmpty(path)) return null;
-			var g = Engine.FindActive(path);
+			var g = Engine.FindActive(path) ?? FindShown(path);
 			if (g != null) return g;
 			var live = Engine.Live().ToList();
 			if (!path.Contains('/')) return live.FirstOrDefault(x => x.name == path);
@@ -87,6 +87,20 @@ namespace UnityEngine
 			foreach (var x in live.Where(x => x.name == first).OrderBy(x => x.tr.parentField == null ? 0 : 1))
 			{ var t = x.tr.Find(rest); if (t != null) return t.go; }
 			return null;
+		}
+		// A path through shown objects only; "name[n]" takes the n-th shown one of that name (copies in a list share a name), e.g. "Grid/ItemTemplate[2]".
+		static GameObject FindShown(string path)
+		{
+			Transform hit = null;
+			foreach (string part in path.Trim('/').Split('/'))
+			{
+				var m = System.Text.RegularExpressions.Regex.Match(part, @"^(.*)\[(\d+)\]$");
+				string name = m.Success ? m.Groups[1].Value : part;
+				var level = hit == null ? Engine.Live().Where(x => x.name == name).OrderBy(x => x.tr.parentField == null ? 0 : 1).Select(x => x.tr) : Enumerable.Range(0, hit.childCount).Select(hit.GetChild);
+				hit = level.Where(t => t.name == name && t.go.activeInHierarchy).Skip(m.Success ? int.Parse(m.Groups[2].Value) - 1 : 0).FirstOrDefault();
+				if (hit == null) return null;
+			}
+			return hit?.go;
 		}
 		public static IEnumerable<GameObject> AllObjects() => Engine.Live();
 

@@ -10,17 +10,19 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float t, unscaled, real, dt = 1f / 30f, udt = 1f / 30f, levelStart, fixedDt = 0.02f;
+		// The clocks add up in double, as the engine's own do, so long waits don't drift.
+		internal static double t, unscaled, real, levelStart;
+		internal static float dt = 1f / 30f, udt = 1f / 30f, fixedDt = 0.02f;
 		internal static int frames;
 		internal static bool inFixed;
 		public static float deltaTime => inFixed ? fixedDt : dt;
 		public static float smoothDeltaTime => dt;
 		public static float unscaledDeltaTime => udt;
-		public static float time => t;
-		public static float unscaledTime => unscaled;
-		public static float fixedTime => t;
-		public static float realtimeSinceStartup => real;
-		public static float timeSinceLevelLoad => t - levelStart;
+		public static float time => (float)t;
+		public static float unscaledTime => (float)unscaled;
+		public static float fixedTime => (float)t;
+		public static float realtimeSinceStartup => (float)real;
+		public static float timeSinceLevelLoad => (float)(t - levelStart);
 		public static int frameCount => frames;
 		public static int renderedFrameCount => frames;
 		public static float timeScale { get; set; } = 1f;
@@ -208,6 +210,7 @@ namespace UnityEngine
 		}
 		public static void Register(GameObject g) { objects.Add(g); }
 		public static IEnumerable<GameObject> Live() { foreach (var g in objects.ToArray()) if (!g.destroyed && !g.isTemplate) yield return g; }
+		static bool Kept(Transform t) => t.go.dontDestroy || t.children.Any(Kept);
 		public static IEnumerable<GameObject> Roots() => Live().Where(g => g.tr.parentField == null);
 
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
@@ -349,7 +352,7 @@ namespace UnityEngine
 			Application.loading = true;
 			if (!additive)
 			{
-				foreach (var g in Roots().ToList()) if (!g.dontDestroy) DestroyNow(g);
+				foreach (var g in Roots().ToList()) if (!Kept(g.tr)) DestroyNow(g);
 				Application.levelIndex = index; Application.levelName = name; Time.levelStart = Time.t;
 			}
 			Views.LoadScene(name);

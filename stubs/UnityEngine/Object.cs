@@ -49,7 +49,8 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject g = obj as GameObject ?? (obj as Component)?.go;
-			if (g != null) g.transform.root.gameObject.dontDestroy = true;
+			// The object is marked; a scene load keeps every root that holds a marked object (a marked child taken out to the root survives on its own).
+			if (g != null) g.dontDestroy = true;
 		}
 
 		public static Object FindObjectOfType(Type t) => FindObjectsOfType(t).FirstOrDefault();

@@ -1,0 +1,61 @@
+using System.IO;
+using System.Text.Json.Nodes;
+using Xunit;
+
+public class CharacterTests
+{
+	const string Rose = "(NPC) Ranger Rose", Vic = "(NPC) Vendor Vic", VicId = "c37757da-616f-4055-96db-1e157395ba64";
+
+	[Fact]
+	public void ATaskRunsOnTheClockAcrossARestartAndItsItemUnlocksTheVendor()
+	{
+		using var game = new GameRun();
+		game.Play("wait 30");
+		AddFinishedHotDogStand(game);
+
+		// The vendor is locked: his unlock menu lists the mustard he needs; without it there is no Submit and nothing is spent.
+		string locked = game.Play("wait 30", "click " + Vic, "wait 3", "screen", "click ItemTemplate(Clone)/SubmitButton", "wait 1", "screen",
+			"click CharacterUnlockMenu/MenuRoot/CloseButton", "wait 3",
+			"click " + Rose, "wait 30", "click " + Rose, "wait 3", "screen", "click Task Count the Birds/uiUnLocked/StartButton", "wait 3");
+		Assert.Contains("[menu] CharacterUnlockMenu open", locked);
+		Assert.Contains("CharacterUnlockMenu/MenuRoot/ScrollParent/Grid/ItemTemplate(Clone)/ProgressText: 0/1", locked);
+		Assert.Contains("ItemTemplate(Clone)/FindButton/Label: Find", locked);
+		Assert.DoesNotContain("Item_Submitted", locked);
+		Assert.Contains("TaskMenu/MenuRoot/Anchor Right/ScrollParent/Grid/Task Count the Birds/Time: 5m 0s", locked);
+		Assert.Contains("Task_Start -> Count the Birds;Ranger Rose", locked);
+		Assert.Contains("tsk-bird-count", Save(game)["tasks"].ToString());
+
+		// After a restart the busy ranger shows the time left; once it has passed a tap collects coins, XP and the mustard.
+		string run = game.Play("wait 30", "click " + Rose, "wait 2", "screen", "wait 400", "click " + Rose, "wait 5", "screen",
+			"click 2 Mustard Jar", "wait 3", "click " + Rose, "wait 3", "screen", "click TaskMenu/MenuRoot/CloseButton", "wait 3",
+			"click " + Vic, "wait 3", "click ItemTemplate(Clone)/SubmitButton", "wait 5");
+		Assert.Contains("[menu] TaskInProgressMenu open", run);
+		Assert.Contains("TaskInProgressMenu/MenuRoot/Desc: Count the Birds", run);
+		Assert.Contains("Task_Collected -> Count the Birds;Ranger Rose", run);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 1278", run);
+		Assert.Contains("2 Mustard Jar/Name: Mustard Jar", run);
+		Assert.Contains("[menu] TasksMenuScript open", run.Substring(run.IndexOf("Task_Collected")));
+		Assert.Contains("Character_Unlocked -> Vendor Vic", run);
+		JsonObject save = Save(game);
+		Assert.Equal("1", (string)save["Quantity_" + VicId]);
+		Assert.Equal("0", (string)save["Quantity_itm-mustard"]);
+	}
+
+	static JsonObject Save(GameRun game) => JsonNode.Parse(File.ReadAllText(Path.Combine(game.DataDir, "Save.sav"))).AsObject();
+
+	// The vendor's stand, built (as the store would leave it), next to the ranger station.
+	static void AddFinishedHotDogStand(GameRun game)
+	{
+		const string stand = "a32107b5-e194-4f5a-8935-1ada7e3a4647";
+		JsonObject save = Save(game);
+		JsonObject decorations = JsonNode.Parse((string)save["decorations"]).AsObject(), concessions = JsonNode.Parse((string)save["concessions"]).AsObject();
+		decorations["DecorationList"].AsArray().Add(new JsonObject { ["toolId"] = stand, ["uniqueId"] = "stand-1", ["x"] = "12", ["y"] = "0", ["rot"] = 0, ["modelIndex"] = 0 });
+		JsonObject station = concessions["ConcessionDataList"][0].AsObject();
+		concessions["ConcessionDataList"].AsArray().Add(new JsonObject { ["uniqueId"] = "stand-1", ["toolId"] = stand, ["lastCollectTime"] = (string)station["lastCollectTime"],
+			["constructionFinishTime"] = (string)station["constructionFinishTime"], ["level"] = 1, ["underConstruction"] = false });
+		save["decorations"] = decorations.ToJsonString();
+		save["concessions"] = concessions.ToJsonString();
+		save["Quantity_" + stand] = "1";
+		File.WriteAllText(Path.Combine(game.DataDir, "Save.sav"), save.ToJsonString());
+	}
+}

@@ -1,0 +1,44 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+/// <summary>The online features against their stand-ins: achievements while signed out, the inbox.</summary>
+public class OnlineFeaturesTests
+{
+	const string Card = "UI Root/Camera/uiCommon/StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate";
+
+	[Fact]
+	public void TenDecorationsUnlockAnAchievementKeptPendingWhileSignedOut()
+	{
+		using var game = new GameRun();
+		var buyTen = Enumerable.Repeat(new[] { "click Store Button", "click DecorationsTab", "click " + Card, "wait 1", "click Confirm Button", "wait 1" }, 10).SelectMany(c => c);
+		string output = game.Play(new[] { "wait 10" }.Concat(buyTen).ToArray());
+
+		Assert.Contains("Place 10 Decorrations, (1/10)", output);
+		Assert.Contains("grantAchievement =ACHIEVEMENT_ID_PREFIXCw", output);
+		Assert.Contains("\"ACHIEVEMENT_ID_PREFIXCw_count\": \"10\"", File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")));
+		Assert.Contains("\"ACHIEVEMENT_ID_PREFIXCw\": \"pending\"", File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json")));
+	}
+
+	[Fact]
+	public void InboxBadgeCountsTheRewardAndCollectingPaysIt()
+	{
+		// The inbox stand-in reads <program folder>/Resources/RemoteData/inbox.json.
+		string inbox = Path.Combine(System.AppContext.BaseDirectory, "Resources", "RemoteData", "inbox.json");
+		Directory.CreateDirectory(Path.GetDirectoryName(inbox));
+		File.WriteAllText(inbox, "[{\"Id\":7,\"RewardName\":\"Gift Coins\",\"NpcName\":\"Ranger Rose\",\"Quantity\":50,\"Type\":\"eHTR_SoftCurrency\",\"Description\":\"A gift\"}]");
+		try
+		{
+			using var game = new GameRun();
+			string output = game.Play("wait 10", "screen", "click Inbox Button", "click UI Root/Camera/uiCommon/InboxMenu/MenuRoot/ScrollParent/Grid/ItemTemplate",
+				"click CollectButton", "wait 1", "screen");
+
+			Assert.Contains("Inbox Button/indicator/NumRewards: 1", output);
+			Assert.Contains("Popup/Window Rectangle Wide/Text: You have won 50 Coins as a reward", output);
+			Assert.Contains("\"HTInbox_7_collected\": 1", File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json")));
+			string before = output.Split("SoftCurrency/CurrencyAmount: ")[1].Split('\n')[0], after = output.Split("SoftCurrency/CurrencyAmount: ").Last().Split('\n')[0];
+			Assert.Equal(int.Parse(before) + 50, int.Parse(after));
+		}
+		finally { File.Delete(inbox); }
+	}
+}

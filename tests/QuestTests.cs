@@ -1,0 +1,45 @@
+using System.IO;
+using System.Text.Json.Nodes;
+using Xunit;
+
+public class QuestTests
+{
+	const string Vic = "c37757da-616f-4055-96db-1e157395ba64";
+
+	[Fact]
+	public void AStoryQuestIsAcceptedAdvancedByTheGameCompletedAndComesBackAfterARestart()
+	{
+		using var game = new GameRun();
+		game.Play("wait 20");
+		// Vendor Vic already owned, as after his unlock (issue 12's job): the quest's "Unlock Character" objective is met on acceptance.
+		string savePath = Path.Combine(game.DataDir, "Save.sav");
+		JsonNode save = JsonNode.Parse(File.ReadAllText(savePath));
+		save["Quantity_" + Vic] = "1";
+		File.WriteAllText(savePath, save.ToJsonString());
+
+		string run = game.Play(
+			"wait 10", "click (NPC) Ranger Rose", "wait 2", "screen", "wait 25", "screen",
+			"click (NPC) Ranger Rose", "wait 1", "click Task Patrol the Trails/uiUnLocked/StartButton", "wait 70",
+			"click (NPC) Ranger Rose", "wait 3", "screen",
+			"click Store Button", "wait 2", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "wait 2", "click Confirm Button",
+			"wait 90", "tapon Hot Dog Stand(Clone)", "wait 3", "screen", "wait 30");
+		string[] screens = run.Split("== scene ParkScene");
+		Assert.Contains("SpeechBubbleText: Welcome to the park!", screens[1]);
+		Assert.Contains("[menu] QuestMenu open", screens[2]);
+		Assert.Contains("QuestMenu/MenuRoot/QuestName: Settling In", screens[2]);
+		Assert.Contains("Grid/Send Rose on patrol/ItemQuantity: 0/1", screens[2]);
+		Assert.Contains("Rewards/RewardTemplate/Reward: 50", screens[2]);
+		Assert.Contains("Grid/Send Rose on patrol/ItemQuantity: 1/1", screens[3]);
+		Assert.Contains("[menu] QuestCompletedMenu open", screens[4]);
+		Assert.Contains("completed the quest \"Settling In\"", screens[4]);
+		Assert.Contains("SoftCurrencyGroup/SoftCurrencyReward: 50", screens[4]);
+		Assert.Contains("XpGroup/XpReward: 20", screens[4]);
+		string quests = JsonNode.Parse(File.ReadAllText(savePath))["quests"].ToString();
+		Assert.Contains("\"questID\":\"qst-settling-in\",\"State\":\"completed\"", quests);
+
+		// After a restart the completed quest stays done and the follow-up is the one offered.
+		string again = game.Play("wait 30", "click (NPC) Ranger Rose", "wait 25", "screen");
+		Assert.Contains("QuestMenu/MenuRoot/QuestName: A Proper Kitchen", again);
+		Assert.Contains("Build the Camp Kitchen/ItemQuantity: 0/1", again);
+	}
+}
