@@ -21,6 +21,27 @@ public class OnlineFeaturesTests
 	}
 
 	[Fact]
+	public void PricingFileOverridesStorePricesSaleFlagsAndStickers()
+	{
+		// The pricing stand-in reads <program folder>/Resources/RemoteData/pricing.json.
+		string pricing = Path.Combine(System.AppContext.BaseDirectory, "Resources", "RemoteData", "pricing.json");
+		File.WriteAllText(pricing, "[{\"Name\":\"Park Bench\",\"Price2\":15,\"Currency1\":\"\",\"Currency2\":\"\",\"IsOnDiscount\":true,\"Discount\":\"25% OFF\",\"IsHotSelling\":true},"
+			+ "{\"Name\":\"Flower Bed\",\"Price2\":35,\"Currency1\":\"\",\"Currency2\":\"\",\"IsOnSale\":false}]");
+		try
+		{
+			using var game = new GameRun();
+			string output = game.Play("wait 10", "click Store Button", "click DecorationsTab", "screen");
+
+			string store = output.Substring(output.LastIndexOf("CategoryText: Decorations"));
+			Assert.Contains("ItemTemplate/NameText: Park Bench\nUI Root/Camera/uiCommon/StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate/Sales Icons/Sticker-Hot: HOT", store);
+			Assert.Contains("Sticker-Discount/Discount Value: 25% OFF", store);
+			Assert.Contains("HasCost/CostText: 15\n", store);
+			Assert.DoesNotContain("Flower Bed", store);
+		}
+		finally { File.Delete(pricing); }
+	}
+
+	[Fact]
 	public void InboxBadgeCountsTheRewardAndCollectingPaysIt()
 	{
 		// The inbox stand-in reads <program folder>/Resources/RemoteData/inbox.json.

@@ -94,7 +94,7 @@ public class ParkSceneScript : MonoBehaviour
 	{
 		get {
 			IEnumerable<GameObject> roots = (menuRoots != null && menuRoots.Length > 0) ? menuRoots
-				: new MenuScript[] { StoreMenu, ConcessionMenu, BUgMenu, TaskMenu, CharUnlockMenu, ExpansionMenu }.Where(a => a).Select(a => a.menuRoot);
+				: new MenuScript[] { StoreMenu, ConcessionMenu, BUgMenu, TaskMenu, CharUnlockMenu, ExpansionMenu, EventStartMenu.Ref, MicroEventStartMenu.Ref }.Where(a => a).Select(a => a.menuRoot);
 			return roots.Where(a => a != null).ToList();
 		}
 	}

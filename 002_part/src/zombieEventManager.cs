@@ -304,6 +304,7 @@ public class zombieEventManager : MicroEventBase
             ParkWalkerScript walker = newCreatureObj.GetComponent<ParkWalkerScript>();
             if (walker != null)
             {
+                walker.SetupModel(creatureData);
                 walker.SetState(ParkWalkerScript.WalkerState.Static);
                 checkSpawnPos(newCreatureObj, walker);
             }
