@@ -2,21 +2,21 @@ using Xunit;
 
 public class CraftingTests
 {
-	// From a new game: buy the Camp Kitchen in the store and finish it; in its CraftingMenu buy the
-	// Camp Burger's ingredients (ItemLocateMenu), cook it, and when the timer is done eat it.
-	static readonly string[] BuildTheKitchen = {
+	// From a new game: buy the Camp Kitchen in the store and finish it; open its CraftingMenu and buy the
+	// Camp Burger's ingredients through ItemLocateMenu (2 bread rolls, 1 beef patty: 4 gems of the 961).
+	static readonly string[] KitchenWithIngredients = {
 		"wait 20", "click Store Button", "wait 2", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate[2]", "wait 2",
-		"click Confirm Button", "wait 200", "tapon Camp Kitchen(Clone)", "wait 3",
+		"click Confirm Button", "wait 200", "tapon Camp Kitchen(Clone)", "wait 3", "tapon Camp Kitchen(Clone)", "wait 2",
+		"click Camp Burger/uiStateNotStarted/Ingredients/CraftItemTemplate", "wait 1", "click PlusButton", "click BuyButton", "wait 1",
+		"click Camp Burger/uiStateNotStarted/Ingredients/CraftItemTemplate[2]", "wait 1", "click BuyButton", "wait 1",
 	};
+	const string SpeedUpItems = "TimerSpeedUpMenu/MenuRoot/uiSpeedUpItems/ScrollParent/Grid/";
 
 	[Fact]
 	public void CookingAndEatingARecipeStartsItsCollectionBonus()
 	{
 		using var game = new GameRun();
-		string output = game.Play(Concat(BuildTheKitchen,
-			"tapon Camp Kitchen(Clone)", "wait 2",
-			"click Camp Burger/uiStateNotStarted/Ingredients/CraftItemTemplate", "wait 1", "click PlusButton", "click BuyButton", "wait 1",
-			"click Camp Burger/uiStateNotStarted/Ingredients/CraftItemTemplate[2]", "wait 1", "click BuyButton", "wait 1",
+		string output = game.Play(Concat(KitchenWithIngredients,
 			"screen", "click Camp Burger/uiStateNotStarted/SubmitButton", "wait 2", "screen",
 			"wait 130", "click CraftingMenu/MenuRoot/CloseButton", "tapon Camp Kitchen(Clone)", "wait 2",
 			"click Camp Burger/uiStateCraftComplete/UseOrRefuelButton", "wait 2", "screen"));
@@ -27,6 +27,25 @@ public class CraftingTests
 		Assert.Contains("Item_Engage -> Consumed;Camp Kitchen;Camp Burger", output);
 		Assert.Contains("uiStateCraftInProgress/DescCraftInProgress: +10% XP for 1h 0m for tasks completed with all characters.", output);
 		Assert.Contains("Camp Burger/uiStateCraftInProgress/Timerbar/Time: Time Left: 59m", output);
+	}
+
+	[Fact]
+	public void ACraftTimerIsSpedUpWithABoughtItemButNotByTheVideoThatNeverFills()
+	{
+		using var game = new GameRun();
+		string output = game.Play(Concat(KitchenWithIngredients,
+			"click Camp Burger/uiStateNotStarted/SubmitButton", "wait 2", "click Camp Burger/uiStateCraftInProgress/ButtonSpeedUp", "wait 1", "screen",
+			"click " + SpeedUpItems + "ItemTemplate[3]/PurchaseButton", "wait 1", "screen",
+			"click Camp Burger/uiStateCraftInProgress/ButtonSpeedUp", "wait 1",
+			"click " + SpeedUpItems + "ItemTemplate/PurchaseButton", "wait 1", "screen",
+			"click " + SpeedUpItems + "ItemTemplate/UseSpeedUp", "wait 1", "screen"));
+		string[] screens = output.Split("== scene");
+		Assert.Contains("Grid/ItemTemplate/Desc: Currenly No Ads Available", screens[1]);
+		Assert.Contains("Camp Burger/uiStateCraftInProgress/DescCraftInProgress: Cooking", screens[2]);
+		Assert.Contains("Desc: Speeds up timer by / 15m 0s / You Own: 1", screens[3]);
+		Assert.Contains("HardCurrency/CurrencyAmount: 956", screens[3]);
+		Assert.Contains("Use_Speed_Up -> Crafting;Camp Burger;Quick Speed Up", screens[3]);
+		Assert.Contains("Camp Burger/uiStateCraftComplete/UseOrRefuelButton/Text: Eat", screens[4]);
 	}
 
 	static string[] Concat(string[] first, params string[] then) => [.. first, .. then];

@@ -1,3 +1,6 @@
+using System.IO;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class MiniGameTests
@@ -19,5 +22,33 @@ public class MiniGameTests
 		Assert.Contains("uiLocked/Desc: The spin game will be ready in...", second);
 		Assert.DoesNotContain("Load level 'SpinWheel'", second);
 		Assert.Contains("== scene ParkScene", second);
+	}
+
+	[Fact]
+	public void AHitDuckScoresAndCollectBringsTheCrateBackToTheParkSaved()
+	{
+		using var game = new GameRun();
+		game.Play("wait 30");
+		string savePath = Path.Combine(game.DataDir, "Save.sav");
+		JsonObject save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
+		save["Quantity_wpn-double-barrel"] = "1";	// the player owns the second gun
+		File.WriteAllText(savePath, save.ToJsonString());
+
+		// Pick the owned gun, start, and fire when the first duck crosses the sights.
+		string output = game.Play("wait 30", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
+			"click Weapon Card(Clone)[2]", "click StartHunt", "wait 6.5", "click FireWeapon", "wait 95", "screen",
+			"click Results Button", "screen", "click Results Button", "wait 10", "screen");
+		File.WriteAllText("/tmp/f2-testout.txt", output);
+		Assert.Contains("Duck(Clone) OnGotShot()", output);
+		Assert.Contains("HuntController/ResultsScreen/Score: 110", output);	// 100 a duck, +10% for this gun
+		Assert.Contains("Results Button/Label: COLLECT", output);
+		int coins = int.Parse(Regex.Match(output, @"Crate1/Reward/TextMesh: (\d+) Coins").Groups[1].Value);
+		string park = output.Substring(output.LastIndexOf("== scene"));	// Collect, Continue: back in the park
+		Assert.StartsWith("== scene ParkScene", park);
+		Assert.Contains("SoftCurrency/CurrencyAmount: " + (1253 + coins), park);
+
+		save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
+		Assert.Equal("wpn-double-barrel", (string)save["MiniGame_Duck Hunting_activeGunId"]);
+		Assert.Equal((1253 + coins).ToString(), (string)save["HandkerchiefID"]);
 	}
 }

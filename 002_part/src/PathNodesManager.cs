@@ -265,6 +265,7 @@ public class PathNodesManager : MonoBehaviour {
 
             case State.idle:
                 directionalArrowsRoot.SetActive(true);
+                RefreshDirectionalArrows();
                 btnDelete.SetActive(false);
 
                 MainControlScript.Instance.camState = MainControlScript.CamState.Normal;

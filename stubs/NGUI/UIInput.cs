@@ -7,7 +7,40 @@ using UnityEngine;
 public class UICamera : MonoBehaviour
 {
 	public bool useMouse = true, useTouch = true, useKeyboard = true;
+	public LayerMask eventReceiverMask = -1;
+	public float touchDragThreshold = 40f;
 	public static Vector2 lastTouchPosition;
+	static readonly System.Collections.Generic.Dictionary<int, (GameObject go, Vector2 start, bool dragged)> touches = new();
+
+	// Screen touches, as NGUI's camera turns them into events: OnPress(true) to the nearest collider hit, OnDrag(delta) once the
+	// finger moved past the threshold, OnPress(false) on release and OnClick when released on it without dragging.
+	// Widgets are not laid out in screen pixels here (they are reached with Click), so only the main camera's UICamera takes
+	// touches, and its ray skips colliders held under another camera (NGUI keeps those on the UI layer it doesn't render).
+	void Update()
+	{
+		Camera cam = GetComponent<Camera>();
+		if (cam == null || cam != Camera.main || !useTouch) return;
+		foreach (Touch t in Input.touches)
+		{
+			lastTouchPosition = t.position;
+			if (t.phase == TouchPhase.Began)
+			{
+				GameObject hit = Physics.RaycastAll(cam.ScreenPointToRay(t.position), cam.farClipPlane, cam.cullingMask & eventReceiverMask)
+					.Select(h => h.collider.gameObject).FirstOrDefault(g => { var c = NGUITools.FindInParents<Camera>(g); return c == null || c == cam; });
+				touches[t.fingerId] = (hit, t.position, false);
+				Notify(hit, "OnPress", true);
+			}
+			else if (touches.TryGetValue(t.fingerId, out var p))
+			{
+				if (t.phase == TouchPhase.Moved && (p.dragged || (t.position - p.start).magnitude > touchDragThreshold))
+				{ touches[t.fingerId] = (p.go, p.start, true); Notify(p.go, "OnDrag", t.deltaPosition); }
+				if (t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled) continue;
+				touches.Remove(t.fingerId);
+				Notify(p.go, "OnPress", false);
+				if (t.phase == TouchPhase.Ended && !p.dragged) Notify(p.go, "OnClick", null);
+			}
+		}
+	}
 
 	// Input is off when the scene has UI cameras and none of them takes mouse or touch.
 	static bool Ready(GameObject go)
@@ -220,4 +253,13 @@ public class UIButtonMessage : MonoBehaviour
 		if (!enabled || string.IsNullOrEmpty(functionName)) return;
 		(target != null ? target : gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
+}
+
+// A button wired in a view: on click it switches target on or off.
+public class UIButtonActivate : MonoBehaviour
+{
+	public GameObject target;
+	public bool state = true;
+
+	void OnClick() { if (target != null) target.SetActive(state); }
 }

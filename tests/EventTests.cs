@@ -1,0 +1,87 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>Live events and micro events, played from the start.</summary>
+public class EventTests
+{
+	const string EventMenu = "UI Root/Camera/uiCommon/EventStartMenu/MenuRoot";
+	const string MicroMenu = "UI Root/Camera/uiCommon/MicroEventStartMenu/MenuRoot";
+
+	// A new game, then its saved level set as the save stores it (level + 213).
+	static string NewGameAtLevel(GameRun game, int level)
+	{
+		game.Play("wait 12");
+		string save = Path.Combine(game.DataDir, "Save.sav");
+		File.WriteAllText(save, Regex.Replace(File.ReadAllText(save), "\"T Shirts\": \"\\d+\"", "\"T Shirts\": \"" + (level + 213) + "\""));
+		return save;
+	}
+
+	static int[] Hard(string output) => Regex.Matches(output, @"HardCurrency/CurrencyAmount: (\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+
+	[Fact]
+	public void LiveEventStartsPaysEachTierOnceAndShowsItsIntroOnce()
+	{
+		using var game = new GameRun();
+		string save = NewGameAtLevel(game, 3);
+
+		string play = game.Play("wait 15", "screen",
+			"click " + EventMenu + "/uiIntro/IntroPanel1/NextButton", "click " + EventMenu + "/uiIntro/IntroPanel2/StartEventButton",
+			"click Event Location/Button", "wait 1",
+			"click " + EventMenu + "/uiMain/Event Forward Button", "wait 1",
+			"click " + EventMenu + "/uiMain/Event Forward Button", "wait 1",
+			"click " + EventMenu + "/uiMain/Event Forward Button", "wait 1", "screen", "pause", "wait 1");
+		Assert.Contains("[menu] EventStartMenu open", play);
+		Assert.Contains("uiIntro/TitleText: Harvest Festival", play);
+		Assert.Contains("(NPC) Festival Host", play);
+		Assert.Contains("QuestMenu/MenuRoot/QuestName: Acorn Hunt", play);
+		Assert.Contains("uiMain/Progress Value: 30 / 30", play);
+		Assert.Contains("TopBar/Currencies/CurrencyTemplate/CurrencyAmount: 30", play);
+		Assert.Contains("Scarecrow/Amount: + 1", play);
+		int[] hard = Hard(play);
+		Assert.Equal(hard.First() - 3 * 10 + 5, hard.Last());   // three fast-forwards at 10, the gem tier (5) once
+		string saved = File.ReadAllText(save);
+		Assert.Contains("\"MainEventData_evt-harvest-festival_RewardsGiven\": \"tier-harvest-scarecrow,tier-harvest-gems\"", saved);
+
+		string again = game.Play("wait 15", "screen");
+		Assert.DoesNotContain("[menu] EventStartMenu open", again);
+		Assert.Contains("TopBar/Currencies/CurrencyTemplate/CurrencyAmount: 30", again);
+		Assert.Contains("(NPC) Festival Host", again);
+	}
+
+	[Fact]
+	public void EventOutsideItsDatesDoesNotStart()
+	{
+		using var game = new GameRun();
+		string play = game.Play("wait 15", "screen");   // level 1: the spring fair's level is met, its dates (in 2000) are not
+		Assert.Contains("== scene ParkScene", play);
+		Assert.DoesNotContain("EventStartMenu open", play);
+		Assert.DoesNotContain("CurrencyTemplate/CurrencyAmount", play);
+		Assert.DoesNotContain("MainEventData_evt-spring-fair_Initialized", File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")));
+	}
+
+	[Fact]
+	public void MicroEventSpawnsCreaturesPaysTapsAndResumesAfterARestart()
+	{
+		using var game = new GameRun();
+		string save = NewGameAtLevel(game, 4);
+
+		string play = game.Play("wait 70", "click " + EventMenu + "/CloseButton", "wait 2", "screen",
+			"click " + MicroMenu + "/CloseButton", "wait 8",
+			"tapon Swarmer(Clone)", "wait 5", "tapon Swarmer(Clone)", "wait 5", "pause", "wait 1");
+		Assert.Contains("MicroEventStartMenu/MenuRoot/TitleText: Gophers!", play);
+		Assert.Contains("SPAWN MICRO SWARM !!! num=5", play);
+		Assert.Equal(2, Regex.Matches(play, "small reward Given").Count);
+		string saved = File.ReadAllText(save);
+		Assert.Contains("\"MicroEventData_mev-gopher-swarm_active\": \"True\"", saved);
+		Assert.Contains("\"MicroEventData_mev-gopher-swarm_remainingZombies\": \"3\"", saved);
+
+		string again = game.Play("wait 15", "screen", "tapon Swarmer(Clone)", "wait 5", "tapon Swarmer(Clone)", "wait 5", "tapon Swarmer(Clone)", "wait 5", "screen", "pause", "wait 1");
+		Assert.Contains("remain uncollected=3", again);
+		Assert.Contains("WINNER", again);
+		int[] hard = Hard(again);
+		Assert.Equal(hard.First() + 2, hard.Last());   // the final reward
+		Assert.Contains("\"MicroEventData_mev-gopher-swarm_active\": \"False\"", File.ReadAllText(save));
+	}
+}

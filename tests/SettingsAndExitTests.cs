@@ -1,0 +1,48 @@
+using System.IO;
+using Xunit;
+
+public class SettingsAndExitTests
+{
+	const string ExitQuestion = "MessagePopupMenu/MenuRoot/Desc: Do you wish to exit the game?";
+
+	[Fact]
+	public void EscapeAsksToExitNoOrASecondEscapeClosesItYesQuits()
+	{
+		using var game = new GameRun();
+		string[] screens = game.Play("wait 30", "key Escape", "screen", "click Options/Option Template[2]", "screen",
+			"key Escape", "key Escape", "screen", "key Escape", "click Options/Option Template[1]", "wait 5", "screen").Split("== scene");
+		Assert.Contains("[menu] ExitAppConfirmMenu open", screens[1]);
+		Assert.Contains(ExitQuestion, screens[1]);
+		Assert.DoesNotContain(ExitQuestion, screens[2]);
+		Assert.DoesNotContain(ExitQuestion, screens[3]);
+		Assert.Contains("Application.Quit", screens[3]);
+		Assert.Equal(4, screens.Length);
+	}
+
+	[Fact]
+	public void OptionsAreSavedAndPauseSchedulesTheComeBackReminderWhichResumeCancels()
+	{
+		using var game = new GameRun();
+		string output = game.Play("wait 30", "pause", "resume");
+		Assert.Matches(@"notification (\d+) at .*: .*misses you![\s\S]*cancel notification \1", output);
+
+		output = game.Play("wait 30", "click Main Menu Button", "screen", "click PushNotifications/Off", "click HardCurrencySpendConfirm/On",
+			"click MainMenu/MenuRoot/CloseButton", "wait 1", "pause", "resume");
+		Assert.Contains("[menu] MainMenu open", output);
+		Assert.DoesNotContain("misses you!", output);
+		string save = File.ReadAllText(Path.Combine(game.DataDir, "Save.sav"));
+		Assert.Contains("\"Options_PushNotifications\": \"False\"", save);
+		Assert.Contains("\"Options_HardCurrencySpendConfirm\": \"True\"", save);
+	}
+
+	[Fact]
+	public void WhenTheTimeServerStopsAnsweringTheParkSaysSoUntilItAnswersAgain()
+	{
+		using var game = new GameRun();
+		string[] screens = game.Start("--offline", "server start", "wait 30", "server stop", "pause", "resume", "screen",
+			"server start", "pause", "resume", "wait 2", "screen").Split("== scene");
+		Assert.Contains("[menu] InternetRequiredMenu open", screens[1]);
+		Assert.Contains("uiConnectionFailed/Desc: Could not connect to server.", screens[1]);
+		Assert.DoesNotContain("InternetRequiredMenu", screens[2]);
+	}
+}
