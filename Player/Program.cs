@@ -10,8 +10,17 @@ public static class Program
 {
 	public const string FirstScene = "0LoadFirst";
 
+	// The world clock that the local time server answers moves on with the game's time: a `wait` is
+	// that much time passing, and it stays passed across restarts (kept in the data folder).
+	static readonly System.Diagnostics.Stopwatch wallClock = System.Diagnostics.Stopwatch.StartNew();
+	static double clockAhead;
+	static string ClockFile => System.IO.Path.Combine(Application.persistentDataPath, "clock.txt");
+	static double ClockAheadNow => clockAhead + Time.realtimeSinceStartup - wallClock.Elapsed.TotalSeconds;
+
 	public static void Main(string[] args)
 	{
+		if (System.IO.File.Exists(ClockFile)) clockAhead = double.Parse(System.IO.File.ReadAllText(ClockFile), CultureInfo.InvariantCulture);
+		LocalServer.Clock = () => DateTime.Now.AddSeconds(ClockAheadNow);
 		if (!args.Contains("--offline")) LocalServer.Start();
 		EngineHost.Boot(FirstScene);
 		string line;
@@ -22,6 +31,8 @@ public static class Program
 		}
 		EngineHost.Quit();
 		LocalServer.Stop();
+		System.IO.Directory.CreateDirectory(Application.persistentDataPath);
+		System.IO.File.WriteAllText(ClockFile, ClockAheadNow.ToString(CultureInfo.InvariantCulture));
 	}
 
 	/// <summary>Runs one command; false ends the run.</summary>

@@ -75,6 +75,7 @@ public class MiniGameManager : MonoBehaviour
 	public void StartMiniGame(ViewableItem MiniGameData)
 	{
     	currentMiniGameData = MiniGameData;
+		duckShoot = MiniGameData["Mini Game Type"] != "Varmint Hunting";
 		getToolWeaponsData();
 			
 		StoreMenuScript sms = ParkSceneScript.m.StoreMenu;

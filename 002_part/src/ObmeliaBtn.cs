@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The game's UI button (also called GpcBtn: one type under both names). A click (NGUI's OnClick
-/// message) calls OnClickCallback with this button while it is clickable and enabled.
+/// message) calls OnClickCallback with this button while it is clickable and enabled; without a
+/// callback it sends OnClickedButton(this) up to the menus above it.
 /// </summary>
 public class ObmeliaBtn : MonoBehaviour
 {
@@ -26,6 +27,7 @@ public class ObmeliaBtn : MonoBehaviour
 	{
 		if (!clickable || !enabled) return;
 		if (OnClickCallback != null) OnClickCallback(this);
+		else SendMessageUpwards("OnClickedButton", this, SendMessageOptions.DontRequireReceiver);
 	}
 
 	public static Coroutine InvokeOBMELIA(MonoBehaviour mono, float delay, Action action)

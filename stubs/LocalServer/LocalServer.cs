@@ -14,6 +14,8 @@ namespace LocalServices
 		static HttpListener listener;
 
 		public static string Folder = Path.Combine(AppContext.BaseDirectory, "Resources", "Server");
+		/// <summary>The time that GET /time answers; the host may run it ahead of the wall clock.</summary>
+		public static Func<DateTime> Clock = () => DateTime.Now;
 		public static bool Running { get { return listener != null; } }
 
 		public static void Start(int port = DefaultPort)
@@ -51,7 +53,7 @@ namespace LocalServices
 			byte[] body = new byte[0];
 			context.Response.StatusCode = 200;
 			if (path == "time")
-				body = System.Text.Encoding.UTF8.GetBytes(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+				body = System.Text.Encoding.UTF8.GetBytes(Clock().ToString("yyyy-MM-dd HH:mm:ss"));
 			else if (!file.StartsWith(Path.GetFullPath(Folder)))
 				context.Response.StatusCode = 403;
 			else if (context.Request.HttpMethod == "POST")
