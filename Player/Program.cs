@@ -22,6 +22,8 @@ public static class Program
 		if (System.IO.File.Exists(ClockFile)) clockAhead = double.Parse(System.IO.File.ReadAllText(ClockFile), CultureInfo.InvariantCulture);
 		LocalServer.Clock = () => DateTime.Now.AddSeconds(ClockAheadNow);
 		if (!args.Contains("--offline")) LocalServer.Start();
+		// The asset-bundle server address: the local server unless RESOURCES_URL names another (never the code's own).
+		RESOURCES.URL = Environment.GetEnvironmentVariable("RESOURCES_URL") ?? "http://127.0.0.1:" + LocalServer.DefaultPort + "/";
 		EngineHost.Boot(FirstScene);
 		string line;
 		while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
@@ -59,6 +61,7 @@ public static class Program
 				EngineHost.Touch(point.x, point.y); EngineHost.Run(0.5f);
 				break;
 			case "drag": EngineHost.Drag(n[0], n[1], n[2], n[3]); EngineHost.Run(0.5f); break;
+			case "twofinger": EngineHost.TwoFinger(n[0], n[1], n[2], n[3], n[4], n[5], n[6], n[7]); EngineHost.Run(0.5f); break; // A1 B1 -> A2 B2
 			case "dragon": // dragon PATH -> PATH2, or dragon PATH by DX DY (pixels)
 				string[] ends = rest.Split(new[] { " -> ", " by " }, StringSplitOptions.None);
 				GameObject from = EngineHost.Find(ends[0].Trim()), to = ends.Length > 1 && rest.Contains(" -> ") ? EngineHost.Find(ends[1].Trim()) : null;

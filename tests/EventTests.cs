@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -8,6 +10,7 @@ public class EventTests
 {
 	const string EventMenu = "UI Root/Camera/uiCommon/EventStartMenu/MenuRoot";
 	const string MicroMenu = "UI Root/Camera/uiCommon/MicroEventStartMenu/MenuRoot";
+	const string Rose = "(NPC) Ranger Rose";
 
 	// A new game, then its saved level set as the save stores it (level + 213).
 	static string NewGameAtLevel(GameRun game, int level)
@@ -31,7 +34,8 @@ public class EventTests
 			"click Event Location/Button", "wait 1",
 			"click " + EventMenu + "/uiMain/Event Forward Button", "wait 1",
 			"click " + EventMenu + "/uiMain/Event Forward Button", "wait 1",
-			"click " + EventMenu + "/uiMain/Event Forward Button", "wait 1", "screen", "pause", "wait 1");
+			"click " + EventMenu + "/uiMain/Event Forward Button", "wait 1", "screen",
+			"click " + EventMenu + "/uiMain/Event Store Button", "wait 2", "screen", "pause", "wait 1");
 		Assert.Contains("[menu] EventStartMenu open", play);
 		Assert.Contains("uiIntro/TitleText: Harvest Festival", play);
 		Assert.Contains("(NPC) Festival Host", play);
@@ -39,6 +43,10 @@ public class EventTests
 		Assert.Contains("uiMain/Progress Value: 30 / 30", play);
 		Assert.Contains("TopBar/Currencies/CurrencyTemplate/CurrencyAmount: 30", play);
 		Assert.Contains("Scarecrow/Amount: + 1", play);
+		string store = play.Substring(play.IndexOf("[menu] StoreMenuScript open"));   // the event store: the items bought with acorns
+		Assert.Contains("StoreMenu/MenuRoot/EventCurrency/Amount: 30", store);
+		Assert.Contains("StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate/NameText: Scarecrow", store);
+		Assert.Contains("ItemTemplate/HasCost/CostText: 20", store);
 		int[] hard = Hard(play);
 		Assert.Equal(hard.First() - 3 * 10 + 5, hard.Last());   // three fast-forwards at 10, the gem tier (5) once
 		string saved = File.ReadAllText(save);
@@ -48,6 +56,31 @@ public class EventTests
 		Assert.DoesNotContain("[menu] EventStartMenu open", again);
 		Assert.Contains("TopBar/Currencies/CurrencyTemplate/CurrencyAmount: 30", again);
 		Assert.Contains("(NPC) Festival Host", again);
+	}
+
+	[Fact]
+	public void LiveEventEndsWhenItsEndDatePasses()
+	{
+		using var game = new GameRun();
+		string save = NewGameAtLevel(game, 3);
+		// The device's clock has moved on to 100 s before the festival's end date.
+		double lead = (new DateTime(2099, 12, 31, 23, 59, 59) - DateTime.Now).TotalSeconds - 100;
+		File.WriteAllText(Path.Combine(game.DataDir, "clock.txt"), lead.ToString(CultureInfo.InvariantCulture));
+
+		string[] screens = game.Play("wait 15", "click " + EventMenu + "/uiIntro/IntroPanel1/NextButton", "click " + EventMenu + "/uiIntro/IntroPanel2/StartEventButton",
+			"wait 2", "click " + Rose, "wait 30", "click " + Rose, "wait 3", "click Task Gather Acorns/uiUnLocked/StartButton", "wait 3", "screen",
+			"wait 100", "screen", "pause", "wait 1").Split("== scene");
+		Assert.Contains("Task_Start -> Gather Acorns;Ranger Rose", screens[^3]);
+		foreach (string shown in new[] { "(NPC) Festival Host", "CurrencyTemplate/CurrencyAmount: 0", "EventsActiveDisplay/Grid/Template/TimerBar", "NumAcceptedQuests: 2" })
+		{
+			Assert.Contains(shown, screens[^2]);
+			Assert.DoesNotContain(shown, screens[^1]);   // the end date has passed: the host, the acorns, the timer and the event quest are gone
+		}
+		Assert.Contains("NumAcceptedQuests: 1", screens[^1]);
+		string saved = File.ReadAllText(save);
+		Assert.Contains("\"MainEventData_evt-harvest-festival_Initialized\": \"False\"", saved);
+		Assert.DoesNotContain("tsk-acorn-gathering", saved);
+		Assert.DoesNotContain("qst-acorn-hunt", saved);
 	}
 
 	[Fact]

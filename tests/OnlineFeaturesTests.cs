@@ -62,4 +62,19 @@ public class OnlineFeaturesTests
 		}
 		finally { File.Delete(inbox); }
 	}
+
+	[Fact]
+	public void SignedOutTheAccountPopupShowsSignInAndMyParkReloadsThePark()
+	{
+		using var game = new GameRun();
+		string output = game.Play("wait 10", "click SelectMap", "click AccountButton", "screen", "click AccountInfo/Button1",
+			"click AccountInfo/Back", "click SelectMap", "click FriendsButton", "screen", "click SelectMap", "click MyParkButton", "wait 15", "screen");
+
+		Assert.Contains("AccountPopup/AccountInfo/Button1/FbButton: LOGIN", output);
+		Assert.Contains("Facebook login: not available, the account stays signed out", output);
+		Assert.Contains("AccountPopup/FriendsList/Center: No friends to show. Sign in to visit your friends' towns.", output);
+		string reloaded = output.Substring(output.IndexOf("Reloading the game (OwnLevel)"));
+		Assert.Contains("[ParkSceneScript] park loaded", reloaded);
+		Assert.Contains("TopBar/Level/LevelLabel: 1", reloaded);
+	}
 }

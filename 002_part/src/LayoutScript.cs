@@ -73,7 +73,14 @@ public class LayoutScript : MonoBehaviour
 			// New game: the default layout, always with the starting building.
 			string startId = ToolHelper.generalSettings != null ? ToolHelper.generalSettings["Starting Building"] : null;
 			for (int i = 0; i < newGameToolIds.Length && i < newGamePositions.Length; i++)
-				decorations.Add(new Decoration { toolId = newGameToolIds[i], uniqueId = Guid.NewGuid().ToString(), pos = new Vector2(newGamePositions[i].x, newGamePositions[i].z), rot = (int)newGamePositions[i].y });
+			{
+				Decoration dec = new Decoration { toolId = newGameToolIds[i], uniqueId = Guid.NewGuid().ToString(), pos = new Vector2(newGamePositions[i].x, newGamePositions[i].z), rot = (int)newGamePositions[i].y };
+				decorations.Add(dec);
+				// Its buildings stand finished and owned (not as a purchase waiting for confirmation).
+				if (DecorationInfo.Get(toolData, dec.toolId)?.type != DecorationInfo.DecorationType.Concession) continue;
+				ConcessionData.newConcessionData(dec.uniqueId, dec.toolId).level = 1;
+				Client.Ref["Quantity_" + dec.toolId] = (Inventory.GetItemQuantity(dec.toolId) + 1).ToString();	// quietly: the menus aren't up yet
+			}
 			if (!string.IsNullOrEmpty(startId) && !decorations.Any(d => d.toolId == startId))
 				decorations.Add(new Decoration { toolId = startId, uniqueId = Guid.NewGuid().ToString() });
 		}

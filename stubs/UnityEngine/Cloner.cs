@@ -123,9 +123,10 @@ namespace UnityEngine
 				foreach (var x in (IList)v) nl.Add(CopyValue(x, map, depth + 1, all));
 				return nl;
 			}
-			if (!all && depth < 7 && SerializableType(t) && t.GetConstructor(Type.EmptyTypes) != null && !(v is Delegate))
+			if (!all && depth < 7 && SerializableType(t) && !(v is Delegate))
 			{
-				var n = Activator.CreateInstance(t);
+				// Like the engine's serializer, a class without a parameterless constructor is made without one.
+				var n = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 				for (var x = t; x != null && x != typeof(object); x = x.BaseType) CopyDeclared(x, v, n, map, depth + 1);
 				return n;
 			}
