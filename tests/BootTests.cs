@@ -10,11 +10,11 @@ public class BootTests
 		Assert.Contains("Starting a new game", first);
 		Assert.Contains("== scene ParkScene", first);
 		Assert.Contains("TopBar/Level/LevelLabel: 1", first);
-		Assert.Contains("TopBar/Currencies/SoftCurrency/CurrencyAmount: 1253", first);
+		Assert.Contains("TopBar/Currencies/SoftCurrency/CurrencyAmount: 500", first);
 
 		string second = game.Play("wait 30", "screen");
 		Assert.DoesNotContain("Starting a new game", second);
-		Assert.Contains("TopBar/Currencies/SoftCurrency/CurrencyAmount: 1253", second);
+		Assert.Contains("TopBar/Currencies/SoftCurrency/CurrencyAmount: 500", second);
 	}
 
 	[Fact]

@@ -32,7 +32,7 @@ public class CharacterTests
 		Assert.Contains("[menu] TaskInProgressMenu open", run);
 		Assert.Contains("TaskInProgressMenu/MenuRoot/Desc: Count the Birds", run);
 		Assert.Contains("Task_Collected -> Count the Birds;Ranger Rose", run);
-		Assert.Contains("SoftCurrency/CurrencyAmount: 1278", run);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 525", run);
 		Assert.Contains("2 Mustard Jar/Name: Mustard Jar", run);
 		Assert.Contains("[menu] TasksMenuScript open", run.Substring(run.IndexOf("Task_Collected")));
 		Assert.Contains("Character_Unlocked -> Vendor Vic", run);

@@ -3,7 +3,7 @@ using Xunit;
 public class CraftingTests
 {
 	// From a new game: buy the Camp Kitchen in the store and finish it; open its CraftingMenu and buy the
-	// Camp Burger's ingredients through ItemLocateMenu (2 bread rolls, 1 beef patty: 4 gems of the 961).
+	// Camp Burger's ingredients through ItemLocateMenu (2 bread rolls, 1 beef patty: 4 gems of the 10).
 	static readonly string[] KitchenWithIngredients = {
 		"wait 20", "click Store Button", "wait 2", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate[2]", "wait 2",
 		"click Confirm Button", "wait 200", "tapon Camp Kitchen(Clone)", "wait 3", "tapon Camp Kitchen(Clone)", "wait 2",
@@ -23,7 +23,7 @@ public class CraftingTests
 		int cooking = output.IndexOf("Camp Burger/uiStateCraftInProgress/DescCraftInProgress: Cooking");
 		Assert.True(cooking > 0, output);
 		Assert.Contains("Camp Burger/uiStateNotStarted/Ingredients/CraftItemTemplate/CraftItemText: 2/2", output.Substring(0, cooking));
-		Assert.Contains("HardCurrency/CurrencyAmount: 957", output.Substring(cooking));
+		Assert.Contains("HardCurrency/CurrencyAmount: 6", output.Substring(cooking));
 		Assert.Contains("Item_Engage -> Consumed;Camp Kitchen;Camp Burger", output);
 		Assert.Contains("uiStateCraftInProgress/DescCraftInProgress: +10% XP for 1h 0m for tasks completed with all characters.", output);
 		Assert.Contains("Camp Burger/uiStateCraftInProgress/Timerbar/Time: Time Left: 59m", output);
@@ -43,7 +43,7 @@ public class CraftingTests
 		Assert.Contains("Grid/ItemTemplate/Desc: Currenly No Ads Available", screens[1]);
 		Assert.Contains("Camp Burger/uiStateCraftInProgress/DescCraftInProgress: Cooking", screens[2]);
 		Assert.Contains("Desc: Speeds up timer by / 15m 0s / You Own: 1", screens[3]);
-		Assert.Contains("HardCurrency/CurrencyAmount: 956", screens[3]);
+		Assert.Contains("HardCurrency/CurrencyAmount: 5", screens[3]);
 		Assert.Contains("Use_Speed_Up -> Crafting;Camp Burger;Quick Speed Up", screens[3]);
 		Assert.Contains("Camp Burger/uiStateCraftComplete/UseOrRefuelButton/Text: Eat", screens[4]);
 	}

@@ -48,7 +48,7 @@ public class EventTests
 		Assert.Contains("StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate/NameText: Scarecrow", store);
 		Assert.Contains("ItemTemplate/HasCost/CostText: 20", store);
 		int[] hard = Hard(play);
-		Assert.Equal(hard.First() - 3 * 10 + 5, hard.Last());   // three fast-forwards at 10, the gem tier (5) once
+		Assert.Equal(hard.First() - 3 * 2 + 5, hard.Last());   // three fast-forwards at 2, the gem tier (5) once
 		string saved = File.ReadAllText(save);
 		Assert.Contains("\"MainEventData_evt-harvest-festival_RewardsGiven\": \"tier-harvest-scarecrow,tier-harvest-gems\"", saved);
 

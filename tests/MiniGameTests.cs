@@ -45,10 +45,33 @@ public class MiniGameTests
 		int coins = int.Parse(Regex.Match(output, @"Crate1/Reward/TextMesh: (\d+) Coins").Groups[1].Value);
 		string park = output.Substring(output.LastIndexOf("== scene"));	// Collect, Continue: back in the park
 		Assert.StartsWith("== scene ParkScene", park);
-		Assert.Contains("SoftCurrency/CurrencyAmount: " + (1253 + coins), park);
+		Assert.Contains("SoftCurrency/CurrencyAmount: " + (500 + coins), park);
 
 		save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
 		Assert.Equal("wpn-double-barrel", (string)save["MiniGame_Duck Hunting_activeGunId"]);
 		Assert.Equal((1253 + coins).ToString(), (string)save["HandkerchiefID"]);
+	}
+
+	[Fact]
+	public void ABoostSpendsItsItemAndATappedCrateOpensBeforeCollect()
+	{
+		using var game = new GameRun();
+		game.Play("wait 30");
+		string savePath = Path.Combine(game.DataDir, "Save.sav");
+		JsonObject save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
+		save["Quantity_itm-call-explosion"] = "1";	// one explosion boost in the inventory
+		File.WriteAllText(savePath, save.ToJsonString());
+
+		string output = game.Play("wait 30", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
+			"click StartHunt", "wait 7.3", "screen", "click Explosion", "wait 1", "screen", "click Explosion", "wait 95",
+			"click prizeCrate1", "screen");
+		Assert.Contains("BoostUi/Explosion/Count: 1", output);
+		Assert.Contains("Hunting UI/ScoreLabel: 200", output);	// the two ducks in view exploded
+		Assert.Contains("BoostUi/Explosion/Count: 0", output);
+		Assert.Single(Regex.Matches(output, "Explosion, numDucks in"));	// the second press had nothing to spend
+		string results = output.Substring(output.LastIndexOf("== scene"));
+		Assert.Matches(@"Crate1/Reward/TextMesh: \S", results);	// opened by the tap, before Collect
+		Assert.DoesNotContain("Crate2/Reward", results);
+		Assert.Equal("0", (string)JsonNode.Parse(File.ReadAllText(savePath))["Quantity_itm-call-explosion"]);
 	}
 }

@@ -17,15 +17,15 @@ public class SaveAndLevelTests
 		Assert.Contains("LevelUpMenu/MenuRoot/LevelText: You have reached Level 2!", first);
 		Assert.Contains("TopBar/Level/LevelLabel: 2", first);
 		Assert.Contains("TopBar/Level/XPLabel: 5/90", first);
-		Assert.Contains("SoftCurrency/CurrencyAmount: 1433", first);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 680", first);
 
 		string second = game.Play("wait 30", "screen");
 		Assert.Contains("Loading save game", second);
 		Assert.Contains("TopBar/Level/LevelLabel: 2", second);
 		Assert.Contains("TopBar/Level/XPLabel: 5/90", second);
-		Assert.Contains("SoftCurrency/CurrencyAmount: 1433", second);
-		Assert.Contains("HardCurrency/CurrencyAmount: 961", second);
-		Assert.Contains("ZombieCurrency/CurrencyAmount: 248", second);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 680", second);
+		Assert.Contains("HardCurrency/CurrencyAmount: 10", second);
+		Assert.Contains("ZombieCurrency/CurrencyAmount: 0", second);
 	}
 
 	[Fact]

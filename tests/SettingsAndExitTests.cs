@@ -20,19 +20,20 @@ public class SettingsAndExitTests
 	}
 
 	[Fact]
-	public void OptionsAreSavedAndPauseSchedulesTheComeBackReminderWhichResumeCancels()
+	public void OptionsAndTheMusicKeyAreSavedAndPauseSchedulesTheComeBackReminderWhichResumeCancels()
 	{
 		using var game = new GameRun();
 		string output = game.Play("wait 30", "pause", "resume");
 		Assert.Matches(@"notification (\d+) at .*: .*misses you![\s\S]*cancel notification \1", output);
 
 		output = game.Play("wait 30", "click Main Menu Button", "screen", "click PushNotifications/Off", "click HardCurrencySpendConfirm/On",
-			"click MainMenu/MenuRoot/CloseButton", "wait 1", "pause", "resume");
+			"click MainMenu/MenuRoot/CloseButton", "key M", "wait 1", "pause", "resume");
 		Assert.Contains("[menu] MainMenu open", output);
 		Assert.DoesNotContain("misses you!", output);
 		string save = File.ReadAllText(Path.Combine(game.DataDir, "Save.sav"));
 		Assert.Contains("\"Options_PushNotifications\": \"False\"", save);
 		Assert.Contains("\"Options_HardCurrencySpendConfirm\": \"True\"", save);
+		Assert.Contains("\"MusicOn\": \"False\"", save);
 	}
 
 	[Fact]

@@ -85,7 +85,8 @@ public class MainControlScript : MonoBehaviour
 					Debug.LogError("crashAbortApplication _PlayerSoftCurrency valid " + anitHackSoftCurrency.IsValid());
 				}
 			}
-			return _PlayerSoftCurrency; 
+			// The field holds the amount plus 753, as the level holds its 213.
+			return _PlayerSoftCurrency - 753;
 		}
 	}
 	public int PlayerHardCurrency
@@ -101,7 +102,8 @@ public class MainControlScript : MonoBehaviour
 					Debug.LogError("crashAbortApplication _PlayerHardCurrency valid " + anitHackHardCurrency.IsValid());
 				}
 			}
-			return _PlayerHardCurrency;
+			// The field holds the amount plus 951, as the level holds its 213.
+			return _PlayerHardCurrency - 951;
 		}
 	}
 	public int PlayerZombieCurrency
@@ -117,7 +119,8 @@ public class MainControlScript : MonoBehaviour
 					Debug.LogError("crashAbortApplication _PlayerZombieCurrency valid " + anitHackZombieCurrency.IsValid());
 				}
 			}
-			return _PlayerZombieCurrency;
+			// The field holds the amount plus 248, as the level holds its 213.
+			return _PlayerZombieCurrency - 248;
 		}
 	}
 	/// <summary>
