@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 public class CraftingTests
@@ -46,6 +47,43 @@ public class CraftingTests
 		Assert.Contains("HardCurrency/CurrencyAmount: 5", screens[3]);
 		Assert.Contains("Use_Speed_Up -> Crafting;Camp Burger;Quick Speed Up", screens[3]);
 		Assert.Contains("Camp Burger/uiStateCraftComplete/UseOrRefuelButton/Text: Eat", screens[4]);
+	}
+
+	[Fact]
+	public void CompleteNowWithTooFewGemsLeavesTheCraftCookingAndOpensTheCurrencyTab()
+	{
+		using var game = new GameRun();
+		// The other 6 gems buy two Big Speed Ups, so the 1-gem complete-now price is out of reach.
+		string output = game.Play(Concat(KitchenWithIngredients,
+			"click Camp Burger/uiStateNotStarted/SubmitButton", "wait 2", "click Camp Burger/uiStateCraftInProgress/ButtonSpeedUp", "wait 1",
+			"click " + SpeedUpItems + "ItemTemplate[2]/PurchaseButton", "wait 1", "click " + SpeedUpItems + "ItemTemplate[2]/PurchaseButton", "wait 1",
+			"click TimerSpeedUpMenu/MenuRoot/CloseButton", "wait 1", "click Camp Burger/uiStateCraftInProgress/ButtonCompleteNow", "wait 1", "screen"));
+		Assert.Contains("HardCurrency/CurrencyAmount: 0", output);
+		Assert.Contains("NoticeMenu/MenuRoot/Message: You don't have enough Gems to buy this", output);
+		Assert.Contains("StoreMenu/MenuRoot/CategoryText: Currency", output);
+		Assert.Contains("Camp Burger/uiStateCraftInProgress/Timerbar/Time: 1m ", output);
+		Assert.DoesNotContain("Complete_Now", output);
+	}
+
+	[Fact]
+	public void TheDuckCallCraftSpendsGemsWithoutAPopupAndTheBuggyIsRefuelledAfterItsConfirm()
+	{
+		using var game = new GameRun();
+		// Each kitchen row needs one bread roll (1 gem); after a minute both are complete. The hard-currency confirm is off.
+		string output = game.Play(Concat(KitchenWithIngredients[..10],
+			"click Blast Call Kit/uiStateNotStarted/Ingredients/CraftItemTemplate", "wait 1", "click BuyButton", "wait 1", "click Blast Call Kit/uiStateNotStarted/SubmitButton",
+			"click Camp Buggy/uiStateNotStarted/Ingredients/CraftItemTemplate", "wait 1", "click BuyButton", "wait 1", "click Camp Buggy/uiStateNotStarted/SubmitButton",
+			"wait 70", "click CraftingMenu/MenuRoot/CloseButton", "tapon Camp Kitchen(Clone)", "wait 2",
+			"click Blast Call Kit/uiStateCraftComplete/UseOrRefuelButton", "wait 1", "click Camp Buggy/uiStateCraftComplete/UseOrRefuelButton", "wait 1", "screen",
+			"click ConfirmPurchase", "pause", "resume", "screen"));
+		string[] screens = output.Split("== scene");
+		Assert.True(screens.Length == 3, output);
+		Assert.Contains("HardCurrency/CurrencyAmount: 6", screens[1]);
+		Assert.Contains("Blast Call Kit/uiStateCraftInProgress/Timerbar/Time: 5", screens[1]);
+		Assert.Contains("CraftingMenu-Confirmation/Desc: Refuel Camp Buggy?", screens[1]);
+		Assert.Contains("CraftingMenu-Confirmation/Cost: 50", screens[1]);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 250", screens[2]);
+		Assert.Contains("\"Fueled_rcp-camp-buggy\": \"True\"", File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")));
 	}
 
 	static string[] Concat(string[] first, params string[] then) => [.. first, .. then];

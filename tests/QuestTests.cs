@@ -42,4 +42,29 @@ public class QuestTests
 		Assert.Contains("QuestMenu/MenuRoot/QuestName: A Proper Kitchen", again);
 		Assert.Contains("Build the Camp Kitchen/ItemQuantity: 0/1", again);
 	}
+
+	[Fact]
+	public void SubmitHandsInTheObjectivesItemsFromTheInventory()
+	{
+		using var game = new GameRun();
+		game.Play("wait 20");
+		// As after the first quest and a "Count the Birds" task: Settling In completed, one Mustard Jar owned.
+		string savePath = Path.Combine(game.DataDir, "Save.sav");
+		JsonNode save = JsonNode.Parse(File.ReadAllText(savePath));
+		save["quests"] = "{\"QuestList\":[{\"characterID\":\"8793dc5f-ab45-461d-a756-e90ad096ee67\",\"questID\":\"qst-settling-in\",\"State\":\"completed\","
+			+ "\"objectivesCompleted\":\"obj-settle-vic,obj-settle-patrol,obj-settle-stand\",\"objectivesAmount\":\"\"}]}";
+		save["Quantity_itm-mustard"] = "1";
+		File.WriteAllText(savePath, save.ToJsonString());
+
+		string run = game.Play("wait 10", "click (NPC) Ranger Rose", "wait 2", "click SkipDialogButton", "wait 3", "screen",
+			"click Grid/Stock the Mustard/DoObjectiveButton", "wait 3", "screen");
+		string[] screens = run.Split("== scene ParkScene");
+		Assert.Contains("QuestMenu/MenuRoot/QuestName: A Proper Kitchen", screens[1]);
+		Assert.Contains("Grid/Stock the Mustard/DoObjectiveButton/Text: SUBMIT", screens[1]);
+		Assert.Contains("Grid/Stock the Mustard/ItemQuantity: 1/1", screens[1]);
+		Assert.DoesNotContain("Stock the Mustard/DoObjectiveButton", screens[2]);
+		save = JsonNode.Parse(File.ReadAllText(savePath));
+		Assert.Equal("0", save["Quantity_itm-mustard"].ToString());
+		Assert.Contains("\"objectivesCompleted\":\"obj-kitchen-mustard\"", save["quests"].ToString());
+	}
 }
