@@ -64,6 +64,51 @@ public class OnlineFeaturesTests
 	}
 
 	[Fact]
+	public void AProgressionRewardDownloadsItsSaveFromTheLocalServerAndReloadsTheGame()
+	{
+		using var game = new GameRun();
+		game.Play("wait 10");
+		// The served save is this park at level 3 with 1234 coins and 42 gems, packed as a save travels (gzip, base64).
+		string json = File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")).Replace("\"T Shirts\": \"214\"", "\"T Shirts\": \"216\"")
+			.Replace("\"HandkerchiefID\": \"1253\"", "\"HandkerchiefID\": \"1987\"").Replace("\"SugarType\": \"961\"", "\"SugarType\": \"993\"");
+		var packed = new MemoryStream();
+		using (var gzip = new System.IO.Compression.GZipStream(packed, System.IO.Compression.CompressionLevel.Optimal)) gzip.Write(System.Text.Encoding.UTF8.GetBytes(json));
+		string served = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Server", "progress-test.sav");
+		string inbox = Path.Combine(System.AppContext.BaseDirectory, "Resources", "RemoteData", "inbox.json");
+		File.WriteAllText(served, System.Convert.ToBase64String(packed.ToArray()));
+		File.WriteAllText(inbox, "[{\"Id\":8,\"RewardName\":\"Saved Park\",\"NpcName\":\"Ranger Rose\",\"Quantity\":1,\"Type\":\"eHTR_Progression\",\"Data\":\"http://127.0.0.1:8765/progress-test.sav\"}]");
+		try
+		{
+			string output = game.Play("wait 10", "click Inbox Button", "click UI Root/Camera/uiCommon/InboxMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "screen",
+				"click CollectButton", "wait 20", "screen");
+
+			Assert.Contains("ItemInfo/CollectButton/CollectText: LOAD", output);
+			string reloaded = output.Substring(output.IndexOf("Reloading the game (OwnLevel)"));
+			Assert.Contains("PLUGINS, Awake()", reloaded);
+			Assert.Contains("TopBar/Level/LevelLabel: 3", reloaded);
+			Assert.Contains("SoftCurrency/CurrencyAmount: 1234", reloaded);
+			Assert.Contains("HardCurrency/CurrencyAmount: 42", reloaded);
+			Assert.Contains("\"HTInbox_8_collected\": 1", File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json")));
+		}
+		finally { File.Delete(served); File.Delete(inbox); }
+	}
+
+	[Fact]
+	public void ReachingLevelSixAsksTheDeviceForAReview()
+	{
+		using var game = new GameRun();
+		game.Play("wait 10");
+		// Level 5 with 395 of the 400 XP it needs; the Ranger Station pays 5 XP every 5 minutes.
+		string save = Path.Combine(game.DataDir, "Save.sav");
+		File.WriteAllText(save, File.ReadAllText(save).Replace("\"T Shirts\": \"214\"", "\"T Shirts\": \"218\"").Replace("\"Softballs\": \"159\"", "\"Softballs\": \"554\""));
+
+		string output = game.Play("wait 10", "wait 301", "tapon Ranger Station(Clone)", "wait 2", "screen");
+		Assert.Contains("] review prompt: ", output);
+		Assert.Contains("TopBar/Level/LevelLabel: 6", output);
+		Assert.Contains("\"Level 6 Reached Ask For Reviews On Launch\": \"True\"", File.ReadAllText(save));
+	}
+
+	[Fact]
 	public void SignedOutTheAccountPopupShowsSignInAndMyParkReloadsThePark()
 	{
 		using var game = new GameRun();
