@@ -20,11 +20,13 @@ public class SettingsAndExitTests
 	}
 
 	[Fact]
-	public void OptionsAndTheMusicKeyAreSavedAndPauseSchedulesTheComeBackReminderWhichResumeCancels()
+	public void OptionsAndTheMusicKeyAreSavedAndPauseSchedulesTheComeBackAndConstructionRemindersWhichResumeCancels()
 	{
 		using var game = new GameRun();
-		string output = game.Play("wait 30", "pause", "resume");
+		string output = game.Play("wait 30", "click Store Button", "wait 2", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "wait 1",
+			"click Confirm Button", "wait 1", "pause", "resume");
 		Assert.Matches(@"notification (\d+) at .*: .*misses you![\s\S]*cancel notification \1", output);
+		Assert.Matches(@"notification (\d+) at .*: .*Building Hot Dog Stand is ready![\s\S]*cancel notification \1", output);
 
 		output = game.Play("wait 30", "click Main Menu Button", "screen", "click PushNotifications/Off", "click HardCurrencySpendConfirm/On",
 			"click MainMenu/MenuRoot/CloseButton", "key M", "wait 1", "pause", "resume");
@@ -40,10 +42,13 @@ public class SettingsAndExitTests
 	public void WhenTheTimeServerStopsAnsweringTheParkSaysSoUntilItAnswersAgain()
 	{
 		using var game = new GameRun();
-		string[] screens = game.Start("--offline", "server start", "wait 30", "server stop", "pause", "resume", "screen",
-			"server start", "pause", "resume", "wait 2", "screen").Split("== scene");
+		string[] screens = game.Start("--offline", "server start", "wait 30", "server stop", "pause", "resume",
+			"click Store Button", "wait 2", "click CurrencyTab", "wait 1", "screen", "server start", "pause", "resume", "wait 2", "screen").Split("== scene");
 		Assert.Contains("[menu] InternetRequiredMenu open", screens[1]);
 		Assert.Contains("uiConnectionFailed/Desc: Could not connect to server.", screens[1]);
+		Assert.Contains("StoreMenu/MenuRoot/NotificationText: You are offline.", screens[1]);
 		Assert.DoesNotContain("InternetRequiredMenu", screens[2]);
+		Assert.DoesNotContain("You are offline.", screens[2]);
+		Assert.Contains("ItemTemplate/NameText: Sack of Coins", screens[2]);
 	}
 }
