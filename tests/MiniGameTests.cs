@@ -74,4 +74,39 @@ public class MiniGameTests
 		Assert.DoesNotContain("Crate2/Reward", results);
 		Assert.Equal("0", (string)JsonNode.Parse(File.ReadAllText(savePath))["Quantity_itm-call-explosion"]);
 	}
+
+	[Fact]
+	public void ThePrizeWheelLoadsItsRoundAndCollectBringsThePrizeBackToTheParkSaved()
+	{
+		using var game = new GameRun();
+		game.Play("wait 30");
+		string savePath = Path.Combine(game.DataDir, "Save.sav");
+		JsonObject save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
+		// The Prize Wheel, built (as the store would leave it), and the wheel's gun picked on an earlier play.
+		JsonObject decorations = JsonNode.Parse((string)save["decorations"]).AsObject(), concessions = JsonNode.Parse((string)save["concessions"]).AsObject();
+		decorations["DecorationList"].AsArray().Add(new JsonObject { ["toolId"] = "bld-prize-wheel", ["uniqueId"] = "wheel-1", ["x"] = "5", ["y"] = "-10", ["rot"] = 0, ["modelIndex"] = 0 });
+		JsonObject pond = concessions["ConcessionDataList"][0].AsObject();
+		concessions["ConcessionDataList"].AsArray().Add(new JsonObject { ["uniqueId"] = "wheel-1", ["toolId"] = "bld-prize-wheel", ["lastCollectTime"] = (string)pond["lastCollectTime"],
+			["constructionFinishTime"] = (string)pond["constructionFinishTime"], ["level"] = 1, ["underConstruction"] = false });
+		save["decorations"] = decorations.ToJsonString();
+		save["concessions"] = concessions.ToJsonString();
+		save["Quantity_bld-prize-wheel"] = "1";
+		save["MiniGame_Spin Game_activeGunId"] = "wpn-wheel-shotgun";
+		File.WriteAllText(savePath, save.ToJsonString());
+
+		string output = game.Play("wait 30", "tapon Prize Wheel(Clone)", "screen", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
+			"click StartHunt", "wait 6.5", "click FireWeapon", "wait 1", "click FireWeapon", "wait 95",
+			"click Results Button", "screen", "click Results Button", "wait 10", "screen");
+		Assert.Contains("LoadMiniGameMenu/MenuRoot/TitleText: Prize Wheel Spin", output);
+		Assert.Contains("Load level 'SpinWheel'", output);
+		Assert.Contains("Duck(Clone) OnGotShot()", output);
+		Assert.Contains("Crate1/Reward/TextMesh: 50 Coins", output);
+		string park = output.Substring(output.LastIndexOf("== scene"));
+		Assert.StartsWith("== scene ParkScene", park);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 550", park);
+
+		save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
+		Assert.Equal("1303", (string)save["HandkerchiefID"]);	// 1253 + the 50 coins
+		Assert.NotNull(save["MiniGame_NextPlayTime_mg-spin-wheel"]);
+	}
 }
