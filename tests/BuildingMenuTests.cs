@@ -32,6 +32,6 @@ public class BuildingMenuTests
 		Assert.Contains("Building_Reg_Reward: Hot Dog Stand", screens[3].Substring(screens[3].IndexOf("Complete_Now")));
 		int[] gems = Gems(output); // construction menu, finished, building menu, deleted
 		Assert.Equal(gems[2] - 1, gems[3]);
-		Assert.DoesNotContain("a32107b5-e194-4f5a-8935-1ada7e3a4647", Regex.Match(File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")), "\"decorations\".*").Value);
+		Assert.DoesNotContain("a32107b5-e194-4f5a-8935-1ada7e3a4647", Regex.Match(File.ReadAllText(game.SaveFile), "\"decorations\".*").Value);
 	}
 }

@@ -11,7 +11,7 @@ public class CharacterTests
 	{
 		using var game = new GameRun();
 		game.Play("wait 30");
-		AddFinishedHotDogStand(game);
+		game.AddFinishedBuilding("a32107b5-e194-4f5a-8935-1ada7e3a4647", "stand-1", 12, 0);	// the vendor's stand, next to the ranger station
 
 		// The vendor is locked: his unlock menu lists the mustard he needs; without it there is no Submit and nothing is spent.
 		string locked = game.Play("wait 30", "click " + Vic, "wait 3", "screen", "click ItemTemplate(Clone)/SubmitButton", "wait 1", "screen",
@@ -23,7 +23,7 @@ public class CharacterTests
 		Assert.DoesNotContain("Item_Submitted", locked);
 		Assert.Contains("TaskMenu/MenuRoot/Anchor Right/ScrollParent/Grid/Task Count the Birds/Time: 5m 0s", locked);
 		Assert.Contains("Task_Start -> Count the Birds;Ranger Rose", locked);
-		Assert.Contains("tsk-bird-count", Save(game)["tasks"].ToString());
+		Assert.Contains("tsk-bird-count", game.Save()["tasks"].ToString());
 
 		// After a restart the busy ranger shows the time left; once it has passed a tap collects coins, XP and the mustard.
 		string run = game.Play("wait 30", "click " + Rose, "wait 2", "screen", "wait 400", "click " + Rose, "wait 5", "screen",
@@ -36,26 +36,8 @@ public class CharacterTests
 		Assert.Contains("2 Mustard Jar/Name: Mustard Jar", run);
 		Assert.Contains("[menu] TasksMenuScript open", run.Substring(run.IndexOf("Task_Collected")));
 		Assert.Contains("Character_Unlocked -> Vendor Vic", run);
-		JsonObject save = Save(game);
+		JsonObject save = game.Save();
 		Assert.Equal("1", (string)save["Quantity_" + VicId]);
 		Assert.Equal("0", (string)save["Quantity_itm-mustard"]);
-	}
-
-	static JsonObject Save(GameRun game) => JsonNode.Parse(File.ReadAllText(Path.Combine(game.DataDir, "Save.sav"))).AsObject();
-
-	// The vendor's stand, built (as the store would leave it), next to the ranger station.
-	static void AddFinishedHotDogStand(GameRun game)
-	{
-		const string stand = "a32107b5-e194-4f5a-8935-1ada7e3a4647";
-		JsonObject save = Save(game);
-		JsonObject decorations = JsonNode.Parse((string)save["decorations"]).AsObject(), concessions = JsonNode.Parse((string)save["concessions"]).AsObject();
-		decorations["DecorationList"].AsArray().Add(new JsonObject { ["toolId"] = stand, ["uniqueId"] = "stand-1", ["x"] = "12", ["y"] = "0", ["rot"] = 0, ["modelIndex"] = 0 });
-		JsonObject station = concessions["ConcessionDataList"][0].AsObject();
-		concessions["ConcessionDataList"].AsArray().Add(new JsonObject { ["uniqueId"] = "stand-1", ["toolId"] = stand, ["lastCollectTime"] = (string)station["lastCollectTime"],
-			["constructionFinishTime"] = (string)station["constructionFinishTime"], ["level"] = 1, ["underConstruction"] = false });
-		save["decorations"] = decorations.ToJsonString();
-		save["concessions"] = concessions.ToJsonString();
-		save["Quantity_" + stand] = "1";
-		File.WriteAllText(Path.Combine(game.DataDir, "Save.sav"), save.ToJsonString());
 	}
 }

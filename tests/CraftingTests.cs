@@ -83,7 +83,7 @@ public class CraftingTests
 		Assert.Contains("CraftingMenu-Confirmation/Desc: Refuel Camp Buggy?", screens[1]);
 		Assert.Contains("CraftingMenu-Confirmation/Cost: 50", screens[1]);
 		Assert.Contains("SoftCurrency/CurrencyAmount: 250", screens[2]);
-		Assert.Contains("\"Fueled_rcp-camp-buggy\": \"True\"", File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")));
+		Assert.Contains("\"Fueled_rcp-camp-buggy\": \"True\"", File.ReadAllText(game.SaveFile));
 	}
 
 	static string[] Concat(string[] first, params string[] then) => [.. first, .. then];

@@ -16,7 +16,7 @@ public class EventTests
 	static string NewGameAtLevel(GameRun game, int level)
 	{
 		game.Play("wait 12");
-		string save = Path.Combine(game.DataDir, "Save.sav");
+		string save = game.SaveFile;
 		File.WriteAllText(save, Regex.Replace(File.ReadAllText(save), "\"T Shirts\": \"\\d+\"", "\"T Shirts\": \"" + (level + 213) + "\""));
 		return save;
 	}
@@ -91,7 +91,7 @@ public class EventTests
 		Assert.Contains("== scene ParkScene", play);
 		Assert.DoesNotContain("EventStartMenu open", play);
 		Assert.DoesNotContain("CurrencyTemplate/CurrencyAmount", play);
-		Assert.DoesNotContain("MainEventData_evt-spring-fair_Initialized", File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")));
+		Assert.DoesNotContain("MainEventData_evt-spring-fair_Initialized", File.ReadAllText(game.SaveFile));
 	}
 
 	[Fact]

@@ -8,7 +8,7 @@ public class InventoryTests
 	const string Card = "UI Root/Camera/uiCommon/StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate";
 	static readonly string[] BuyABench = { "click Store Button", "wait 2", "click DecorationsTab", "wait 1", "click " + Card + "[1]", "wait 1", "click Confirm Button", "wait 1" };
 
-	static string Save(GameRun game) => File.ReadAllText(Path.Combine(game.DataDir, "Save.sav"));
+	static string Save(GameRun game) => File.ReadAllText(game.SaveFile);
 	// Where the saved benches stand, in order.
 	static string[] Benches(GameRun game) => Regex.Matches(Save(game), @"dec-bench\\"",\\""uniqueId\\"":\\""[^\\]+\\"",\\""x\\"":\\""(-?\d+)\\"",\\""y\\"":\\""(-?\d+)")
 		.Select(m => m.Groups[1].Value + "," + m.Groups[2].Value).ToArray();

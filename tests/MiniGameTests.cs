@@ -29,10 +29,7 @@ public class MiniGameTests
 	{
 		using var game = new GameRun();
 		game.Play("wait 30");
-		string savePath = Path.Combine(game.DataDir, "Save.sav");
-		JsonObject save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
-		save["Quantity_wpn-double-barrel"] = "1";	// the player owns the second gun
-		File.WriteAllText(savePath, save.ToJsonString());
+		game.EditSave(save => save["Quantity_wpn-double-barrel"] = "1");	// the player owns the second gun
 
 		// Pick the owned gun, start, and fire when the first duck crosses the sights.
 		string output = game.Play("wait 30", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
@@ -47,7 +44,7 @@ public class MiniGameTests
 		Assert.StartsWith("== scene ParkScene", park);
 		Assert.Contains("SoftCurrency/CurrencyAmount: " + (500 + coins), park);
 
-		save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
+		JsonObject save = game.Save();
 		Assert.Equal("wpn-double-barrel", (string)save["MiniGame_Duck Hunting_activeGunId"]);
 		Assert.Equal((1253 + coins).ToString(), (string)save["HandkerchiefID"]);
 	}
@@ -57,10 +54,7 @@ public class MiniGameTests
 	{
 		using var game = new GameRun();
 		game.Play("wait 30");
-		string savePath = Path.Combine(game.DataDir, "Save.sav");
-		JsonObject save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
-		save["Quantity_itm-call-explosion"] = "1";	// one explosion boost in the inventory
-		File.WriteAllText(savePath, save.ToJsonString());
+		game.EditSave(save => save["Quantity_itm-call-explosion"] = "1");	// one explosion boost in the inventory
 
 		string output = game.Play("wait 30", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
 			"click StartHunt", "wait 7.3", "screen", "click Explosion", "wait 1", "screen", "click Explosion", "wait 95",
@@ -72,7 +66,7 @@ public class MiniGameTests
 		string results = output.Substring(output.LastIndexOf("== scene"));
 		Assert.Matches(@"Crate1/Reward/TextMesh: \S", results);	// opened by the tap, before Collect
 		Assert.DoesNotContain("Crate2/Reward", results);
-		Assert.Equal("0", (string)JsonNode.Parse(File.ReadAllText(savePath))["Quantity_itm-call-explosion"]);
+		Assert.Equal("0", (string)game.Save()["Quantity_itm-call-explosion"]);
 	}
 
 	[Fact]
@@ -80,19 +74,9 @@ public class MiniGameTests
 	{
 		using var game = new GameRun();
 		game.Play("wait 30");
-		string savePath = Path.Combine(game.DataDir, "Save.sav");
-		JsonObject save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
 		// The Prize Wheel, built (as the store would leave it), and the wheel's gun picked on an earlier play.
-		JsonObject decorations = JsonNode.Parse((string)save["decorations"]).AsObject(), concessions = JsonNode.Parse((string)save["concessions"]).AsObject();
-		decorations["DecorationList"].AsArray().Add(new JsonObject { ["toolId"] = "bld-prize-wheel", ["uniqueId"] = "wheel-1", ["x"] = "5", ["y"] = "-10", ["rot"] = 0, ["modelIndex"] = 0 });
-		JsonObject pond = concessions["ConcessionDataList"][0].AsObject();
-		concessions["ConcessionDataList"].AsArray().Add(new JsonObject { ["uniqueId"] = "wheel-1", ["toolId"] = "bld-prize-wheel", ["lastCollectTime"] = (string)pond["lastCollectTime"],
-			["constructionFinishTime"] = (string)pond["constructionFinishTime"], ["level"] = 1, ["underConstruction"] = false });
-		save["decorations"] = decorations.ToJsonString();
-		save["concessions"] = concessions.ToJsonString();
-		save["Quantity_bld-prize-wheel"] = "1";
-		save["MiniGame_Spin Game_activeGunId"] = "wpn-wheel-shotgun";
-		File.WriteAllText(savePath, save.ToJsonString());
+		game.AddFinishedBuilding("bld-prize-wheel", "wheel-1", 5, -10);
+		game.EditSave(save => save["MiniGame_Spin Game_activeGunId"] = "wpn-wheel-shotgun");
 
 		string output = game.Play("wait 30", "tapon Prize Wheel(Clone)", "screen", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
 			"click StartHunt", "wait 6.5", "click FireWeapon", "wait 1", "click FireWeapon", "wait 95",
@@ -105,7 +89,7 @@ public class MiniGameTests
 		Assert.StartsWith("== scene ParkScene", park);
 		Assert.Contains("SoftCurrency/CurrencyAmount: 550", park);
 
-		save = JsonNode.Parse(File.ReadAllText(savePath)).AsObject();
+		JsonObject save = game.Save();
 		Assert.Equal("1303", (string)save["HandkerchiefID"]);	// 1253 + the 50 coins
 		Assert.NotNull(save["MiniGame_NextPlayTime_mg-spin-wheel"]);
 	}

@@ -16,7 +16,7 @@ public class OnlineFeaturesTests
 
 		Assert.Contains("Place 10 Decorrations, (1/10)", output);
 		Assert.Contains("grantAchievement =ACHIEVEMENT_ID_PREFIXCw", output);
-		Assert.Contains("\"ACHIEVEMENT_ID_PREFIXCw_count\": \"10\"", File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")));
+		Assert.Contains("\"ACHIEVEMENT_ID_PREFIXCw_count\": \"10\"", File.ReadAllText(game.SaveFile));
 		Assert.Contains("\"ACHIEVEMENT_ID_PREFIXCw\": \"pending\"", File.ReadAllText(Path.Combine(game.DataDir, "PlayerPrefs.json")));
 	}
 
@@ -69,7 +69,7 @@ public class OnlineFeaturesTests
 		using var game = new GameRun();
 		game.Play("wait 10");
 		// The served save is this park at level 3 with 1234 coins and 42 gems, packed as a save travels (gzip, base64).
-		string json = File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")).Replace("\"T Shirts\": \"214\"", "\"T Shirts\": \"216\"")
+		string json = File.ReadAllText(game.SaveFile).Replace("\"T Shirts\": \"214\"", "\"T Shirts\": \"216\"")
 			.Replace("\"HandkerchiefID\": \"1253\"", "\"HandkerchiefID\": \"1987\"").Replace("\"SugarType\": \"961\"", "\"SugarType\": \"993\"");
 		var packed = new MemoryStream();
 		using (var gzip = new System.IO.Compression.GZipStream(packed, System.IO.Compression.CompressionLevel.Optimal)) gzip.Write(System.Text.Encoding.UTF8.GetBytes(json));
@@ -99,7 +99,7 @@ public class OnlineFeaturesTests
 		using var game = new GameRun();
 		game.Play("wait 10");
 		// Level 5 with 395 of the 400 XP it needs; the Ranger Station pays 5 XP every 5 minutes.
-		string save = Path.Combine(game.DataDir, "Save.sav");
+		string save = game.SaveFile;
 		File.WriteAllText(save, File.ReadAllText(save).Replace("\"T Shirts\": \"214\"", "\"T Shirts\": \"218\"").Replace("\"Softballs\": \"159\"", "\"Softballs\": \"554\""));
 
 		string output = game.Play("wait 10", "wait 301", "tapon Ranger Station(Clone)", "wait 2", "screen");

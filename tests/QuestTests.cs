@@ -12,10 +12,7 @@ public class QuestTests
 		using var game = new GameRun();
 		game.Play("wait 20");
 		// Vendor Vic already owned, as after his unlock (issue 12's job): the quest's "Unlock Character" objective is met on acceptance.
-		string savePath = Path.Combine(game.DataDir, "Save.sav");
-		JsonNode save = JsonNode.Parse(File.ReadAllText(savePath));
-		save["Quantity_" + Vic] = "1";
-		File.WriteAllText(savePath, save.ToJsonString());
+		game.EditSave(save => save["Quantity_" + Vic] = "1");
 
 		string run = game.Play(
 			"wait 10", "click (NPC) Ranger Rose", "wait 2", "screen", "wait 25", "screen",
@@ -34,7 +31,7 @@ public class QuestTests
 		Assert.Contains("completed the quest \"Settling In\"", screens[4]);
 		Assert.Contains("SoftCurrencyGroup/SoftCurrencyReward: 50", screens[4]);
 		Assert.Contains("XpGroup/XpReward: 20", screens[4]);
-		string quests = JsonNode.Parse(File.ReadAllText(savePath))["quests"].ToString();
+		string quests = game.Save()["quests"].ToString();
 		Assert.Contains("\"questID\":\"qst-settling-in\",\"State\":\"completed\"", quests);
 
 		// After a restart the completed quest stays done and the follow-up is the one offered.
@@ -49,12 +46,12 @@ public class QuestTests
 		using var game = new GameRun();
 		game.Play("wait 20");
 		// As after the first quest and a "Count the Birds" task: Settling In completed, one Mustard Jar owned.
-		string savePath = Path.Combine(game.DataDir, "Save.sav");
-		JsonNode save = JsonNode.Parse(File.ReadAllText(savePath));
-		save["quests"] = "{\"QuestList\":[{\"characterID\":\"8793dc5f-ab45-461d-a756-e90ad096ee67\",\"questID\":\"qst-settling-in\",\"State\":\"completed\","
+		game.EditSave(save =>
+		{
+			save["quests"] = "{\"QuestList\":[{\"characterID\":\"8793dc5f-ab45-461d-a756-e90ad096ee67\",\"questID\":\"qst-settling-in\",\"State\":\"completed\","
 			+ "\"objectivesCompleted\":\"obj-settle-vic,obj-settle-patrol,obj-settle-stand\",\"objectivesAmount\":\"\"}]}";
-		save["Quantity_itm-mustard"] = "1";
-		File.WriteAllText(savePath, save.ToJsonString());
+			save["Quantity_itm-mustard"] = "1";
+		});
 
 		string run = game.Play("wait 10", "click (NPC) Ranger Rose", "wait 2", "click SkipDialogButton", "wait 3", "screen",
 			"click Grid/Stock the Mustard/DoObjectiveButton", "wait 3", "screen");
@@ -63,7 +60,7 @@ public class QuestTests
 		Assert.Contains("Grid/Stock the Mustard/DoObjectiveButton/Text: SUBMIT", screens[1]);
 		Assert.Contains("Grid/Stock the Mustard/ItemQuantity: 1/1", screens[1]);
 		Assert.DoesNotContain("Stock the Mustard/DoObjectiveButton", screens[2]);
-		save = JsonNode.Parse(File.ReadAllText(savePath));
+		JsonObject save = game.Save();
 		Assert.Equal("0", save["Quantity_itm-mustard"].ToString());
 		Assert.Contains("\"objectivesCompleted\":\"obj-kitchen-mustard\"", save["quests"].ToString());
 	}

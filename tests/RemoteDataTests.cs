@@ -14,7 +14,7 @@ public class RemoteDataTests
 		Assert.Contains("GET http://127.0.0.1:8765/tag.txt", fetched);
 		Assert.Contains("GET http://127.0.0.1:8765/Game_Data.p", fetched);
 		Assert.True(File.Exists(Path.Combine(game.DataDir, "webgamedata.xml")));
-		Assert.Contains("\"webtag\": \"1\"", File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")));
+		Assert.Contains("\"webtag\": \"1\"", File.ReadAllText(game.SaveFile));
 		Assert.Contains("GET http://127.0.0.1:8765/tag.txt", again);
 		Assert.DoesNotContain("Game_Data.p", again);
 	}

@@ -8,7 +8,7 @@ public class RoadsTests
 	const string Editor = "Path Editor/uiEditPaths/";
 
 	// The saved road tiles: "x,y:quarter turns" each, in order.
-	static string[] Road(GameRun game) => Regex.Matches(File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")),
+	static string[] Road(GameRun game) => Regex.Matches(File.ReadAllText(game.SaveFile),
 		@"\\""path\\"",\\""uniqueId\\"":\\""[^\\]+\\"",\\""x\\"":\\""(-?\d+)\\"",\\""y\\"":\\""(-?\d+)\\"",\\""rot\\"":(\d)")
 		.Select(m => m.Groups[1].Value + "," + m.Groups[2].Value + ":" + m.Groups[3].Value).ToArray();
 

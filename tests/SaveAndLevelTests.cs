@@ -33,7 +33,7 @@ public class SaveAndLevelTests
 	{
 		using var game = new GameRun();
 		game.Play("wait 30");
-		string save = Path.Combine(game.DataDir, "Save.sav");
+		string save = game.SaveFile;
 		File.WriteAllText(save, File.ReadAllText(save).Replace("\"HandkerchiefID\": \"1253\"", "\"HandkerchiefID\": \"99999.5\""));
 
 		string output = game.Play("wait 30", "screen");
@@ -47,7 +47,7 @@ public class SaveAndLevelTests
 		using var game = new GameRun();
 		game.Play("wait 30");
 		game.Play("wait 10"); // the identity is stored from the second start on
-		string save = Path.Combine(game.DataDir, "Save.sav");
+		string save = game.SaveFile;
 		File.WriteAllText(save, Regex.Replace(File.ReadAllText(save), "\"RGUniqueIdentifier\": \"[^\"]*\"", "\"RGUniqueIdentifier\": \"another-device\""));
 
 		string output = game.Play("wait 30", "screen", "click UnsupportedWindow/OkButton", "wait 30", "screen");

@@ -32,7 +32,7 @@ public class SettingsAndExitTests
 			"click MainMenu/MenuRoot/CloseButton", "key M", "wait 1", "pause", "resume");
 		Assert.Contains("[menu] MainMenu open", output);
 		Assert.DoesNotContain("misses you!", output);
-		string save = File.ReadAllText(Path.Combine(game.DataDir, "Save.sav"));
+		string save = File.ReadAllText(game.SaveFile);
 		Assert.Contains("\"Options_PushNotifications\": \"False\"", save);
 		Assert.Contains("\"Options_HardCurrencySpendConfirm\": \"True\"", save);
 		Assert.Contains("\"MusicOn\": \"False\"", save);

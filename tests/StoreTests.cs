@@ -29,7 +29,7 @@ public class StoreTests
 		Assert.Equal(coins[2] + 25, coins[3]);
 		Assert.Equal(coins[3] + 15, coins[4]);
 
-		string save = File.ReadAllText(Path.Combine(game.DataDir, "Save.sav"));
+		string save = File.ReadAllText(game.SaveFile);
 		Assert.Contains("\"Quantity_" + HotDogStand + "\": \"1\"", save);
 		Match stand = Regex.Match(save, "toolId\\\\\":\\\\\"" + HotDogStand + "\\\\\",\\\\\"lastCollectTime\\\\\":\\\\\"(\\d+)\\\\\",\\\\\"constructionFinishTime\\\\\":\\\\\"(\\d+)\\\\\",\\\\\"level\\\\\":1,\\\\\"underConstruction\\\\\":false");
 		Assert.True(stand.Success, save);
@@ -67,6 +67,6 @@ public class StoreTests
 		Assert.Contains("MessagePopupMenu/MenuRoot/Desc: Please try again later.", output);
 		int[] coins = Coins(output);
 		Assert.Equal(coins[0], coins[1]);
-		Assert.DoesNotContain("coins_sack", File.ReadAllText(Path.Combine(game.DataDir, "Save.sav")));
+		Assert.DoesNotContain("coins_sack", File.ReadAllText(game.SaveFile));
 	}
 }
