@@ -12,7 +12,6 @@ namespace UnityEngine
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 	public enum SystemLanguage { English = 10, Unknown = 42 }
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
 	public static class Application
@@ -35,12 +34,9 @@ namespace UnityEngine
 
 		public static bool isPlaying => true;
 		public static bool isEditor => false;
-		public static bool isMobilePlatform => true;
-		public static bool isLoadingLevel => loading;
 		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static int loadedLevel => levelIndex;
 		public static string loadedLevelName => levelName;
-		public static int levelCount => Scenes.Count;
 		public static NetworkReachability internetReachability => EngineHost.InternetReachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 		public static string persistentDataPath
 		{
@@ -52,34 +48,19 @@ namespace UnityEngine
 			}
 		}
 		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-		public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-		public static string temporaryCachePath { get { var d = Path.Combine(persistentDataPath, "Cache"); Directory.CreateDirectory(d); return d; } }
-		public static string version => "1.0";
 		public static string bundleIdentifier => "com.game.park";
-		public static string identifier => bundleIdentifier;
-		public static string productName => "Park";
-		public static string companyName => "Studio";
-		public static string unityVersion => "4.6.0f3";
-		public static SystemLanguage systemLanguage => SystemLanguage.English;
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		public static void LoadLevel(string name) => Engine.RequestLoad(name, false, null);
 		public static void LoadLevel(int index) => LoadLevel(SceneName(index));
 		public static void LoadLevelAdditive(string name) => Engine.RequestLoad(name, true, null);
-		public static void LoadLevelAdditive(int index) => LoadLevelAdditive(SceneName(index));
 		public static AsyncOperation LoadLevelAsync(string name) { var op = new AsyncOperation(); Engine.RequestLoad(name, false, op); return op; }
 		public static AsyncOperation LoadLevelAsync(int index) => LoadLevelAsync(SceneName(index));
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { var op = new AsyncOperation(); Engine.RequestLoad(name, true, op); return op; }
-		public static AsyncOperation LoadLevelAdditiveAsync(int index) => LoadLevelAdditiveAsync(SceneName(index));
 		public static bool CanStreamedLevelBeLoaded(string name) => Views.SceneExists(name);
-		public static bool CanStreamedLevelBeLoaded(int index) => Views.SceneExists(SceneName(index));
-		public static float GetStreamProgressForLevel(string name) => 1f;
 		public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
-		public static void RegisterLogCallback(LogCallback cb) { logMessageReceived += cb; }
 		internal static void RaiseLog(string m, string st, LogType t) => logMessageReceived?.Invoke(m, st, t);
 	}
 
@@ -108,11 +89,9 @@ namespace UnityEngine
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(j, new JsonSerializerOptions { WriteIndented = true }));
 		}
 		public static void SetInt(string key, int v) => D[key] = v;
-		public static void SetFloat(string key, float v) => D[key] = v;
 		public static void SetString(string key, string v) => D[key] = v ?? "";
 		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int def) => D.TryGetValue(key, out var v) && v is int i ? i : def;
-		public static float GetFloat(string key) => GetFloat(key, 0);
 		public static float GetFloat(string key, float def) => D.TryGetValue(key, out var v) && v is float f ? f : def;
 		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string def) => D.TryGetValue(key, out var v) && v is string s ? s : def;
@@ -123,7 +102,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild => true;
 		static void Write(LogType t, object m)
 		{
 			string s = m?.ToString() ?? "Null";
@@ -133,24 +111,11 @@ namespace UnityEngine
 		}
 		public static void Log(object m) => Write(LogType.Log, m);
 		public static void Log(object m, Object context) => Write(LogType.Log, m);
-		public static void LogFormat(string f, params object[] a) => Write(LogType.Log, string.Format(f, a));
 		public static void LogWarning(object m) => Write(LogType.Warning, m);
 		public static void LogWarning(object m, Object context) => Write(LogType.Warning, m);
-		public static void LogWarningFormat(string f, params object[] a) => Write(LogType.Warning, string.Format(f, a));
 		public static void LogError(object m) => Write(LogType.Error, m);
 		public static void LogError(object m, Object context) => Write(LogType.Error, m);
-		public static void LogErrorFormat(string f, params object[] a) => Write(LogType.Error, string.Format(f, a));
 		public static void LogException(Exception e) => Write(LogType.Exception, e);
-		public static void LogException(Exception e, Object context) => Write(LogType.Exception, e);
-		public static void Break() { }
-		public static void DrawLine(Vector3 a, Vector3 b) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d, bool depth) { }
-		public static void DrawRay(Vector3 a, Vector3 d) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c, float t) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c, float t, bool depth) { }
 	}
 
 	public struct Resolution { public int width, height, refreshRate; }
@@ -158,17 +123,8 @@ namespace UnityEngine
 	{
 		public static int width { get; internal set; } = 1280;
 		public static int height { get; internal set; } = 720;
-		public static float dpi => 320f;
 		public static bool fullScreen { get; set; } = true;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
-		public static bool autorotateToLandscapeLeft { get; set; } = true;
-		public static bool autorotateToLandscapeRight { get; set; } = true;
-		public static bool showCursor { get; set; } = true;
-		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
 
 	public static class SystemInfo
@@ -183,13 +139,8 @@ namespace UnityEngine
 			}
 		}
 		public static string deviceModel => "Desktop stand-in";
-		public static string deviceName => Environment.MachineName;
-		public static string operatingSystem => Environment.OSVersion.ToString();
 		public static int systemMemorySize => 4096;
 		public static int graphicsMemorySize => 1024;
-		public static string graphicsDeviceName => "None";
-		public static int processorCount => Environment.ProcessorCount;
-		public static bool supportsAccelerometer => true;
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -226,19 +177,12 @@ namespace UnityEngine
 			if (f.keyDown.HasValue) { kDown.Add(f.keyDown.Value); kHeld.Add(f.keyDown.Value); }
 			if (f.keyUp.HasValue) { kUp.Add(f.keyUp.Value); kHeld.Remove(f.keyUp.Value); }
 		}
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
 		public static bool touchSupported => true;
-		public static bool mousePresent => false;
 		public static int touchCount => cur.Length;
 		public static Touch[] touches => (Touch[])cur.Clone();
 		public static Touch GetTouch(int i) => cur[i];
 		public static Vector3 mousePosition => mouse;
-		public static Vector2 mouseScrollDelta => Vector2.zero;
 		public static Vector3 acceleration => new Vector3(0, 0, -1);
-		public static bool anyKey => kHeld.Count > 0 || mHeld.Count > 0;
-		public static bool anyKeyDown => kDown.Count > 0 || mDown.Count > 0;
-		public static string inputString => "";
 		public static bool GetMouseButton(int b) => mHeld.Contains(b);
 		public static bool GetMouseButtonDown(int b) => mDown.Contains(b);
 		public static bool GetMouseButtonUp(int b) => mUp.Contains(b);
@@ -246,16 +190,9 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode k) => kDown.Contains(k);
 		public static bool GetKeyUp(KeyCode k) => kUp.Contains(k);
 		static KeyCode Key(string n) => Enum.TryParse<KeyCode>(n.Replace(" ", ""), true, out var k) ? k : n == "escape" ? KeyCode.Escape : KeyCode.None;
-		public static bool GetKey(string n) => GetKey(Key(n));
-		public static bool GetKeyDown(string n) => GetKeyDown(Key(n));
-		public static bool GetKeyUp(string n) => GetKeyUp(Key(n));
 		public static bool GetButton(string n) => n == "Fire1" ? GetMouseButton(0) : false;
-		public static bool GetButtonDown(string n) => n == "Fire1" ? GetMouseButtonDown(0) : false;
-		public static bool GetButtonUp(string n) => n == "Fire1" ? GetMouseButtonUp(0) : false;
 		public static float GetAxis(string n) => n == "Mouse X" ? (mouse.x - lastMouse.x) * 0.1f : n == "Mouse Y" ? (mouse.y - lastMouse.y) * 0.1f : 0f;
-		public static float GetAxisRaw(string n) => GetAxis(n);
 		public static string[] GetJoystickNames() => new string[0];
-		public static void ResetInputAxes() { }
 	}
 
 	public enum KeyCode

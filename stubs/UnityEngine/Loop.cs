@@ -16,30 +16,19 @@ namespace UnityEngine
 		internal static int frames;
 		internal static bool inFixed;
 		public static float deltaTime => inFixed ? fixedDt : dt;
-		public static float smoothDeltaTime => dt;
 		public static float unscaledDeltaTime => udt;
 		public static float time => (float)t;
-		public static float unscaledTime => (float)unscaled;
-		public static float fixedTime => (float)t;
 		public static float realtimeSinceStartup => (float)real;
 		public static float timeSinceLevelLoad => (float)(t - levelStart);
 		public static int frameCount => frames;
-		public static int renderedFrameCount => frames;
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get { return fixedDt; } set { fixedDt = value; } }
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
-		public static int captureFramerate { get; set; }
 	}
 
 	public class YieldInstruction { }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until; public WaitForSecondsRealtime(float s) { until = Time.realtimeSinceStartup + s; }
-		public override bool keepWaiting => Time.realtimeSinceStartup < until;
-	}
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -47,8 +36,6 @@ namespace UnityEngine
 		public bool MoveNext() => keepWaiting;
 		public void Reset() { }
 	}
-	public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> f; public WaitUntil(Func<bool> f) { this.f = f; } public override bool keepWaiting => !f(); }
-	public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> f; public WaitWhile(Func<bool> f) { this.f = f; } public override bool keepWaiting => f(); }
 
 	public sealed class Coroutine : YieldInstruction
 	{

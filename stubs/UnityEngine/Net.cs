@@ -17,9 +17,6 @@ namespace UnityEngine
 		bool multipart;
 		public void AddField(string name, string value) => AddField(name, value, Encoding.UTF8);
 		public void AddField(string name, string value, Encoding e) => fields.Add((name, e.GetBytes(value ?? ""), null, null));
-		public void AddField(string name, int value) => AddField(name, value.ToString());
-		public void AddBinaryData(string name, byte[] contents) => AddBinaryData(name, contents, null, null);
-		public void AddBinaryData(string name, byte[] contents, string fileName) => AddBinaryData(name, contents, fileName, null);
 		public void AddBinaryData(string name, byte[] contents, string fileName, string mimeType) { multipart = true; fields.Add((name, contents ?? new byte[0], fileName ?? name + ".dat", mimeType ?? "application/octet-stream")); }
 		public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = multipart ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded" };
 		public byte[] data
@@ -50,14 +47,12 @@ namespace UnityEngine
 		public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
 		public WWW(string url) : this(url, (byte[])null, (Dictionary<string, string>)null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
 			Interlocked.Increment(ref pending);
 			Task.Run(() => Fetch(url, postData, headers));
 		}
-		public WWW(string url, byte[] postData, System.Collections.Hashtable headers) : this(url, postData, headers?.Cast<System.Collections.DictionaryEntry>().ToDictionary(e => e.Key.ToString(), e => e.Value?.ToString())) { }
 		async Task Fetch(string u, byte[] post, Dictionary<string, string> headers)
 		{
 			try
@@ -89,62 +84,37 @@ namespace UnityEngine
 		}
 		public bool isDone => done;
 		public float progress => done ? 1 : prog;
-		public float uploadProgress => done ? 1 : 0;
-		public int bytesDownloaded => done ? result.Length : 0;
 		public string error => done ? err : null;
 		public byte[] bytes => done ? result : new byte[0];
 		public string text => done ? Encoding.UTF8.GetString(result) : "";
 		public Texture2D texture { get { var t = new Texture2D(2, 2); if (done) t.LoadImage(result); return t; } }
-		public Texture2D textureNonReadable => texture;
 		public AudioClip audioClip => new AudioClip { name = url };
-		public AudioClip GetAudioClip(bool threeD) => audioClip;
-		public AudioClip GetAudioClip(bool threeD, bool stream) => audioClip;
 		public AssetBundle assetBundle => done && err == null ? new AssetBundle { name = url } : null;
-		public void LoadImageIntoTexture(Texture2D t) { if (done) t.LoadImage(result); }
 		public void Dispose() { if (!done) cts.Cancel(); }
 		public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
 		public static string EscapeURL(string s, Encoding e) => s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+");
 		public static string UnEscapeURL(string s) => s == null ? null : Uri.UnescapeDataString(s.Replace("+", " "));
-		public static string UnEscapeURL(string s, Encoding e) => UnEscapeURL(s);
 		public static WWW LoadFromCacheOrDownload(string url, int version) { Caching.cached.Add(url + "#" + version); return new WWW(url); }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) => LoadFromCacheOrDownload(url, version);
 	}
 
 	// Asset bundles hold nothing here: the game's assets come from Resources views.
 	public class AssetBundle : Object
 	{
-		public Object mainAsset => null;
 		public bool Contains(string n) => false;
 		public Object Load(string n) => null;
 		public Object Load(string n, Type t) => null;
-		public T LoadAsset<T>(string n) where T : Object => null;
-		public Object LoadAsset(string n) => null;
-		public Object LoadAsset(string n, Type t) => null;
-		public Object[] LoadAll() => new Object[0];
-		public Object[] LoadAll(Type t) => new Object[0];
-		public Object[] LoadAllAssets() => new Object[0];
-		public AssetBundleRequest LoadAsync(string n, Type t) { var r = new AssetBundleRequest(); r.Done(); return r; }
-		public string[] GetAllAssetNames() => new string[0];
 		public void Unload(bool all) { destroyed = true; }
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] data) { var r = new AssetBundleCreateRequest { assetBundle = data != null && data.Length > 0 ? new AssetBundle() : null }; r.Done(); return r; }
-		public static AssetBundle CreateFromMemoryImmediate(byte[] data) => data != null && data.Length > 0 ? new AssetBundle() : null;
 		public static AssetBundle CreateFromFile(string path) => File.Exists(path) ? new AssetBundle { name = path } : null;
-		public static AssetBundle LoadFromFile(string path) => CreateFromFile(path);
 	}
 	public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle { get; internal set; } }
-	public class AssetBundleRequest : AsyncOperation { public Object asset { get; internal set; } public Object[] allAssets { get; internal set; } = new Object[0]; }
+	public class AssetBundleRequest : AsyncOperation { public Object asset { get; internal set; } }
 
 	public static class Caching
 	{
 		internal static readonly HashSet<string> cached = new HashSet<string>();
 		public static bool enabled { get; set; } = true;
 		public static bool ready => true;
-		public static long spaceFree => 1L << 30;
-		public static long spaceOccupied => 0;
-		public static long maximumAvailableDiskSpace { get; set; } = 1L << 30;
-		public static int expirationDelay { get; set; } = 150 * 24 * 3600;
 		public static bool IsVersionCached(string url, int version) => cached.Contains(url + "#" + version);
-		public static bool CleanCache() { cached.Clear(); return true; }
-		public static bool Authorize(string name, string domain, long size, string signature) => true;
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal bool destroyed;
 		internal int id = ++nextId;
 		string _name = "";
-		public HideFlags hideFlags;
 		public string name
 		{
 			get { return this is Component c && c.go != null ? c.go.name : _name; }
@@ -33,19 +32,13 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) => Alive(o);
 
 		public static Object Instantiate(Object original) => Cloner.Clone(original, null, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, position, rotation, null);
-		public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, null, null, parent);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, position, rotation, parent);
 		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, position, rotation, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, null, null, parent);
 
 		public static void Destroy(Object obj) => Engine.Destroy(obj, 0);
 		public static void Destroy(Object obj, float t) => Engine.Destroy(obj, t);
 		public static void DestroyObject(Object obj) => Engine.Destroy(obj, 0);
-		public static void DestroyObject(Object obj, float t) => Engine.Destroy(obj, t);
 		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowAssets) => Engine.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject g = obj as GameObject ?? (obj as Component)?.go;
@@ -71,8 +64,6 @@ namespace UnityEngine
 			r.CopyTo(typed);
 			return typed;
 		}
-		public static Object[] FindSceneObjectsOfType(Type t) => FindObjectsOfType(t);
-		public static Object[] FindObjectsOfTypeAll(Type t) => FindObjectsOfType(t);
 	}
 
 	public sealed class GameObject : Object
@@ -106,7 +97,6 @@ namespace UnityEngine
 			Engine.ActivationChanged(this, was);
 		}
 		public void SetActiveRecursively(bool value) { foreach (Transform t in tr) t.gameObject.SetActiveRecursively(value); SetActive(value); }
-		public bool CompareTag(string t) => tag == t;
 
 		public Component AddComponent(Type t) => Engine.AddComponent(this, t);
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -176,12 +166,6 @@ namespace UnityEngine
 		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Live().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-		public static GameObject CreatePrimitive(PrimitiveType t)
-		{
-			var g = new GameObject(t.ToString()); g.AddComponent<MeshFilter>().mesh = new Mesh { name = t.ToString() }; g.AddComponent<MeshRenderer>();
-			if (t == PrimitiveType.Sphere) g.AddComponent<SphereCollider>(); else if (t == PrimitiveType.Capsule) g.AddComponent<CapsuleCollider>(); else g.AddComponent<BoxCollider>();
-			return g;
-		}
 	}
 
 	public class Component : Object
@@ -190,33 +174,16 @@ namespace UnityEngine
 		public GameObject gameObject => go;
 		public Transform transform => go?.tr;
 		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) => go.tag == t;
-		public Component GetComponent(Type t) => go.GetComponent(t);
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(string t) => go.GetComponent(t);
-		public Component[] GetComponents(Type t) => go.GetComponents(t);
-		public T[] GetComponents<T>() => go.GetComponents<T>();
-		public void GetComponents<T>(List<T> r) => go.GetComponents(r);
-		public Component GetComponentInChildren(Type t) => go.GetComponentInChildren(t);
-		public Component GetComponentInChildren(Type t, bool inactive) => go.GetComponentInChildren(t, inactive);
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
 		public T GetComponentInChildren<T>(bool inactive) => go.GetComponentInChildren<T>(inactive);
-		public Component[] GetComponentsInChildren(Type t) => go.GetComponentsInChildren(t);
-		public Component[] GetComponentsInChildren(Type t, bool inactive) => go.GetComponentsInChildren(t, inactive);
 		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool inactive) => go.GetComponentsInChildren<T>(inactive);
-		public void GetComponentsInChildren<T>(bool inactive, List<T> r) => go.GetComponentsInChildren(inactive, r);
-		public void GetComponentsInChildren<T>(List<T> r) => go.GetComponentsInChildren(r);
-		public Component GetComponentInParent(Type t) => go.GetComponentInParent(t);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-		public Component[] GetComponentsInParent(Type t, bool inactive = false) => go.GetComponentsInParent(t, inactive);
-		public T[] GetComponentsInParent<T>(bool inactive = false) => go.GetComponentsInParent<T>(inactive);
 		public void SendMessage(string m) => go.SendMessage(m);
 		public void SendMessage(string m, object v) => go.SendMessage(m, v);
 		public void SendMessage(string m, SendMessageOptions o) => go.SendMessage(m, o);
 		public void SendMessage(string m, object v, SendMessageOptions o) => go.SendMessage(m, v, o);
-		public void SendMessageUpwards(string m) => go.SendMessageUpwards(m);
-		public void SendMessageUpwards(string m, object v) => go.SendMessageUpwards(m, v);
 		public void SendMessageUpwards(string m, SendMessageOptions o) => go.SendMessageUpwards(m, o);
 		public void SendMessageUpwards(string m, object v, SendMessageOptions o) => go.SendMessageUpwards(m, v, o);
 		public void BroadcastMessage(string m) => go.BroadcastMessage(m);
@@ -230,10 +197,6 @@ namespace UnityEngine
 		public AudioSource audio => go.audio;
 		public Light light => go.light;
 		public Rigidbody rigidbody => go.rigidbody;
-		public ParticleSystem particleSystem => go.particleSystem;
-		public ParticleEmitter particleEmitter => go.particleEmitter;
-		public GUIText guiText => go.guiText;
-		public GUITexture guiTexture => go.guiTexture;
 	}
 
 	public class Behaviour : Component
@@ -249,14 +212,8 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout = true;
-		public static void print(object message) => Debug.Log(message);
 		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-		public void CancelInvoke() => Engine.CancelInvoke(this, null);
 		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-		public bool IsInvoking() => Engine.IsInvoking(this, null);
-		public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 		public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine, null);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
@@ -266,9 +223,7 @@ namespace UnityEngine
 			var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
 			return Coroutines.Start(this, e, methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 		public void StopCoroutine(string methodName) => Coroutines.Stop(this, methodName);
-		public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
 		public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, routine);
 		public void StopAllCoroutines() => Coroutines.StopAll(this);
 	}
@@ -283,21 +238,12 @@ namespace UnityEngine
 			Messages.Call(s, "Awake"); Messages.Call(s, "OnEnable"); return s;
 		}
 		public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-		public static ScriptableObject CreateInstance(string className) => CreateInstance(Engine.FindType(className));
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public Type m_Type0, m_Type1, m_Type2; public RequireComponent(Type t) { m_Type0 = t; } public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; } public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; } }
-	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public Type m_Type0, m_Type1, m_Type2; public RequireComponent(Type t) { m_Type0 = t; } public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; } }
+	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string t) { tooltip = t; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string h) { header = h; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-	[AttributeUsage(AttributeTargets.Method)] public class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }

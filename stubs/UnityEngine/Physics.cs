@@ -15,8 +15,8 @@ namespace UnityEngine
 
 	public class PhysicMaterial : Object
 	{
-		public float dynamicFriction = .6f, staticFriction = .6f, bounciness;
-		public PhysicMaterialCombine frictionCombine, bounceCombine;
+		public float bounciness;
+		public PhysicMaterialCombine bounceCombine;
 		public PhysicMaterial() { } public PhysicMaterial(string name) { this.name = name; }
 	}
 
@@ -27,18 +27,13 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform => collider?.transform;
-		public Rigidbody rigidbody => collider?.attachedRigidbody;
-		public Vector2 textureCoord => Vector2.zero;
-		public int triangleIndex => -1;
 	}
-	public struct ContactPoint { public Vector3 point { get; set; } public Vector3 normal { get; set; } public Collider thisCollider { get; set; } public Collider otherCollider { get; set; } }
+	public struct ContactPoint { public Vector3 point { get; set; } public Vector3 normal { get; set; } }
 	public class Collision
 	{
 		public Collider collider { get; internal set; }
 		public Transform transform => collider?.transform;
 		public GameObject gameObject => collider?.gameObject;
-		public Rigidbody rigidbody => collider?.attachedRigidbody;
-		public Vector3 relativeVelocity { get; internal set; }
 		public Vector3 impactForceSum { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; } = new ContactPoint[0];
 	}
@@ -47,7 +42,7 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public bool isTrigger;
-		public PhysicMaterial material, sharedMaterial;
+		public PhysicMaterial material;
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 		// World-space box of the collider; subclasses give their shape, others use the renderer's bounds.
 		public virtual Bounds bounds { get { var r = GetComponent<Renderer>(); return r != null ? r.bounds : new Bounds(transform.position, Vector3.zero); } }
@@ -60,7 +55,6 @@ namespace UnityEngine
 			hit = new RaycastHit { point = p, distance = d, collider = this, normal = n };
 			return true;
 		}
-		public Vector3 ClosestPointOnBounds(Vector3 p) => bounds.ClosestPoint(p);
 		internal static Bounds Box(Transform t, Vector3 center, Vector3 size)
 		{
 			var b = new Bounds(t.TransformPoint(center), Vector3.zero);
@@ -71,7 +65,6 @@ namespace UnityEngine
 	public class BoxCollider : Collider
 	{
 		public Vector3 center = Vector3.zero, size = Vector3.one;
-		public Vector3 extents { get { return size * .5f; } set { size = value * 2; } }
 		public override Bounds bounds => Box(transform, center, size);
 	}
 	public class SphereCollider : Collider
@@ -84,12 +77,10 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero; public float radius = .5f, height = 2; public int direction = 1;
 		public override Bounds bounds { get { var s = Vector3.one * (radius * 2); s[direction] = Math.Max(height, radius * 2); return Box(transform, center, s); } }
 	}
-	public class MeshCollider : Collider { public Mesh sharedMesh; public bool convex, smoothSphereCollisions; }
-	public class WheelCollider : Collider { public float radius = .5f; }
+	public class MeshCollider : Collider { public Mesh sharedMesh; }
 	public class CharacterController : Collider
 	{
-		public float radius = .5f, height = 2, slopeLimit = 45, stepOffset = .3f; public Vector3 center = Vector3.zero, velocity;
-		public bool isGrounded { get; private set; } = true;
+		public float radius = .5f, height = 2; public Vector3 center = Vector3.zero, velocity;
 		public CollisionFlags collisionFlags { get; private set; }
 		// The park's ground is the plane y = 0: a move never goes below it, and landing on it reports Below.
 		public CollisionFlags Move(Vector3 motion)
@@ -101,34 +92,27 @@ namespace UnityEngine
 			transform.position = p;
 			return collisionFlags;
 		}
-		public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return true; }
 		public override Bounds bounds { get { var s = new Vector3(radius * 2, height, radius * 2); return Box(transform, center, s); } }
 	}
 
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity, angularVelocity, centerOfMass, inertiaTensor;
-		public float mass = 1, drag, angularDrag = .05f, maxAngularVelocity = 7, sleepThreshold = .005f;
-		public bool useGravity = true, isKinematic, freezeRotation, detectCollisions = true;
+		public Vector3 velocity, angularVelocity;
+		public float mass = 1, drag, angularDrag = .05f;
+		public bool useGravity = true, isKinematic;
 		public RigidbodyInterpolation interpolation; public CollisionDetectionMode collisionDetectionMode; public RigidbodyConstraints constraints;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition(Vector3 p) => transform.position = p;
-		public void MoveRotation(Quaternion r) => transform.rotation = r;
 		public void AddForce(Vector3 f) => AddForce(f, ForceMode.Force);
 		public void AddForce(Vector3 f, ForceMode m) { if (!isKinematic) velocity += m == ForceMode.Impulse ? f / mass : m == ForceMode.VelocityChange ? f : m == ForceMode.Acceleration ? f * Time.fixedDeltaTime : f / mass * Time.fixedDeltaTime; }
-		public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z));
-		public void AddRelativeForce(Vector3 f) => AddForce(transform.TransformDirection(f));
 		public void AddRelativeForce(Vector3 f, ForceMode m) => AddForce(transform.TransformDirection(f), m);
-		public void AddTorque(Vector3 t) { } public void AddTorque(Vector3 t, ForceMode m) { } public void AddRelativeTorque(Vector3 t) { } public void AddRelativeTorque(Vector3 t, ForceMode m) { }
-		public void AddExplosionForce(float force, Vector3 pos, float radius) { } public void AddExplosionForce(float force, Vector3 pos, float radius, float up) { } public void AddExplosionForce(float force, Vector3 pos, float radius, float up, ForceMode m) { }
+		public void AddTorque(Vector3 t, ForceMode m) { } public void AddRelativeTorque(Vector3 t, ForceMode m) { }
 		public void Sleep() { } public void WakeUp() { } public bool IsSleeping() => false;
-		public void SetDensity(float d) { }
 	}
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~4, AllLayers = -1, IgnoreRaycastLayer = 4;
+		public const int DefaultRaycastLayers = ~4, AllLayers = -1;
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 		static IEnumerable<Collider> Colliders(int mask)
 		{
@@ -142,7 +126,6 @@ namespace UnityEngine
 			foreach (var c in Colliders(mask).ToList()) if (c.Raycast(ray, out var h, max)) l.Add(h);
 			return l.OrderBy(h => h.distance).ToArray();
 		}
-		public static RaycastHit[] RaycastAll(Vector3 o, Vector3 d, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers) => RaycastAll(new Ray(o, d), max, mask);
 		public static bool Raycast(Ray ray, out RaycastHit hit, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers)
 		{
 			var all = RaycastAll(ray, max, mask); hit = all.FirstOrDefault(); return all.Length > 0;
@@ -150,8 +133,6 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers) => Raycast(ray, out _, max, mask);
 		public static bool Raycast(Vector3 o, Vector3 d, out RaycastHit hit, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers) => Raycast(new Ray(o, d), out hit, max, mask);
 		public static bool Raycast(Vector3 o, Vector3 d, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers) => Raycast(new Ray(o, d), out _, max, mask);
-		public static bool Linecast(Vector3 a, Vector3 b, int mask = DefaultRaycastLayers) => Raycast(a, b - a, (b - a).magnitude, mask);
-		public static bool Linecast(Vector3 a, Vector3 b, out RaycastHit hit, int mask = DefaultRaycastLayers) => Raycast(a, b - a, out hit, (b - a).magnitude, mask);
 		// Sphere casts test the ray against the colliders' boxes grown by the radius.
 		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers)
 		{
@@ -166,11 +147,7 @@ namespace UnityEngine
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hit, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers)
 		{ var a = SphereCastAll(ray, radius, max, mask); hit = a.FirstOrDefault(); return a.Length > 0; }
 		public static bool SphereCast(Vector3 o, float radius, Vector3 d, out RaycastHit hit, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers) => SphereCast(new Ray(o, d), radius, out hit, max, mask);
-		public static bool SphereCast(Ray ray, float radius, float max = float.PositiveInfinity, int mask = DefaultRaycastLayers) => SphereCast(ray, radius, out _, max, mask);
 		public static Collider[] OverlapSphere(Vector3 p, float r, int mask = AllLayers) => Colliders(mask).Where(c => c.bounds.SqrDistance(p) <= r * r).ToArray();
-		public static bool CheckSphere(Vector3 p, float r, int mask = DefaultRaycastLayers) => OverlapSphere(p, r, mask).Length > 0;
-		public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
-		public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { }
 	}
 
 	public class Camera : Behaviour
@@ -182,22 +159,17 @@ namespace UnityEngine
 		public Color backgroundColor = new Color(.19f, .3f, .47f, 0);
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture;
-		public bool useOcclusionCulling = true, hdr;
 		public float aspect { get { return aspectSet ?? pixelWidth / pixelHeight; } set { aspectSet = value; } }
 		float? aspectSet;
-		public void ResetAspect() => aspectSet = null;
 		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); } }
 		public float pixelWidth => rect.width * Screen.width;
 		public float pixelHeight => rect.height * Screen.height;
 		public Matrix4x4 projectionMatrix { get; set; } = Matrix4x4.identity;
-		public Matrix4x4 worldToCameraMatrix => Matrix4x4.identity;
-		public Vector3 velocity => Vector3.zero;
 
 		public static Camera main => Engine.Live().Where(g => g.activeInHierarchy && g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
 		public static Camera mainCamera => main;
 		public static Camera current => main;
 		public static Camera[] allCameras => Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled).ToArray();
-		public static int allCamerasCount => allCameras.Length;
 
 		// Viewport (0..1, origin bottom-left, z = distance along the view) <-> camera-local point.
 		Vector3 ViewportToLocal(Vector3 v)
@@ -221,8 +193,6 @@ namespace UnityEngine
 		public Vector3 WorldToViewportPoint(Vector3 w) => LocalToViewport(ToLocal(w));
 		public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewport(s));
 		public Vector3 WorldToScreenPoint(Vector3 w) => ViewportToScreen(WorldToViewportPoint(w));
-		public Vector3 ScreenToViewportPoint(Vector3 s) => ScreenToViewport(s);
-		public Vector3 ViewportToScreenPoint(Vector3 v) => ViewportToScreen(v);
 		public Ray ViewportPointToRay(Vector3 v)
 		{
 			if (orthographic) { var o = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane)); return new Ray(o, transform.forward); }
@@ -230,10 +200,5 @@ namespace UnityEngine
 		}
 		public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewport(s));
 		public void ResetProjectionMatrix() { }
-		public void ResetWorldToCameraMatrix() { }
-		public void Render() { }
-		public void RenderWithShader(Shader s, string tag) { }
-		public void SetReplacementShader(Shader s, string tag) { }
-		public void ResetReplacementShader() { }
 	}
 }

@@ -42,7 +42,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	}
 
 	public void SetSprite(string name) { spriteId = GetSpriteIdByName(name); }
-	public void SetSprite(int newSpriteId) { spriteId = newSpriteId; }
 }
 
 public class tk2dSprite : tk2dBaseSprite { }
