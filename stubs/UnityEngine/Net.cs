@@ -88,12 +88,10 @@ namespace UnityEngine
 		public byte[] bytes => done ? result : new byte[0];
 		public string text => done ? Encoding.UTF8.GetString(result) : "";
 		public Texture2D texture { get { var t = new Texture2D(2, 2); if (done) t.LoadImage(result); return t; } }
-		public AudioClip audioClip => new AudioClip { name = url };
 		public AssetBundle assetBundle => done && err == null ? new AssetBundle { name = url } : null;
 		public void Dispose() { if (!done) cts.Cancel(); }
 		public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
 		public static string EscapeURL(string s, Encoding e) => s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+");
-		public static string UnEscapeURL(string s) => s == null ? null : Uri.UnescapeDataString(s.Replace("+", " "));
 		public static WWW LoadFromCacheOrDownload(string url, int version) { Caching.cached.Add(url + "#" + version); return new WWW(url); }
 	}
 
@@ -105,10 +103,8 @@ namespace UnityEngine
 		public Object Load(string n, Type t) => null;
 		public void Unload(bool all) { destroyed = true; }
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] data) { var r = new AssetBundleCreateRequest { assetBundle = data != null && data.Length > 0 ? new AssetBundle() : null }; r.Done(); return r; }
-		public static AssetBundle CreateFromFile(string path) => File.Exists(path) ? new AssetBundle { name = path } : null;
 	}
 	public class AssetBundleCreateRequest : AsyncOperation { public AssetBundle assetBundle { get; internal set; } }
-	public class AssetBundleRequest : AsyncOperation { public Object asset { get; internal set; } }
 
 	public static class Caching
 	{

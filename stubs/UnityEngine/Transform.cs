@@ -39,7 +39,6 @@ namespace UnityEngine
 		public int GetChildCount() => children.Count;
 		public Transform GetChild(int i) => children[i];
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-		public void SetSiblingIndex(int i) { if (parentField == null) return; var l = parentField.children; l.Remove(this); l.Insert(Math.Max(0, Math.Min(i, l.Count)), this); }
 		// Find / FindChild: a direct child by name, or a "a/b/c" path below this transform (inactive children included).
 		public Transform Find(string path)
 		{
