@@ -57,7 +57,7 @@ public static class Program
 			case "tapon":
 				GameObject seen = EngineHost.Find(rest);
 				if (seen == null) { Console.WriteLine("! nothing at " + rest); break; }
-				Vector3 point = Camera.main.WorldToScreenPoint(seen.transform.position);
+				Vector3 point = ShowsAt(seen);
 				EngineHost.Touch(point.x, point.y); EngineHost.Run(0.5f);
 				break;
 			case "drag": EngineHost.Drag(n[0], n[1], n[2], n[3]); EngineHost.Run(0.5f); break;
@@ -66,7 +66,10 @@ public static class Program
 				string[] ends = rest.Split(new[] { " -> ", " by " }, StringSplitOptions.None);
 				GameObject from = EngineHost.Find(ends[0].Trim()), to = ends.Length > 1 && rest.Contains(" -> ") ? EngineHost.Find(ends[1].Trim()) : null;
 				if (from == null || ends.Length < 2 || to == null && rest.Contains(" -> ")) { Console.WriteLine("! nothing at " + rest); break; }
-				Vector3 a = Camera.main.WorldToScreenPoint(from.transform.position), b = to != null ? Camera.main.WorldToScreenPoint(to.transform.position)
+				Vector3 a = ShowsAt(from), grip = Vector3.zero;
+				// The finger holds the object where the touch meets it, so it ends where that grip puts the object on the other one.
+				if (to != null && from.GetComponent<Collider>() is Collider body && body.Raycast(Camera.main.ScreenPointToRay(a), out RaycastHit hit, float.MaxValue)) { grip = from.transform.position - hit.point; }
+				Vector3 b = to != null ? Camera.main.WorldToScreenPoint(to.transform.position - grip)
 					: a + new Vector3(float.Parse(ends[1].Split(' ')[0], CultureInfo.InvariantCulture), float.Parse(ends[1].Split(' ')[1], CultureInfo.InvariantCulture), 0f);
 				EngineHost.Drag(a.x, a.y, b.x, b.y); EngineHost.Run(0.5f);
 				break;
@@ -82,6 +85,32 @@ public static class Program
 	}
 
 	/// <summary>What the screen would show: the open menus and the texts of the active labels.</summary>
+	// Where a scene object shows on the screen: a point of it that nothing (a passer-by) stands in front of.
+	static Vector3 ShowsAt(GameObject seen)
+	{
+		Vector3 point = Camera.main.WorldToScreenPoint(seen.transform.position);
+		if (seen.GetComponent<Collider>() is Collider shape)
+		{
+			Bounds box = shape.bounds; Vector3 e = box.extents * 0.5f;
+			foreach (Vector3 p in new[] { seen.transform.position, box.center, box.center + new Vector3(0, e.y, 0), box.center - new Vector3(e.x, 0, 0),
+				box.center + new Vector3(e.x, 0, 0), box.center - new Vector3(0, 0, e.z), box.center + new Vector3(0, 0, e.z) })
+			{
+				Vector3 at = Camera.main.WorldToScreenPoint(p);
+				// The first thing the touch meets in the park (not the UI, which sits under its own camera).
+				RaycastHit first = Physics.RaycastAll(Camera.main.ScreenPointToRay(at)).OrderBy(h => h.distance)
+					.FirstOrDefault(h => NGUITools.FindInParents<Camera>(h.collider.gameObject) is not Camera c || c == Camera.main);
+				if (first.collider != null && Within(first.transform, seen.transform)) return at;
+			}
+		}
+		return point;
+	}
+
+	static bool Within(Transform part, Transform whole)
+	{
+		for (; part != null; part = part.parent) if (part == whole) return true;
+		return false;
+	}
+
 	public static string Screen()
 	{
 		var text = new System.Text.StringBuilder();

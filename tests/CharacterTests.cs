@@ -4,17 +4,17 @@ using Xunit;
 
 public class CharacterTests
 {
-	const string Rose = "(NPC) Ranger Rose", Vic = "(NPC) Vendor Vic", VicId = "c37757da-616f-4055-96db-1e157395ba64";
+	const string Rose = "(NPC) Ranger Rose", Johnny = "(NPC) Vendor Johnny", JohnnyId = "c37757da-616f-4055-96db-1e157395ba64";
 
 	[Fact]
 	public void ATaskRunsOnTheClockAcrossARestartAndItsItemUnlocksTheVendor()
 	{
 		using var game = new GameRun();
 		game.Play("wait 30");
-		game.AddFinishedBuilding("a32107b5-e194-4f5a-8935-1ada7e3a4647", "stand-1", 12, 0);	// the vendor's stand, next to the ranger station
+		game.AddFinishedBuilding("a32107b5-e194-4f5a-8935-1ada7e3a4647", "stand-1", 63, 84);	// the vendor's stand, next to the ranger station
 
 		// The vendor is locked: his unlock menu lists the mustard he needs; without it there is no Submit and nothing is spent.
-		string locked = game.Play("wait 30", "click " + Vic, "wait 3", "screen", "click ItemTemplate(Clone)/SubmitButton", "wait 1", "screen",
+		string locked = game.Play("wait 30", "click " + Johnny, "wait 3", "screen", "click ItemTemplate(Clone)/SubmitButton", "wait 1", "screen",
 			"click CharacterUnlockMenu/MenuRoot/CloseButton", "wait 3",
 			"click " + Rose, "wait 30", "click " + Rose, "wait 3", "screen", "click Task Count the Birds/uiUnLocked/StartButton", "wait 3");
 		Assert.Contains("[menu] CharacterUnlockMenu open", locked);
@@ -27,17 +27,17 @@ public class CharacterTests
 
 		// After a restart the busy ranger shows the time left; once it has passed a tap collects coins, XP and the mustard.
 		string run = game.Play("wait 30", "click " + Rose, "wait 2", "screen", "wait 400", "click " + Rose, "wait 5", "screen",
-			"click 2 Mustard Jar", "wait 3", "click " + Rose, "wait 3", "screen", "click TaskMenu/MenuRoot/CloseButton", "wait 3",
-			"click " + Vic, "wait 3", "click ItemTemplate(Clone)/SubmitButton", "wait 5");
+			"click 2 Mustard Jar", "wait 3", "click " + Rose, "wait 3", "screen", "click TaskMenu/MenuRoot/Anchor Right/CloseButton", "wait 3",
+			"click " + Johnny, "wait 3", "click ItemTemplate(Clone)/SubmitButton", "wait 5");
 		Assert.Contains("[menu] TaskInProgressMenu open", run);
 		Assert.Contains("TaskInProgressMenu/MenuRoot/Desc: Count the Birds", run);
 		Assert.Contains("Task_Collected -> Count the Birds;Ranger Rose", run);
 		Assert.Contains("SoftCurrency/CurrencyAmount: 525", run);
 		Assert.Contains("2 Mustard Jar/Name: Mustard Jar", run);
 		Assert.Contains("[menu] TasksMenuScript open", run.Substring(run.IndexOf("Task_Collected")));
-		Assert.Contains("Character_Unlocked -> Vendor Vic", run);
+		Assert.Contains("Character_Unlocked -> Vendor Johnny", run);
 		JsonObject save = game.Save();
-		Assert.Equal("1", (string)save["Quantity_" + VicId]);
+		Assert.Equal("1", (string)save["Quantity_" + JohnnyId]);
 		Assert.Equal("0", (string)save["Quantity_itm-mustard"]);
 	}
 }

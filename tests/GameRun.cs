@@ -10,6 +10,37 @@ public sealed class GameRun : IDisposable
 {
 	public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
+	/// <summary>A fresh data folder (the first start is a new game with the first-time park tutorial), or, with
+	/// pastTutorials, a copy of a new game whose save marks the park's tutorials done, for the jobs that come after them.</summary>
+	public GameRun(bool pastTutorials = true)
+	{
+		if (!pastTutorials) return;
+		lock (TemplateLock)
+		{
+			if (template == null)
+			{
+				var first = new GameRun(false);
+				first.Play("wait 10");
+				first.EditSave(save =>
+				{
+					save["Tutorial_initialParkComplete"] = "True";
+					foreach (string step in new[] { "Kitchen1", "Kitchen2", "Kitchen3", "Kitchen4", "Kitchen5", "Kitchen6", "Kitchen7", "LandExpansion1", "LandExpansion2" })
+						save["tutorialComplete_Tutorial_" + step] = "True";
+				});
+				template = first.DataDir;
+			}
+		}
+		foreach (string file in Directory.GetFiles(template, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(DataDir, Path.GetRelativePath(template, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+	}
+
+	static readonly object TemplateLock = new object();
+	static string template;
+
 	/// <summary>Runs the start with these commands (one a line) and returns everything it printed.</summary>
 	public string Play(params string[] commands) => Start("", commands);
 

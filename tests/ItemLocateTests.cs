@@ -11,7 +11,7 @@ public class ItemLocateTests
 		string[] s = game.Play("wait 30", "click Main Menu Button", "click HardCurrencySpendConfirm/On", "click MainMenu/MenuRoot/CloseButton",
 			"click Store Button", "wait 2", "click UI Root/Camera/uiCommon/StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "wait 1",
 			"click Confirm Button", "wait 71", "tapon Hot Dog Stand(Clone)", "wait 33",
-			"click (NPC) Vendor Vic", "wait 3", "click ItemTemplate(Clone)/FindButton", "wait 2", "screen",
+			"click (NPC) Vendor Johnny", "wait 3", "click ItemTemplate(Clone)/FindButton", "wait 2", "screen",
 			"click ItemLocateMenu/MenuRoot/PurchaseItem/BuyButton", "wait 1", "screen", "click PurchaseConfirm/MenuRoot/Yes", "wait 2", "screen")
 			.Split("== scene ParkScene");
 		Assert.Contains("ItemLocateMenu/MenuRoot/TitleText: Mustard Jar", s[1]);

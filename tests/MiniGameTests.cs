@@ -75,7 +75,7 @@ public class MiniGameTests
 		using var game = new GameRun();
 		game.Play("wait 30");
 		// The Prize Wheel, built (as the store would leave it), and the wheel's gun picked on an earlier play.
-		game.AddFinishedBuilding("bld-prize-wheel", "wheel-1", 5, -10);
+		game.AddFinishedBuilding("bld-prize-wheel", "wheel-1", 56, 74);
 		game.EditSave(save => save["MiniGame_Spin Game_activeGunId"] = "wpn-wheel-shotgun");
 
 		string output = game.Play("wait 30", "tapon Prize Wheel(Clone)", "screen", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",

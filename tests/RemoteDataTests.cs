@@ -7,7 +7,7 @@ public class RemoteDataTests
 	[Fact]
 	public void NewTagFetchesTheGameDataOnceAndSavesTheTag()
 	{
-		using var game = new GameRun();
+		using var game = new GameRun(false);
 		game.Play("wait 10"); // a new game: its defaults wipe the tag saved during the splash
 		string fetched = game.Play("wait 10"), again = game.Play("wait 10");
 

@@ -23,13 +23,13 @@ public class RoadsTests
 		Assert.Contains(Editor + "Delete Button/Label: Delete Tiles", laid);
 		Assert.Contains("uiEditMode/Anchor Bottom/Confirm Button/Label: Confirm", laid.Split("== scene").Last());
 		// Ends, straights and the corner take their turns from their neighbours.
-		Assert.Equal(new[] { "0,-6:1", "3,-6:1", "6,-6:1", "9,-6:0", "9,-3:2" }, Road(game));
+		Assert.Equal(new[] { "51,78:1", "54,78:1", "57,78:1", "60,78:0", "60,81:2" }, Road(game));
 
 		// After a restart the road is back; delete mode takes the last tile off, and a cancelled new road leaves nothing.
 		string again = game.Play("wait 20", "click Edit Mode Button", "click Edit Paths Button", "wait 1",
 			"click " + Editor + "Delete Button", "wait 1", "tapon path(Clone)[5]", "wait 1", "click " + Editor + "Confirm Button", "wait 1",
 			"click Edit Paths Button", "wait 1", "click " + Editor + "Confirm Button", "wait 1", "click Arrow3", "click " + Editor + "Cancel Button", "wait 1");
 		Assert.Contains("park loaded: 8 objects", again);
-		Assert.Equal(new[] { "0,-6:1", "3,-6:1", "6,-6:1", "9,-6:3" }, Road(game));
+		Assert.Equal(new[] { "51,78:1", "54,78:1", "57,78:1", "60,78:3" }, Road(game));
 	}
 }

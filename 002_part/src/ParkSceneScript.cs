@@ -372,9 +372,10 @@ public class ParkSceneScript : MonoBehaviour
 		else if (purchase)
 			LayoutScript.Ref.ConfirmPlacedDecoration(dec);
 		if (purchase) LayoutScript.Ref.ConfirmDecorationPurchase();
+		// Listeners read the confirmed decoration (currentEditDecoration) before it is let go.
+		if (OnEditConfirmed != null) OnEditConfirmed(obj);
 		CurrentEditObject = null;
 		currentEditDecoration = null;
-		if (OnEditConfirmed != null) OnEditConfirmed(obj);
 		MainControlScript.Save();
 		if (purchase) SetState(ParkSceneStates.Normal);
 	}

@@ -101,6 +101,8 @@ public class TasksMenuScript : MenuScript
 		tasksShown.Clear();
 		if (!ItemTemplate) return;
 		List<ViewableItem> tasks = GetTasks(Char.data.ID, true) ?? new List<ViewableItem>();
+		// The task asked for (by an objective or the item locator) leads the list.
+		tasks = tasks.OrderBy(task => task.ID != highlightTaskId).ToList();
 		ItemTemplate.SetActive(true);
 		foreach (ViewableItem task in tasks)
 		{

@@ -51,7 +51,7 @@ public class Tutorial : MonoBehaviour
 	{
 		get
 		{
-			return true;
+			return client[ keyPrefix + name ].Bool();
 		}
 		set
 		{
@@ -112,9 +112,7 @@ public class Tutorial : MonoBehaviour
 	{
 		get
 		{
-			// The setter still writes the stored flag and saves; SkipTutorials toggles from this
-			// getter's value.
-			return true;
+			return client[ "skipTutorials" ].Bool();
 		} 
 		set
 		{

@@ -64,14 +64,12 @@ public class UICamera : MonoBehaviour
 		Notify(go, "OnPress", true);
 	}
 
-	// Host entry: a tap on go, delivered as NGUI's camera does (press, release, click). False when it can't be delivered.
-	public static bool Click(GameObject go)
+	// Host entry: a tap on go, delivered as NGUI's camera does: the press in one frame, the release and click in the next.
+	public static void Click(GameObject go)
 	{
-		if (!Ready(go)) return false;
-		Press(go);
-		Notify(go, "OnPress", false);
-		Notify(go, "OnClick", null);
-		return true;
+		bool ready = false;
+		EngineHost.UiEvent(() => { if (ready = Ready(go)) Press(go); });
+		EngineHost.UiEvent(() => { if (ready) { Notify(go, "OnPress", false); Notify(go, "OnClick", null); } });
 	}
 
 	// Host entry: press on go, drag by delta screen pixels (moving a draggable panel it sits in), release; no click.

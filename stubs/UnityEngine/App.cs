@@ -158,7 +158,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		// One queued frame of input: the touches of that frame plus mouse and key changes.
-		internal class Frame { public Touch[] touches = new Touch[0]; public Vector3? mouse; public int? mouseDown, mouseUp; public KeyCode? keyDown, keyUp; }
+		internal class Frame { public Touch[] touches = new Touch[0]; public Vector3? mouse; public int? mouseDown, mouseUp; public KeyCode? keyDown, keyUp; public System.Action ui; }
 		internal static readonly Queue<Frame> queue = new Queue<Frame>();
 		static Touch[] cur = new Touch[0];
 		static readonly HashSet<int> mHeld = new HashSet<int>(), mDown = new HashSet<int>(), mUp = new HashSet<int>();
@@ -176,6 +176,7 @@ namespace UnityEngine
 			if (f.mouseUp.HasValue) { mUp.Add(f.mouseUp.Value); mHeld.Remove(f.mouseUp.Value); }
 			if (f.keyDown.HasValue) { kDown.Add(f.keyDown.Value); kHeld.Add(f.keyDown.Value); }
 			if (f.keyUp.HasValue) { kUp.Add(f.keyUp.Value); kHeld.Remove(f.keyUp.Value); }
+			f.ui?.Invoke();
 		}
 		public static bool touchSupported => true;
 		public static int touchCount => cur.Length;

@@ -131,6 +131,8 @@ namespace UnityEngine
 			}
 			Input.queue.Enqueue(new Input.Frame { touches = new[] { T(a2, TouchPhase.Ended, Vector2.zero, 0), T(b2, TouchPhase.Ended, Vector2.zero, 1) } });
 		}
+		// A UI event (an NGUI click) delivered inside the next frame, as NGUI's camera does in its Update.
+		public static void UiEvent(Action a) => Input.queue.Enqueue(new Input.Frame { ui = a });
 		public static void PressKey(KeyCode k)
 		{
 			Input.queue.Enqueue(new Input.Frame { keyDown = k });
