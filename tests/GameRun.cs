@@ -24,8 +24,9 @@ public sealed class GameRun : IDisposable
 				first.EditSave(save =>
 				{
 					save["Tutorial_initialParkComplete"] = "True";
-					foreach (string step in new[] { "Kitchen1", "Kitchen2", "Kitchen3", "Kitchen4", "Kitchen5", "Kitchen6", "Kitchen7", "LandExpansion1", "LandExpansion2" })
-						save["tutorialComplete_Tutorial_" + step] = "True";
+					foreach (string step in new[] { "_Kitchen1", "_Kitchen2", "_Kitchen3", "_Kitchen4", "_Kitchen5", "_Kitchen6", "_Kitchen7", "_LandExpansion1",
+						"_LandExpansion2", " Duck Shoot 1", " Duck Shoot 5", " Duck Shoot 7", " Duck Shoot 8", " Duck Shoot 9", " Duck Shoot 10" })
+						save["tutorialComplete_Tutorial" + step] = "True";
 				});
 				template = first.DataDir;
 			}

@@ -12,7 +12,7 @@ public class ItemLocateTests
 			"click Store Button", "wait 2", "click UI Root/Camera/uiCommon/StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "wait 1",
 			"click Confirm Button", "wait 71", "tapon Hot Dog Stand(Clone)", "wait 33",
 			"click (NPC) Vendor Johnny", "wait 3", "click ItemTemplate(Clone)/FindButton", "wait 2", "screen",
-			"click ItemLocateMenu/MenuRoot/PurchaseItem/BuyButton", "wait 1", "screen", "click PurchaseConfirm/MenuRoot/Yes", "wait 2", "screen")
+			"click ItemLocateMenu/MenuRoot/PurchaseItem/BuyButton", "wait 1", "screen", "click PurchaseConfirm/MenuRoot/ConfirmPurchase", "wait 2", "screen")
 			.Split("== scene ParkScene");
 		Assert.Contains("ItemLocateMenu/MenuRoot/TitleText: Mustard Jar", s[1]);
 		Assert.Contains("ItemLocateMenu/MenuRoot/PurchaseItem/Cost: 1", s[1]);

@@ -29,7 +29,7 @@ public class RoadsTests
 		string again = game.Play("wait 20", "click Edit Mode Button", "click Edit Paths Button", "wait 1",
 			"click " + Editor + "Delete Button", "wait 1", "tapon path(Clone)[5]", "wait 1", "click " + Editor + "Confirm Button", "wait 1",
 			"click Edit Paths Button", "wait 1", "click " + Editor + "Confirm Button", "wait 1", "click Arrow3", "click " + Editor + "Cancel Button", "wait 1");
-		Assert.Contains("park loaded: 8 objects", again);
+		Assert.Contains("park loaded: 10 objects", again);	// the new game's five and the road's five tiles
 		Assert.Equal(new[] { "51,78:1", "54,78:1", "57,78:1", "60,78:3" }, Road(game));
 	}
 }

@@ -63,4 +63,32 @@ public class TutorialTests
 		Assert.DoesNotContain(Step, again);
 		Assert.Contains("TopBar/Level/LevelLabel: 2", again);
 	}
+
+	// At level 4 the land-expansion tutorial accepts its quest, gives the plot's price once, points at the plot and at the
+	// purchase's YES; the land then clears on its timer and completes the quest.
+	[Fact]
+	public void TheLandExpansionTutorialComesAtLevelFourAndPaysForThePlotOnce()
+	{
+		using var game = new GameRun();
+		game.Play("wait 10");
+		game.EditSave(save =>
+		{
+			save.Remove("tutorialComplete_Tutorial_LandExpansion1");
+			save.Remove("tutorialComplete_Tutorial_LandExpansion2");
+			save["T Shirts"] = (int.Parse((string)save["T Shirts"]) + 3).ToString();	// level 4, as the save stores it
+		});
+
+		string[] s = game.Play("wait 20", "screen", "tapon Expansion(Clone)", "wait 2", "click ExpansionMenu/MenuRoot/BuyButton", "wait 2", "screen",
+			"click PurchaseConfirm/MenuRoot/ConfirmPurchase", "wait 310", "screen").Split("== scene ParkScene");
+		Assert.Contains(Step + "LandExpansion1/TextBox/Bubble/Label: Tap the land to clear it for your park.", s[1]);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 1000", s[1]);	// 500 and the plot's price
+		Assert.Contains("ExpansionMenu/MenuRoot/TitleText: North Meadow", s[2]);
+		Assert.Contains(Step + "LandExpansion2/", s[2]);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 500", s[3]);
+		Assert.DoesNotContain(Step, s[3]);
+		JsonObject save = game.Save();
+		Assert.Equal("1", (string)save["Quantity_exp-north-meadow"]);
+		Assert.Contains("\"questID\":\"db6fc1fa-8cc9-4df4-a171-1ee1686bfa3d\",\"State\":\"completed\"", (string)save["quests"]);
+		Assert.Equal("True", (string)save["tutorialComplete_Tutorial_LandExpansion1"]);
+	}
 }

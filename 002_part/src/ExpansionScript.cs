@@ -106,11 +106,18 @@ public class ExpansionScript : MonoBehaviour
 			if (park && park.NoticeMenu) park.NoticeMenu.SetMessage(type, 3f);
 			return false;
 		}
-		Client.SetString(FinishKey, InternetChecker.dateTimeNow.AddMinutes(data["Minutes to Complete"].Float()).Ticks.ToString());
 		Sound.Play(Sounds.Purchase);
+		StartClearing();
+		return true;
+	}
+
+	// The price is paid: the clearing timer starts.
+	public void StartClearing()
+	{
+		ParkSceneScript park = MainControlScript.parkSceneController;
+		Client.SetString(FinishKey, InternetChecker.dateTimeNow.AddMinutes(data["Minutes to Complete"].Float()).Ticks.ToString());
 		if (park && park.ExpansionMenu && park.ExpansionMenu.isOpen) park.ExpansionMenu.CloseButton();
 		MainControlScript.Save();
-		return true;
 	}
 
 	void Cleared()
