@@ -93,4 +93,30 @@ public class MiniGameTests
 		Assert.Equal("1303", (string)save["HandkerchiefID"]);	// 1253 + the 50 coins
 		Assert.NotNull(save["MiniGame_NextPlayTime_mg-spin-wheel"]);
 	}
+
+	[Fact]
+	public void TheDuckShootTutorialRunsOnTheFirstPlayOnly()
+	{
+		using var game = new GameRun();
+		game.Play("wait 30");
+		game.EditSave(save => { foreach (int n in new[] { 1, 5, 7, 8, 9, 10 }) save.Remove("tutorialComplete_Tutorial Duck Shoot " + n); });
+
+		// START, a missed shot, a tap, the boost given; at the results a tap, the crate, a tap, Collect and Continue.
+		string first = game.Play("wait 30", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10", "screen",
+			"click StartHunt", "wait 1", "click FireWeapon", "wait 3", "screen", "tap 5 715", "wait 2", "screen", "click Explosion", "wait 95",
+			"tap 5 715", "wait 6", "click prizeCrate1", "wait 2", "tap 5 715", "click Results Button", "click Results Button", "wait 10");
+		Assert.Contains("Tutorial Duck Shoot 1/TextBox/Bubble/Label: Tap START to begin the hunt.", first);
+		Assert.Contains("Tutorial Duck Shoot 5/TextBox/Bubble/Label: Missed!", first);
+		Assert.Contains("Tutorial Duck Shoot 7/TextBox/Bubble/Label: Here is a free Explosion boost.", first);
+		JsonObject done = game.Save();
+		foreach (int n in new[] { 1, 5, 7, 8, 9, 10 })
+			Assert.Equal("True", (string)done["tutorialComplete_Tutorial Duck Shoot " + n]);
+
+		// The next play (the cooldown over) shows no step.
+		game.EditSave(save => save.Remove("MiniGame_NextPlayTime_mg-duck-shoot"));
+		string second = game.Play("wait 30", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10", "screen",
+			"click StartHunt", "wait 1", "click FireWeapon", "wait 3", "screen");
+		Assert.Contains("ChangeState from weaponSelect to play", second);
+		Assert.DoesNotContain("Tutorial Duck Shoot", second);
+	}
 }
