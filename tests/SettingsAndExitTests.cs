@@ -29,8 +29,10 @@ public class SettingsAndExitTests
 		Assert.Matches(@"notification (\d+) at .*: .*Building Hot Dog Stand is ready![\s\S]*cancel notification \1", output);
 
 		output = game.Play("wait 30", "click Main Menu Button", "screen", "click PushNotifications/Off", "click HardCurrencySpendConfirm/On",
-			"click MainMenu/MenuRoot/CloseButton", "key M", "wait 1", "pause", "resume");
+			"click MainMenu/MenuRoot/CloseButton", "key M", "wait 1", "pause", "resume", "click Main Menu Button", "click ButtonHelp", "wait 1", "screen");
 		Assert.Contains("[menu] MainMenu open", output);
+		Assert.Contains("[menu] HelpMenu open", output);
+		Assert.DoesNotContain("HelpMenu/MenuRoot/SettingText", output);	// the settings hint is the tutorial's
 		Assert.DoesNotContain("misses you!", output);
 		string save = File.ReadAllText(game.SaveFile);
 		Assert.Contains("\"Options_PushNotifications\": \"False\"", save);
