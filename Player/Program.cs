@@ -84,11 +84,9 @@ public static class Program
 		return true;
 	}
 
-	/// <summary>What the screen would show: the open menus and the texts of the active labels.</summary>
 	// Where a scene object shows on the screen: a point of it that nothing (a passer-by) stands in front of.
 	static Vector3 ShowsAt(GameObject seen)
 	{
-		Vector3 point = Camera.main.WorldToScreenPoint(seen.transform.position);
 		if (seen.GetComponent<Collider>() is Collider shape)
 		{
 			Bounds box = shape.bounds; Vector3 e = box.extents * 0.5f;
@@ -96,13 +94,11 @@ public static class Program
 				box.center + new Vector3(e.x, 0, 0), box.center - new Vector3(0, 0, e.z), box.center + new Vector3(0, 0, e.z) })
 			{
 				Vector3 at = Camera.main.WorldToScreenPoint(p);
-				// The first thing the touch meets in the park (not the UI, which sits under its own camera).
-				RaycastHit first = Physics.RaycastAll(Camera.main.ScreenPointToRay(at)).OrderBy(h => h.distance)
-					.FirstOrDefault(h => NGUITools.FindInParents<Camera>(h.collider.gameObject) is not Camera c || c == Camera.main);
-				if (first.collider != null && Within(first.transform, seen.transform)) return at;
+				GameObject first = UICamera.TouchedObject(Camera.main, at);
+				if (first != null && Within(first.transform, seen.transform)) return at;
 			}
 		}
-		return point;
+		return Camera.main.WorldToScreenPoint(seen.transform.position);
 	}
 
 	static bool Within(Transform part, Transform whole)
@@ -111,6 +107,7 @@ public static class Program
 		return false;
 	}
 
+	/// <summary>What the screen would show: the open menus and the texts of the active labels.</summary>
 	public static string Screen()
 	{
 		var text = new System.Text.StringBuilder();

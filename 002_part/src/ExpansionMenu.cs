@@ -20,12 +20,7 @@ public class ExpansionMenu : MenuScript
 	void BuyButton()
 	{
 		ExpansionScript plot = ExpansionScript.selected;
-		if (plot == null || plot.data == null) return;
-		if (!plot.ConnectedToUnlockedArea())
-		{
-			MainControlScript.parkSceneController.NoticeMenu.SetMessage("Clear the land next to it first", 3f);
-			return;
-		}
+		if (plot == null || plot.data == null || !plot.CanBeCleared()) return;
 		PurchaseConfirmMenu.Ref.OpenMenu(plot.data.Properties, paid => { if (paid) plot.StartClearing(); }, 1, false);
 	}
 }

@@ -91,15 +91,20 @@ public class ExpansionScript : MonoBehaviour
 			option => { if (option == "Yes") Purchase(); }, "Yes", "No");
 	}
 
+	// Only land that borders the park can be cleared; otherwise the player is told so.
+	public bool CanBeCleared()
+	{
+		if (ConnectedToUnlockedArea()) return true;
+		ParkSceneScript park = MainControlScript.parkSceneController;
+		if (park && park.NoticeMenu) park.NoticeMenu.SetMessage("Clear the land next to it first", 3f);
+		return false;
+	}
+
 	// Pays for clearing and starts the timer.
 	public bool Purchase()
 	{
 		ParkSceneScript park = MainControlScript.parkSceneController;
-		if (!ConnectedToUnlockedArea())
-		{
-			if (park && park.NoticeMenu) park.NoticeMenu.SetMessage("Clear the land next to it first", 3f);
-			return false;
-		}
+		if (!CanBeCleared()) return false;
 		MainControlScript.CurrencyTypes type = ToolHelper.GetCurrencyType(data);
 		if (!MainControlScript.Instance.AdjustCurrency(-ToolHelper.GetItemCost(data, 1), type))
 		{

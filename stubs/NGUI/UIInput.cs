@@ -25,8 +25,7 @@ public class UICamera : MonoBehaviour
 			lastTouchPosition = t.position;
 			if (t.phase == TouchPhase.Began)
 			{
-				GameObject hit = Physics.RaycastAll(cam.ScreenPointToRay(t.position), cam.farClipPlane, cam.cullingMask & eventReceiverMask)
-					.Select(h => h.collider.gameObject).FirstOrDefault(g => { var c = NGUITools.FindInParents<Camera>(g); return c == null || c == cam; });
+				GameObject hit = TouchedObject(cam, t.position, eventReceiverMask);
 				touches[t.fingerId] = (hit, t.position, false);
 				Notify(hit, "OnPress", true);
 			}
@@ -41,6 +40,11 @@ public class UICamera : MonoBehaviour
 			}
 		}
 	}
+
+	// What a touch at this screen point meets through cam: the nearest collider, skipping those held under another camera.
+	public static GameObject TouchedObject(Camera cam, Vector2 position, int mask = -1) =>
+		Physics.RaycastAll(cam.ScreenPointToRay(position), cam.farClipPlane, cam.cullingMask & mask)
+			.Select(h => h.collider.gameObject).FirstOrDefault(g => { var c = NGUITools.FindInParents<Camera>(g); return c == null || c == cam; });
 
 	// Input is off when the scene has UI cameras and none of them takes mouse or touch.
 	static bool Ready(GameObject go)
