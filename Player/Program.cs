@@ -78,7 +78,7 @@ public static class Program
 			case "resume": EngineHost.Pause(false); EngineHost.Run(0.5f); break;
 			case "server": if (rest == "stop") LocalServer.Stop(); else LocalServer.Start(); break;
 			case "screen": Console.Write(Screen()); break;
-			case "quit": return false;
+			case "quit": EngineHost.Pause(true); EngineHost.Step(); return false;	// a phone sends an app to the background (the game saves in its next frame) before closing it
 			default: Console.WriteLine("! unknown command " + word[0]); break;
 		}
 		return true;

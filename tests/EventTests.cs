@@ -100,17 +100,19 @@ public class EventTests
 		using var game = new GameRun();
 		string save = NewGameAtLevel(game, 4);
 
+		// The round starts and the game is closed before the first tap: it comes back whole.
 		string play = game.Play("wait 70", "click " + EventMenu + "/CloseButton", "wait 2", "screen",
-			"click " + MicroMenu + "/CloseButton", "wait 8",
-			"tapon Swarmer(Clone)", "wait 5", "tapon Swarmer(Clone)", "wait 5", "pause", "wait 1");
+			"click " + MicroMenu + "/CloseButton", "wait 8");
 		Assert.Contains("MicroEventStartMenu/MenuRoot/TitleText: Gophers!", play);
+		Assert.Contains("\"MicroEventData_mev-gopher-swarm_remainingZombies\": \"5\"", File.ReadAllText(save));
+		play = game.Play("wait 15", "tapon Swarmer(Clone)", "wait 5", "tapon Swarmer(Clone)", "wait 5");
 		Assert.Contains("SPAWN MICRO SWARM !!! num=5", play);
 		Assert.Equal(2, Regex.Matches(play, "small reward Given").Count);
 		string saved = File.ReadAllText(save);
 		Assert.Contains("\"MicroEventData_mev-gopher-swarm_active\": \"True\"", saved);
 		Assert.Contains("\"MicroEventData_mev-gopher-swarm_remainingZombies\": \"3\"", saved);
 
-		string again = game.Play("wait 15", "screen", "tapon Swarmer(Clone)", "wait 5", "tapon Swarmer(Clone)", "wait 5", "tapon Swarmer(Clone)", "wait 5", "screen", "pause", "wait 1");
+		string again = game.Play("wait 15", "screen", "tapon Swarmer(Clone)", "wait 5", "tapon Swarmer(Clone)", "wait 5", "tapon Swarmer(Clone)", "wait 5", "screen");
 		Assert.Contains("remain uncollected=3", again);
 		Assert.Contains("WINNER", again);
 		int[] hard = Hard(again);

@@ -25,8 +25,8 @@ public class OnlineFeaturesTests
 	{
 		// The pricing stand-in reads <program folder>/Resources/RemoteData/pricing.json.
 		string pricing = Path.Combine(System.AppContext.BaseDirectory, "Resources", "RemoteData", "pricing.json");
-		File.WriteAllText(pricing, "[{\"Name\":\"Park Bench\",\"Price2\":15,\"Currency1\":\"\",\"Currency2\":\"\",\"IsOnDiscount\":true,\"Discount\":\"25% OFF\",\"IsHotSelling\":true},"
-			+ "{\"Name\":\"Flower Bed\",\"Price2\":35,\"Currency1\":\"\",\"Currency2\":\"\",\"IsOnSale\":false}]");
+		File.WriteAllText(pricing, "[{\"Name\":\"Park Bench\",\"Price2\":15,\"IsOnDiscount\":true,\"Discount\":\"25% OFF\",\"IsHotSelling\":true},"
+			+ "{\"Name\":\"Flower Bed\",\"Price2\":35,\"IsOnSale\":false},{\"Name\":\"Fountain\",\"Price2\":5000,\"IsOnDiscount\":true}]");	// records need not name every field
 		try
 		{
 			using var game = new GameRun();
@@ -35,6 +35,7 @@ public class OnlineFeaturesTests
 			string store = output.Substring(output.LastIndexOf("CategoryText: Decorations"));
 			Assert.Contains("ItemTemplate/NameText: Park Bench\nUI Root/Camera/uiCommon/StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate/Sales Icons/Sticker-Hot: HOT", store);
 			Assert.Contains("Sticker-Discount/Discount Value: 25% OFF", store);
+			Assert.Matches(@"NameText: Fountain\n(.*\n)*?.*Sticker-Discount/Discount Value: Discounted", store);
 			Assert.Contains("HasCost/CostText: 15\n", store);
 			Assert.DoesNotContain("Flower Bed", store);
 		}

@@ -90,6 +90,7 @@ public class zombieEventManager : MicroEventBase
 
         remainingZombies = numCreatures;
         collectedZombies = 0;
+        SaveAllMicroEventData();
 
         if (creatureData == null){
             Debug.LogError("cant start micro swarm...  ViewableItem 'creatureData' is null");

@@ -142,12 +142,12 @@ namespace RGPlugins.PricingTool
 		public string Name { get; set; }
 		public int Price1 { get; set; } = -1;
 		public int Price2 { get; set; } = -1;
-		public string Currency1 { get; set; }
-		public string Currency2 { get; set; }
+		public string Currency1 { get; set; } = "";
+		public string Currency2 { get; set; } = "";
 		public int Order { get; set; }
 		public bool IsOnSale { get; set; } = true;
 		public bool IsOnDiscount { get; set; }
-		public string Discount { get; set; }
+		public string Discount { get; set; } = "";
 		public bool IsHotSelling { get; set; }
 		public bool IsNewItem { get; set; }
 	}
