@@ -107,7 +107,7 @@ public static class Program
 		return false;
 	}
 
-	/// <summary>What the screen would show: the open menus and the texts of the active labels.</summary>
+	/// <summary>What the screen would show: the open menus, the texts of the active labels and the IMGUI buttons and labels.</summary>
 	public static string Screen()
 	{
 		var text = new System.Text.StringBuilder();
@@ -124,6 +124,9 @@ public static class Program
 				if (mesh.enabled && !string.IsNullOrEmpty(mesh.text))
 					text.AppendLine(Path(go) + ": " + mesh.text.Replace("\n", " / "));
 		}
+		// The IMGUI panel's buttons and labels, each with the point of the screen (from the bottom left, as `tap` takes it) at its middle.
+		foreach (var (kind, label, at) in EngineHost.GuiShown)
+			text.AppendLine($"[{kind}] {label.Replace("\n", " / ")} at {at.center.x:0} {UnityEngine.Screen.height - at.center.y:0}");
 		return text.ToString();
 	}
 

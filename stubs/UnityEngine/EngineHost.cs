@@ -17,6 +17,7 @@
 //   EngineHost.TwoFinger(...)         two touches moving from their start to their end points (pinch / two-finger drag)
 //   EngineHost.PressKey(KeyCode.Escape)  GetKeyDown on the next frame, GetKeyUp on the one after
 //   EngineHost.InputPending           queued input frames not yet played
+//   EngineHost.GuiShown               the IMGUI buttons and labels the last frame's OnGUI pass drew: kind, text, rect (GUI's origin, top left)
 //   EngineHost.ResourcesPath          the Resources folder (default <program dir>/Resources)
 //   EngineHost.LogWriter / Errors     where Debug.Log* lines go (default stdout) / every error and exception logged since Boot
 //   EngineHost.InternetReachable      what Application.internetReachability reports (default true)
@@ -139,5 +140,6 @@ namespace UnityEngine
 			Input.queue.Enqueue(new Input.Frame { keyUp = k });
 		}
 		public static int InputPending => Input.queue.Count;
+		public static IEnumerable<(string kind, string text, Rect at)> GuiShown => GUI.shown;
 	}
 }

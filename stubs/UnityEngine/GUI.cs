@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine (not the real engine): immediate-mode GUI, GUI elements, Gizmos and Handheld — they keep state and draw nothing.
+// Stand-in for the Unity engine (not the real engine): immediate-mode GUI, GUI elements, Gizmos and Handheld — they keep state and draw nothing;
+// IMGUI buttons answer the mouse (and the touches mirrored on it) as Unity's do, and its buttons and labels are listed for the start's `screen`.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,25 +44,44 @@ namespace UnityEngine
 	{
 		public static Event current { get; } = new Event();
 		public EventType type = EventType.Repaint; public int button; public char character;
-		public bool control, command;
+		public bool control, command; public Vector2 mousePosition;
 		public void Use() { type = EventType.Used; }
 	}
 	public delegate void WindowFunction(int id);
-	// IMGUI draws nothing: buttons are never pressed; fields hand their value back unchanged.
+	// IMGUI draws nothing: one OnGUI pass a frame gets that frame's mouse press or release (GUI's origin is the top left); the button
+	// the press lands in takes it (the first drawn, as hotControl), and answers true on the release inside it; fields hand their value back unchanged.
 	public static class GUI
 	{
+		internal static readonly List<(string kind, string text, Rect at)> shown = new List<(string, string, Rect)>();
+		static Rect? hot; static Vector2 offset; static Rect clip;
+		internal static void BeginPass()
+		{
+			shown.Clear(); offset = Vector2.zero; clip = new Rect(0, 0, Screen.width, Screen.height);
+			Event.current.type = Input.GetMouseButtonDown(0) ? EventType.MouseDown : Input.GetMouseButtonUp(0) ? EventType.MouseUp : EventType.Repaint;
+			Event.current.mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+		}
+		// Where a control shows (inside a scroll view: moved by it); listed when its top left is in sight.
+		static Rect Place(Rect r, string kind, string t) { r.position += offset; if (clip.Contains(r.position)) shown.Add((kind, t, r)); return r; }
 		public static GUISkin skin { get; set; } = ScriptableObject.CreateInstance<GUISkin>();
 		public static Color color { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
 		public static bool changed { get; set; }
 		public static int depth { get; set; }
-		public static void Label(Rect r, string t) { } public static void Label(Rect r, string t, GUIStyle s) { } public static void Label(Rect r, Texture t) { } public static void Label(Rect r, GUIContent c) { } public static void Label(Rect r, GUIContent c, GUIStyle s) { } public static void Label(Rect r, Texture t, GUIStyle s) { }
+		public static void Label(Rect r, string t) { } public static void Label(Rect r, string t, GUIStyle s) => Place(r, "label", t); public static void Label(Rect r, Texture t) { } public static void Label(Rect r, GUIContent c) { } public static void Label(Rect r, GUIContent c, GUIStyle s) { } public static void Label(Rect r, Texture t, GUIStyle s) { }
 		public static void Box(Rect r, string t) { } public static void Box(Rect r, string t, GUIStyle s) { } public static void Box(Rect r, Texture t) { } public static void Box(Rect r, GUIContent c) { } public static void Box(Rect r, GUIContent c, GUIStyle s) { } public static void Box(Rect r, Texture t, GUIStyle s) { }
-		public static bool Button(Rect r, string t) => false; public static bool Button(Rect r, string t, GUIStyle s) => false; public static bool Button(Rect r, Texture t) => false; public static bool Button(Rect r, Texture t, GUIStyle s) => false; public static bool Button(Rect r, GUIContent c) => false; public static bool Button(Rect r, GUIContent c, GUIStyle s) => false;
+		public static bool Button(Rect r, string t) => false;
+		public static bool Button(Rect r, string t, GUIStyle s)
+		{
+			r = Place(r, "button", t); var e = Event.current;
+			if (e.type == EventType.MouseDown && r.Contains(e.mousePosition) && clip.Contains(e.mousePosition)) { hot = r; e.Use(); }
+			else if (e.type == EventType.MouseUp && hot == r) { hot = null; e.Use(); return r.Contains(e.mousePosition); }
+			return false;
+		}
+		public static bool Button(Rect r, Texture t) => false; public static bool Button(Rect r, Texture t, GUIStyle s) => false; public static bool Button(Rect r, GUIContent c) => false; public static bool Button(Rect r, GUIContent c, GUIStyle s) => false;
 		public static string TextField(Rect r, string t, GUIStyle s) => t;
 		public static void DrawTexture(Rect r, Texture t, ScaleMode m) { }
-		public static Vector2 BeginScrollView(Rect r, Vector2 p, Rect v, GUIStyle hs, GUIStyle vs) => p;
-		public static void EndScrollView() { }
+		public static Vector2 BeginScrollView(Rect r, Vector2 p, Rect v, GUIStyle hs, GUIStyle vs) { offset = r.position - p; clip = r; return p; }
+		public static void EndScrollView() { offset = Vector2.zero; clip = new Rect(0, 0, Screen.width, Screen.height); }
 		public static Rect Window(int id, Rect r, WindowFunction f, string t) => r; public static Rect Window(int id, Rect r, WindowFunction f, string t, GUIStyle s) => r;
 	}
 	public class GUILayoutOption { }

@@ -381,6 +381,8 @@ namespace UnityEngine
 				Coroutines.Run(0);
 				foreach (var b in behaviours.ToArray()) if (b.started && b is MonoBehaviour && b.isActiveAndEnabled) Messages.Call(b, "LateUpdate");
 				AudioSource.Tick();
+				GUI.BeginPass();
+				foreach (var b in behaviours.ToArray()) if (b.started && b is MonoBehaviour && b.isActiveAndEnabled) Messages.Call(b, "OnGUI");
 				Coroutines.Run(2);
 				foreach (var d in toDestroy.Where(x => x.at <= Time.time).ToList()) { toDestroy.Remove(d); DestroyNow(d.o); }
 				toDestroy.RemoveAll(x => !Object.Alive(x.o));
