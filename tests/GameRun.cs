@@ -31,11 +31,31 @@ public sealed class GameRun : IDisposable
 				template = first.DataDir;
 			}
 		}
-		foreach (string file in Directory.GetFiles(template, "*", SearchOption.AllDirectories))
+		Copy(template, DataDir);
+	}
+
+	static void Copy(string folder, string to)
+	{
+		foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
 		{
-			string copy = Path.Combine(DataDir, Path.GetRelativePath(template, file));
+			string copy = Path.Combine(to, Path.GetRelativePath(folder, file));
 			Directory.CreateDirectory(Path.GetDirectoryName(copy));
 			File.Copy(file, copy);
+		}
+	}
+
+	/// <summary>The folder the start runs from: the tests' build, or a developer's copy of it (ChangeViews).</summary>
+	public string ProgramDir { get; private set; } = AppContext.BaseDirectory;
+
+	/// <summary>From now on runs a copy of the build whose views have these lines changed, as a developer sets a view's fields.</summary>
+	public void ChangeViews(params (string view, string line, string changed)[] changes)
+	{
+		ProgramDir = DataDir + "-build";
+		Copy(AppContext.BaseDirectory, ProgramDir);
+		foreach (var (view, line, changed) in changes)
+		{
+			string path = Path.Combine(ProgramDir, "Resources", view);
+			File.WriteAllText(path, File.ReadAllText(path).Replace(line, changed));
 		}
 	}
 
@@ -48,10 +68,10 @@ public sealed class GameRun : IDisposable
 	/// <summary>The same, with the start's arguments (e.g. --offline).</summary>
 	public string Start(string arguments, params string[] commands)
 	{
-		var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll") + " " + arguments)
+		var start = new ProcessStartInfo("dotnet", Path.Combine(ProgramDir, "Player.dll") + " " + arguments)
 		{
 			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-			WorkingDirectory = AppContext.BaseDirectory,
+			WorkingDirectory = ProgramDir,
 		};
 		start.Environment["PLAYER_DATA_DIR"] = DataDir;
 		using Process player = Process.Start(start);
@@ -93,5 +113,6 @@ public sealed class GameRun : IDisposable
 	public void Dispose()
 	{
 		if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);
+		if (ProgramDir != AppContext.BaseDirectory) Directory.Delete(ProgramDir, true);
 	}
 }
