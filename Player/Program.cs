@@ -69,8 +69,15 @@ public static class Program
 				Vector3 a = ShowsAt(from), grip = Vector3.zero;
 				// The finger holds the object where the touch meets it, so it ends where that grip puts the object on the other one.
 				if (to != null && from.GetComponent<Collider>() is Collider body && body.Raycast(Camera.main.ScreenPointToRay(a), out RaycastHit hit, float.MaxValue)) { grip = from.transform.position - hit.point; }
-				Vector3 b = to != null ? Camera.main.WorldToScreenPoint(to.transform.position - grip)
-					: a + new Vector3(float.Parse(ends[1].Split(' ')[0], CultureInfo.InvariantCulture), float.Parse(ends[1].Split(' ')[1], CultureInfo.InvariantCulture), 0f);
+				// Toward another, the finger looks each frame where that shows (it may move, or the drag turn the view); the drag's ten
+				// frames end the command's half second, so the next command finds it standing there.
+				if (to != null)
+				{
+					EngineHost.Run(0.5f - 10 * EngineHost.FrameTime);
+					EngineHost.DragUntil(a.x, a.y, () => (Vector2)(Camera.main.WorldToScreenPoint(to.transform.position - grip) - Seen(from, from.transform.position - grip)));
+					break;
+				}
+				Vector3 b = a + new Vector3(float.Parse(ends[1].Split(' ')[0], CultureInfo.InvariantCulture), float.Parse(ends[1].Split(' ')[1], CultureInfo.InvariantCulture), 0f);
 				EngineHost.Drag(a.x, a.y, b.x, b.y); EngineHost.Run(0.5f);
 				break;
 			case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); EngineHost.Run(0.5f); break;
@@ -98,7 +105,13 @@ public static class Program
 				if (first != null && Within(first.transform, seen.transform)) return at;
 			}
 		}
-		return Camera.main.WorldToScreenPoint(seen.transform.position);
+		return Seen(seen, seen.transform.position);
+	}
+
+	// Where a point of a scene object shows: through the camera holding it (a HUD piece), else the main camera.
+	static Vector3 Seen(GameObject go, Vector3 point)
+	{
+		return (NGUITools.FindInParents<Camera>(go) ?? Camera.main).WorldToScreenPoint(point);
 	}
 
 	static bool Within(Transform part, Transform whole)

@@ -119,4 +119,16 @@ public class MiniGameTests
 		Assert.Contains("ChangeState from weaponSelect to play", second);
 		Assert.DoesNotContain("Tutorial Duck Shoot", second);
 	}
+
+	[Fact]
+	public void AVarmintAimedAtByADragIsHitAndScoresItsKill()
+	{
+		using var game = new GameRun();
+		// The first varmint pops up or runs in from a side; the drag turns the view until the crosshair stands on it.
+		string output = game.Play("wait 30", "tapon Varmint Range(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
+			"click StartHunt", "wait 2.5", "dragon Crosshair -> Beaver(Clone)", "click FireWeapon", "wait 1", "screen");
+		Assert.Contains("Beaver(Clone) OnGotShot()", output);
+		Assert.Contains("Hunting UI/ScoreLabel: 100", output);	// the Beaver's killScore, no streak yet
+		Assert.DoesNotContain("Exception", output);
+	}
 }

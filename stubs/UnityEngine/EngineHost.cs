@@ -14,6 +14,7 @@
 //   EngineHost.Touch(x, y)            a tap at screen pixels (origin bottom-left): touch Began + mouse button 0 down on the next frame,
 //                                     Ended + mouse up on the frame after
 //   EngineHost.Drag(x1, y1, x2, y2)   Began at 1, Moved over several frames, Ended at 2 (mouse button 0 mirrored)
+//   EngineHost.DragUntil(x, y, left)  a drag played at once (ten frames) that asks left() each frame how far it still has to go
 //   EngineHost.TwoFinger(...)         two touches moving from their start to their end points (pinch / two-finger drag)
 //   EngineHost.PressKey(KeyCode.Escape)  GetKeyDown on the next frame, GetKeyUp on the one after
 //   EngineHost.InputPending           queued input frames not yet played
@@ -119,6 +120,15 @@ namespace UnityEngine
 			Enqueue(new[] { T(a, TouchPhase.Began, Vector2.zero) }, a, 0, null);
 			for (int i = 1; i <= moveFrames; i++) { var p = Vector2.Lerp(a, b, i / (float)moveFrames); Enqueue(new[] { T(p, TouchPhase.Moved, p - last) }, p, null, null); last = p; }
 			Enqueue(new[] { T(b, TouchPhase.Ended, Vector2.zero) }, b, null, 0);
+		}
+		// Began at (x, y); each of the moves goes its share of what left() says is still to go (in pixels: the end may move, or
+		// the drag turn the view); Ended where the last move put it.
+		public static void DragUntil(float x, float y, Func<Vector2> left, int moveFrames = 8)
+		{
+			Vector2 p = new Vector2(x, y), d;
+			Enqueue(new[] { T(p, TouchPhase.Began, Vector2.zero) }, p, 0, null); Step();
+			for (int i = moveFrames; i > 0; i--) { d = left() / i; p += d; Enqueue(new[] { T(p, TouchPhase.Moved, d) }, p, null, null); Step(); }
+			Enqueue(new[] { T(p, TouchPhase.Ended, Vector2.zero) }, p, null, 0); Step();
 		}
 		public static void TwoFinger(float ax1, float ay1, float bx1, float by1, float ax2, float ay2, float bx2, float by2, int moveFrames = 8)
 		{
