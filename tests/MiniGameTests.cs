@@ -131,4 +131,22 @@ public class MiniGameTests
 		Assert.Contains("Hunting UI/ScoreLabel: 100", output);	// the Beaver's killScore, no streak yet
 		Assert.DoesNotContain("Exception", output);
 	}
+
+	[Fact]
+	public void CompleteNowAfterARoundChargesAndUnlocksPlay()
+	{
+		using var game = new GameRun();
+		// The speed-up menu opened and closed before the round (the ranger station's income timer), then a round lost.
+		string output = game.Play("wait 30", "tapon Ranger Station(Clone)", "wait 2", "tapon Ranger Station(Clone)", "wait 2",
+			"click ConcessionMenu/MenuRoot/ButtonSpeedUp", "wait 1", "screen", "click TimerSpeedUpMenu/MenuRoot/CloseButton", "wait 1",
+			"tapon Varmint Range(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10", "click StartHunt", "wait 95",
+			"click Results Button", "click Results Button", "wait 10", "tapon Varmint Range(Clone)", "wait 1", "screen",
+			"click LoadMiniGameMenu/MenuRoot/uiLocked/ButtonCompleteNow", "wait 1", "screen");
+		string[] screens = output.Split("== scene");
+		Assert.Contains("[menu] TimerSpeedUpMenu open", screens[1]);
+		Assert.Contains("uiLocked/ButtonCompleteNow/Cost: 5", screens[^2]);
+		Assert.Contains("HardCurrency/CurrencyAmount: 5", screens[^1]);	// 10 gems, less the 5
+		Assert.Contains("LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm/Label: Play", screens[^1]);
+		Assert.DoesNotContain("no view named", output);
+	}
 }

@@ -45,6 +45,13 @@ public class Popup : MonoBehaviour
 
 	void Awake()
 	{
+		// A Popup kept over a scene load (MiniGameManager.StartMiniGame) hands its views to the scene's new one, as the menus
+		// keep their first copy (later copies destroy themselves).
+		if (_ref != null && _ref != this)
+		{
+			while (_ref.transform.childCount > 0) _ref.transform.GetChild(0).parent = transform;
+			Destroy(_ref.gameObject);
+		}
 		_ref = this;
 	}
 
