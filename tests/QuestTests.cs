@@ -18,9 +18,10 @@ public class QuestTests
 		string run = game.Play(
 			"wait 10", "screen", "click (NPC) Ranger Rose", "wait 2", "screen", "wait 25", "screen",
 			"click (NPC) Ranger Rose", "wait 1", "click Task Patrol the Trails/uiUnLocked/StartButton", "wait 70",
-			"click (NPC) Ranger Rose", "wait 3", "screen",
+			"click (NPC) Ranger Rose", "wait 3", "screen", "click QuestMenu/MenuRoot/CloseButton",
 			"click Store Button", "wait 2", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "wait 2", "click Confirm Button",
-			"wait 90", "tapon Hot Dog Stand(Clone)", "wait 3", "screen", "wait 30");
+			"wait 90", "tapon Hot Dog Stand(Clone)", "wait 3", "screen",
+			"click QuestCompletedMenu/MenuRoot/CloseButton", "wait 1", "screen", "wait 30");
 		string[] screens = run.Split("== scene ParkScene").Skip(1).ToArray();
 		Assert.Contains("(NPC) Ranger Rose/UiRoot/exclamation: !", screens[0]);	// her quest marker
 		Assert.Contains("SpeechBubbleText: Welcome to the park!", screens[1]);
@@ -33,6 +34,7 @@ public class QuestTests
 		Assert.Contains("completed the quest \"Settling In\"", screens[4]);
 		Assert.Contains("SoftCurrencyGroup/SoftCurrencyReward: 50", screens[4]);
 		Assert.Contains("XpGroup/XpReward: 20", screens[4]);
+		Assert.DoesNotContain("QuestCompletedMenu", screens[5]);	// its button closes it
 		string quests = game.Save()["quests"].ToString();
 		Assert.Contains("\"questID\":\"qst-settling-in\",\"State\":\"completed\"", quests);
 
