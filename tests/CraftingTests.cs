@@ -57,7 +57,8 @@ public class CraftingTests
 		string output = game.Play(Concat(KitchenWithIngredients,
 			"click Camp Burger/uiStateNotStarted/SubmitButton", "wait 2", "click Camp Burger/uiStateCraftInProgress/ButtonSpeedUp", "wait 1",
 			"click " + SpeedUpItems + "ItemTemplate[2]/PurchaseButton", "wait 1", "click " + SpeedUpItems + "ItemTemplate[2]/PurchaseButton", "wait 1",
-			"click TimerSpeedUpMenu/MenuRoot/CloseButton", "wait 1", "click Camp Burger/uiStateCraftInProgress/ButtonCompleteNow", "wait 1", "screen"));
+			"click TimerSpeedUpMenu/MenuRoot/CloseButton", "wait 1", "click Camp Burger/uiStateCraftInProgress/ButtonCompleteNow", "wait 1", "screen",
+			"click StoreMenu/MenuRoot/CloseButton", "tapon Camp Kitchen(Clone)", "wait 2", "screen"));
 		Assert.Contains("HardCurrency/CurrencyAmount: 0", output);
 		Assert.Contains("NoticeMenu/MenuRoot/Message: You don't have enough Gems to buy this", output);
 		Assert.Contains("StoreMenu/MenuRoot/CategoryText: Currency", output);

@@ -31,7 +31,7 @@ public class EventTests
 
 		string play = game.Play("wait 15", "screen",
 			"click " + EventMenu + "/uiIntro/IntroPanel1/NextButton", "click " + EventMenu + "/uiIntro/IntroPanel2/StartEventButton",
-			"click Event Location/Button", "wait 1",
+			"screen", "click QuestMenu/MenuRoot/CloseButton", "click Event Location/Button", "wait 1",
 			"click " + EventMenu + "/uiMain/Event Forward Button", "wait 1",
 			"click " + EventMenu + "/uiMain/Event Forward Button", "wait 1",
 			"click " + EventMenu + "/uiMain/Event Forward Button", "wait 1", "screen",

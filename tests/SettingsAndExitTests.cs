@@ -9,14 +9,20 @@ public class SettingsAndExitTests
 	public void EscapeAsksToExitNoOrASecondEscapeClosesItYesQuits()
 	{
 		using var game = new GameRun();
-		string[] screens = game.Play("wait 30", "key Escape", "screen", "click Options/Option Template[2]", "screen",
+		// Escape over the main menu's About goes back to its Options and asks nothing; a second Escape closes the menu.
+		string[] screens = game.Play("wait 30", "click Main Menu Button", "click ButtonAbout", "key Escape", "screen", "key Escape",
+			"key Escape", "screen", "click Options/Option Template[2]", "screen",
 			"key Escape", "key Escape", "screen", "key Escape", "click Options/Option Template[1]", "wait 5", "screen").Split("== scene");
-		Assert.Contains("[menu] ExitAppConfirmMenu open", screens[1]);
-		Assert.Contains(ExitQuestion, screens[1]);
-		Assert.DoesNotContain(ExitQuestion, screens[2]);
+		Assert.Contains("[menu] MainMenu open", screens[1]);
+		Assert.Contains("uiOptions/HardCurrencySpendConfirm/RadioLabel", screens[1]);
+		Assert.DoesNotContain(ExitQuestion, screens[1]);
+		Assert.DoesNotContain("[menu] MainMenu open", screens[2]);
+		Assert.Contains("[menu] ExitAppConfirmMenu open", screens[2]);
+		Assert.Contains(ExitQuestion, screens[2]);
 		Assert.DoesNotContain(ExitQuestion, screens[3]);
-		Assert.Contains("Application.Quit", screens[3]);
-		Assert.Equal(4, screens.Length);
+		Assert.DoesNotContain(ExitQuestion, screens[4]);
+		Assert.Contains("Application.Quit", screens[4]);
+		Assert.Equal(5, screens.Length);
 	}
 
 	[Fact]

@@ -28,7 +28,7 @@ public class TutorialTests
 			"screen", "click Store Button", "wait 3", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "wait 3", "click Confirm Button", "wait 3",
 			"screen", "tapon Camp Kitchen(Clone)", "wait 3", "screen", "click BuildingUpgradingMenu/MenuRoot/ButtonCompleteNow", "wait 6",
 			"screen", "click HelpMenu/MenuRoot/CloseButton", "wait 4", "tapon Camp Kitchen(Clone)", "wait 4" }).Concat(Dialog).Concat(new[] {
-			"screen", "tapon Camp Kitchen(Clone)", "wait 3", Tap, "wait 2", Tap, "wait 2", "click Camp Burger/uiStateNotStarted/SubmitButton", "wait 2",
+			"screen", "click QuestMenu/MenuRoot/CloseButton", "tapon Camp Kitchen(Clone)", "wait 3", Tap, "wait 2", Tap, "wait 2", "click Camp Burger/uiStateNotStarted/SubmitButton", "wait 2",
 			"click Camp Burger/uiStateCraftInProgress/ButtonSpeedUp", "wait 2",
 			"click TimerSpeedUpMenu/MenuRoot/uiSpeedUpItems/ScrollParent/Grid/ItemTemplate/UseSpeedUp", "wait 3", "screen", Tap, "wait 2", "screen" }).ToArray();
 		string[] s = game.Play(commands).Split("== scene ParkScene");
