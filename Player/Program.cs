@@ -42,7 +42,7 @@ public static class Program
 	{
 		string[] word = line.Split(' ', 2);
 		string rest = word.Length > 1 ? word[1].Trim() : "";
-		float[] n = word[0] is "click" or "tapon" or "dragon" or "key" or "server" ? new float[0] : rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+		float[] n = word[0] is "click" or "tapon" or "dragon" or "slide" or "key" or "server" ? new float[0] : rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
 			.Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
 		switch (word[0])
 		{
@@ -52,6 +52,12 @@ public static class Program
 				GameObject target = EngineHost.Find(rest);
 				if (target == null) Console.WriteLine("! nothing at " + rest);
 				else { UICamera.Click(target); EngineHost.Run(0.5f); }
+				break;
+			case "slide": // slide PATH VALUE
+				int cut = rest.LastIndexOf(' ');
+				GameObject slider = cut > 0 ? EngineHost.Find(rest.Substring(0, cut)) : null;
+				if (slider == null) Console.WriteLine("! nothing at " + rest);
+				else { UICamera.Slide(slider, float.Parse(rest.Substring(cut + 1), CultureInfo.InvariantCulture)); EngineHost.Run(0.5f); }
 				break;
 			case "tap": EngineHost.Touch(n[0], n[1]); EngineHost.Run(0.5f); break;
 			case "tapon":

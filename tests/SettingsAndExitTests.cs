@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -35,7 +36,8 @@ public class SettingsAndExitTests
 		Assert.Matches(@"notification (\d+) at .*: .*Building Hot Dog Stand is ready![\s\S]*cancel notification \1", output);
 
 		output = game.Play("wait 30", "click Main Menu Button", "screen", "click PushNotifications/Off", "click HardCurrencySpendConfirm/On",
-			"click MainMenu/MenuRoot/CloseButton", "key M", "wait 1", "pause", "resume", "click Main Menu Button", "click ButtonHelp", "wait 1", "screen");
+			"slide MusicVolume 0.25", "slide FxVolume 0.5", "slide VoiceVolume 0", "click MainMenu/MenuRoot/CloseButton", "key M", "wait 1",
+			"pause", "resume", "click Main Menu Button", "click ButtonHelp", "wait 1", "screen");
 		Assert.Contains("[menu] MainMenu open", output);
 		Assert.Contains("[menu] HelpMenu open", output);
 		Assert.DoesNotContain("HelpMenu/MenuRoot/SettingText", output);	// the settings hint is the tutorial's
@@ -44,6 +46,12 @@ public class SettingsAndExitTests
 		Assert.Contains("\"Options_PushNotifications\": \"False\"", save);
 		Assert.Contains("\"Options_HardCurrencySpendConfirm\": \"True\"", save);
 		Assert.Contains("\"MusicOn\": \"False\"", save);
+		// The volumes are where the finger left the sliders, and a restart keeps them.
+		game.Play("wait 30");
+		var options = game.Save();
+		Assert.Equal(0.25, float.Parse((string)options["Options_MusicVol"], CultureInfo.InvariantCulture), 3);
+		Assert.Equal(0.5, float.Parse((string)options["Options_FxVol"], CultureInfo.InvariantCulture), 3);
+		Assert.Equal(0, float.Parse((string)options["Options_VOVol"], CultureInfo.InvariantCulture), 3);
 	}
 
 	[Fact]

@@ -89,6 +89,21 @@ public class UICamera : MonoBehaviour
 		if (panel != null && panel.onDragFinished != null) panel.onDragFinished();
 		return true;
 	}
+
+	// Host entry: a finger put down on go at `along` of its collider's width (0 its left end, 1 its right end) and lifted,
+	// as NGUI's camera delivers it: the press in one frame, the release in the next (a slider takes the press, not a click).
+	public static void Slide(GameObject go, float along)
+	{
+		bool ready = false;
+		EngineHost.UiEvent(() =>
+		{
+			if (!(ready = Ready(go))) return;
+			BoxCollider box = go.GetComponent<BoxCollider>();
+			lastTouchPosition = NGUITools.FindInParents<Camera>(go).WorldToScreenPoint(go.transform.TransformPoint(box.center + new Vector3((along - 0.5f) * box.size.x, 0f, 0f)));
+			Notify(go, "OnPress", true);
+		});
+		EngineHost.UiEvent(() => { if (ready) Notify(go, "OnPress", false); });
+	}
 }
 
 // Forwards the UI events its object receives to delegates.
@@ -109,9 +124,20 @@ public class UIEventListener : MonoBehaviour
 	}
 }
 
-// Setting the value tells eventReceiver.functionName (NGUI 2.x style) when it changes.
+// Setting the value tells eventReceiver.functionName (NGUI 2.x style) when it changes. A press or drag on its collider
+// sets the value from where the finger is along the collider's width, left to right.
 public class UISlider : MonoBehaviour
 {
+	void OnPress(bool pressed) { if (pressed) UpdateDrag(); }
+	void OnDrag(Vector2 delta) { UpdateDrag(); }
+	void UpdateDrag()
+	{
+		BoxCollider box = GetComponent<BoxCollider>();
+		Camera cam = NGUITools.FindInParents<Camera>(gameObject);
+		if (box == null || cam == null) return;
+		sliderValue = (transform.InverseTransformPoint(cam.ScreenToWorldPoint(UICamera.lastTouchPosition)).x - box.center.x) / box.size.x + 0.5f;
+	}
+
 	public GameObject eventReceiver;
 	public string functionName = "OnSliderChange";
 	float current = 1f;
