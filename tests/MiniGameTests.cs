@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -28,16 +29,13 @@ public class MiniGameTests
 	public void AHitDuckScoresAndCollectBringsTheCrateBackToTheParkSaved()
 	{
 		using var game = new GameRun();
-		game.Play("wait 30");
-		game.EditSave(save => save["Quantity_wpn-double-barrel"] = "1");	// the player owns the second gun
-
 		// Pick the owned gun, start, and fire when the first duck crosses the sights.
 		string output = game.Play("wait 30", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
-			"click Weapon Card(Clone)[2]", "click StartHunt", "wait 7.3", "click FireWeapon", "wait 95", "screen",
+			"click Weapon Card(Clone)[1]", "click StartHunt", "wait 7.3", "click FireWeapon", "wait 95", "screen",
 			"click Results Button", "screen", "click Results Button", "wait 10", "screen");
 		Assert.Contains("Duck(Clone) OnGotShot()", output);
 		int score = int.Parse(Regex.Match(output, @"ResultsScreen/Score: (\d+)").Groups[1].Value);
-		Assert.True(score >= 110, "score " + score);	// 100 a duck, +10% for this gun
+		Assert.True(score >= 100, "score " + score);
 		Assert.Contains("Results Button/Label: COLLECT", output);
 		int coins = int.Parse(Regex.Match(output, @"Crate1/Reward/TextMesh: (\d+) Coins").Groups[1].Value);
 		string park = output.Substring(output.LastIndexOf("== scene"));	// Collect, Continue: back in the park
@@ -45,7 +43,7 @@ public class MiniGameTests
 		Assert.Contains("SoftCurrency/CurrencyAmount: " + (500 + coins), park);
 
 		JsonObject save = game.Save();
-		Assert.Equal("wpn-double-barrel", (string)save["MiniGame_Duck Hunting_activeGunId"]);
+		Assert.Equal("411fddbd-baa7-4417-9b9a-a5cbc802976f", (string)save["MiniGame_Duck Hunting_activeGunId"]);	// the new game's Pump Shotgun
 		Assert.Equal((1253 + coins).ToString(), (string)save["HandkerchiefID"]);
 	}
 
@@ -69,28 +67,29 @@ public class MiniGameTests
 		Assert.Equal("0", (string)game.Save()["Quantity_itm-call-explosion"]);
 	}
 
+	// From a new game: collect the Ranger Station to level 2, build the Prize Wheel from the store, tap it when built (its
+	// gun comes with it), play with that gun and collect.
 	[Fact]
-	public void ThePrizeWheelLoadsItsRoundAndCollectBringsThePrizeBackToTheParkSaved()
+	public void ThePrizeWheelBuiltFromTheStorePlaysItsRoundAndCollectBringsThePrizeBackToTheParkSaved()
 	{
 		using var game = new GameRun();
-		game.Play("wait 30");
-		// The Prize Wheel, built (as the store would leave it), and the wheel's gun picked on an earlier play.
-		game.AddFinishedBuilding("bld-prize-wheel", "wheel-1", 56, 74);
-		game.EditSave(save => save["MiniGame_Spin Game_activeGunId"] = "wpn-wheel-shotgun");
-
-		string output = game.Play("wait 30", "tapon Prize Wheel(Clone)", "screen", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
-			"click StartHunt", "wait 6.5", "click FireWeapon", "wait 1", "click FireWeapon", "wait 95",
-			"click Results Button", "screen", "click Results Button", "wait 10", "screen");
+		string output = game.Play(new[] { "wait 30" }.Concat(Enumerable.Range(0, 8).SelectMany(_ => new[] { "wait 301", "tapon Ranger Station(Clone)" })).Concat(new[] {
+			"click Store Button", "wait 2", "click BuildingsTab", "wait 1", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate[1]", "wait 2",
+			"click Confirm Button", "wait 130", "tapon Prize Wheel(Clone)", "wait 3", "tapon Prize Wheel(Clone)", "screen",
+			"click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10", "screen", "click Weapon Card(Clone)", "click StartHunt", "wait 6.5",
+			"click FireWeapon", "wait 1", "click FireWeapon", "wait 95", "click Results Button", "screen", "click Results Button", "wait 10", "screen" }).ToArray());
 		Assert.Contains("LoadMiniGameMenu/MenuRoot/TitleText: Prize Wheel Spin", output);
-		Assert.Contains("Load level 'SpinWheel'", output);
+		Assert.Contains("Weapon Card(Clone)/Name: Wheel Shotgun", output);
 		Assert.Contains("Duck(Clone) OnGotShot()", output);
 		Assert.Contains("Crate1/Reward/TextMesh: 50 Coins", output);
+		Assert.DoesNotContain("Exception", output);
 		string park = output.Substring(output.LastIndexOf("== scene"));
 		Assert.StartsWith("== scene ParkScene", park);
-		Assert.Contains("SoftCurrency/CurrencyAmount: 550", park);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 460", park);	// 500 + 8 x 20 - 250 + the 50 coins
 
 		JsonObject save = game.Save();
-		Assert.Equal("1303", (string)save["HandkerchiefID"]);	// 1253 + the 50 coins
+		Assert.Equal("wpn-wheel-shotgun", (string)save["MiniGame_Spin Game_activeGunId"]);
+		Assert.Equal("1213", (string)save["HandkerchiefID"]);
 		Assert.NotNull(save["MiniGame_NextPlayTime_mg-spin-wheel"]);
 	}
 

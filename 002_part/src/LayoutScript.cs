@@ -76,8 +76,9 @@ public class LayoutScript : MonoBehaviour
 			{
 				Decoration dec = new Decoration { toolId = newGameToolIds[i], uniqueId = Guid.NewGuid().ToString(), pos = new Vector2(newGamePositions[i].x, newGamePositions[i].z), rot = (int)newGamePositions[i].y };
 				decorations.Add(dec);
-				// Its buildings stand finished and owned (not as a purchase waiting for confirmation).
-				if (DecorationInfo.Get(toolData, dec.toolId)?.type != DecorationInfo.DecorationType.Concession) continue;
+				// Its buildings stand finished and owned (not as a purchase waiting for confirmation); the starting
+				// building finishes itself (ConcessionScript), with its completion rewards.
+				if (DecorationInfo.Get(toolData, dec.toolId)?.type != DecorationInfo.DecorationType.Concession || dec.toolId == startId) continue;
 				ConcessionData.newConcessionData(dec.uniqueId, dec.toolId).level = 1;
 				Client.Ref["Quantity_" + dec.toolId] = (Inventory.GetItemQuantity(dec.toolId) + 1).ToString();	// quietly: the menus aren't up yet
 			}

@@ -45,6 +45,9 @@ using UnityEngine; using System.Collections; using System.Collections.Generic; u
 		else if ( MiniGameManager.m.currentMiniGameData[ "Mini Game Type" ] == "Varmint Hunting" ) {
 			try_this = "85a78984-924a-4c37-a873-96f9eed2884e";
 		}
+		else if ( MiniGameManager.m.currentMiniGameData[ "Mini Game Type" ] == "Spin Game" ) {
+			try_this = "wpn-wheel-shotgun";
+		}
 		// The saved gun ID is stored per mini-game type; try_this is used when nothing has been
 		// saved yet.
 		string weaponId = Client.GetString(string.Format("MiniGame_{0}_activeGunId", MiniGameManager.m.currentMiniGameData["Mini Game Type"]), try_this);
