@@ -26,16 +26,18 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void AHitDuckScoresAndCollectBringsTheCrateBackToTheParkSaved()
+	public void TwoQuickHitsMakeAStreakAndCollectBringsTheCrateBackToTheParkSaved()
 	{
 		using var game = new GameRun();
-		// Pick the owned gun, start, and fire when the first duck crosses the sights.
+		// Pick the owned gun, start, fire when the first duck crosses the sights and again as the next one does.
 		string output = game.Play("wait 30", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
-			"click Weapon Card(Clone)[1]", "click StartHunt", "wait 7.3", "click FireWeapon", "wait 95", "screen",
+			"click Weapon Card(Clone)[1]", "click StartHunt", "wait 7.3", "click FireWeapon", "wait 0.55", "click FireWeapon", "wait 0.5", "screen", "wait 95", "screen",
 			"click Results Button", "screen", "click Results Button", "wait 10", "screen");
-		Assert.Contains("Duck(Clone) OnGotShot()", output);
+		Assert.Equal(2, Regex.Matches(output, @"Duck\(Clone\) OnGotShot\(\)").Count);
+		Assert.Contains("StreakText(Clone): STREAK x2", output);
+		Assert.DoesNotContain("Exception", output);
 		int score = int.Parse(Regex.Match(output, @"ResultsScreen/Score: (\d+)").Groups[1].Value);
-		Assert.True(score >= 100, "score " + score);
+		Assert.True(score >= 200, "score " + score);
 		Assert.Contains("Results Button/Label: COLLECT", output);
 		int coins = int.Parse(Regex.Match(output, @"Crate1/Reward/TextMesh: (\d+) Coins").Groups[1].Value);
 		string park = output.Substring(output.LastIndexOf("== scene"));	// Collect, Continue: back in the park
