@@ -76,7 +76,7 @@ public class MiniGameTests
 	{
 		using var game = new GameRun();
 		string output = game.Play(new[] { "wait 30" }.Concat(Enumerable.Range(0, 8).SelectMany(_ => new[] { "wait 301", "tapon Ranger Station(Clone)" })).Concat(new[] {
-			"click Store Button", "wait 2", "click BuildingsTab", "wait 1", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate[1]", "wait 2",
+			"click LevelUpMenu/MenuRoot/CloseButton", "click Store Button", "wait 2", "click BuildingsTab", "wait 1", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate[1]", "wait 2",
 			"click Confirm Button", "wait 130", "tapon Prize Wheel(Clone)", "wait 3", "tapon Prize Wheel(Clone)", "screen",
 			"click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10", "screen", "click Weapon Card(Clone)", "click StartHunt", "wait 6.5",
 			"click FireWeapon", "wait 1", "click FireWeapon", "wait 95", "click Results Button", "screen", "click Results Button", "wait 10", "screen" }).ToArray());
