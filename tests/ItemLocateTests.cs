@@ -22,5 +22,6 @@ public class ItemLocateTests
 		Assert.Contains("HardCurrency/CurrencyAmount: 9", s[3]);
 		Assert.DoesNotContain("[menu] ItemLocateMenu open", s[3]);
 		Assert.Contains("CharacterUnlockMenu/MenuRoot/ScrollParent/Grid/ItemTemplate(Clone)/ProgressText: 1/1", s[3]);
+		Assert.Equal("1", (string)game.Save()["Quantity_itm-mustard"]);	// kept by quit, which goes to the background first
 	}
 }
