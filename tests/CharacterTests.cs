@@ -10,11 +10,10 @@ public class CharacterTests
 	public void ATaskRunsOnTheClockAcrossARestartAndItsItemUnlocksTheVendor()
 	{
 		using var game = new GameRun();
-		game.Play("wait 30");
-		game.AddFinishedBuilding("a32107b5-e194-4f5a-8935-1ada7e3a4647", "stand-1", 63, 84);	// the vendor's stand, next to the ranger station
-
-		// The vendor is locked: his unlock menu lists the mustard he needs; without it there is no Submit and nothing is spent.
-		string locked = game.Play("wait 30", "click " + Johnny, "wait 3", "screen", "click ItemTemplate(Clone)/SubmitButton", "wait 1", "screen",
+		// The vendor's stand bought from the store and built. The vendor is locked: his unlock menu lists the mustard he needs;
+		// without it there is no Submit and nothing is spent.
+		string locked = game.Play("wait 30", "click Store Button", "wait 2", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "wait 2",
+			"click Confirm Button", "wait 90", "tapon Hot Dog Stand(Clone)", "wait 3", "click " + Johnny, "wait 3", "screen", "click ItemTemplate(Clone)/SubmitButton", "wait 1", "screen",
 			"click CharacterUnlockMenu/MenuRoot/CloseButton", "wait 3",
 			"click " + Rose, "wait 30", "click " + Rose, "wait 3", "screen", "click Task Count the Birds/uiUnLocked/StartButton", "wait 3");
 		Assert.Contains("[menu] CharacterUnlockMenu open", locked);
@@ -32,7 +31,7 @@ public class CharacterTests
 		Assert.Contains("[menu] TaskInProgressMenu open", run);
 		Assert.Contains("TaskInProgressMenu/MenuRoot/Desc: Count the Birds", run);
 		Assert.Contains("Task_Collected -> Count the Birds;Ranger Rose", run);
-		Assert.Contains("SoftCurrency/CurrencyAmount: 525", run);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 450", run);	// 500 - the stand's 100 + its 25 when built + the task's 25
 		Assert.Contains("2 Mustard Jar/Name: Mustard Jar", run);
 		Assert.Contains("[menu] TasksMenuScript open", run.Substring(run.IndexOf("Task_Collected")));
 		Assert.Contains("Character_Unlocked -> Vendor Johnny", run);

@@ -97,19 +97,6 @@ public sealed class GameRun : IDisposable
 		File.WriteAllText(SaveFile, save.ToJsonString());
 	}
 
-	/// <summary>A finished building in the save, as the store would leave it once built; it takes its timers from the first one.</summary>
-	public void AddFinishedBuilding(string toolId, string uniqueId, int x, int y) => EditSave(save =>
-	{
-		JsonObject decorations = JsonNode.Parse((string)save["decorations"]).AsObject(), concessions = JsonNode.Parse((string)save["concessions"]).AsObject();
-		decorations["DecorationList"].AsArray().Add(new JsonObject { ["toolId"] = toolId, ["uniqueId"] = uniqueId, ["x"] = x.ToString(), ["y"] = y.ToString(), ["rot"] = 0, ["modelIndex"] = 0 });
-		JsonObject first = concessions["ConcessionDataList"][0].AsObject();
-		concessions["ConcessionDataList"].AsArray().Add(new JsonObject { ["uniqueId"] = uniqueId, ["toolId"] = toolId, ["lastCollectTime"] = (string)first["lastCollectTime"],
-			["constructionFinishTime"] = (string)first["constructionFinishTime"], ["level"] = 1, ["underConstruction"] = false });
-		save["decorations"] = decorations.ToJsonString();
-		save["concessions"] = concessions.ToJsonString();
-		save["Quantity_" + toolId] = "1";
-	});
-
 	public void Dispose()
 	{
 		if (Directory.Exists(DataDir)) Directory.Delete(DataDir, true);

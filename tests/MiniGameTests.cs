@@ -113,9 +113,8 @@ public class MiniGameTests
 		foreach (int n in new[] { 1, 5, 7, 8, 9, 10 })
 			Assert.Equal("True", (string)done["tutorialComplete_Tutorial Duck Shoot " + n]);
 
-		// The next play (the cooldown over) shows no step.
-		game.EditSave(save => save.Remove("MiniGame_NextPlayTime_mg-duck-shoot"));
-		string second = game.Play("wait 30", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10", "screen",
+		// The next play, once the hour's cooldown is over, shows no step.
+		string second = game.Play("wait 3600", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10", "screen",
 			"click StartHunt", "wait 1", "click FireWeapon", "wait 3", "screen");
 		Assert.Contains("ChangeState from weaponSelect to play", second);
 		Assert.DoesNotContain("Tutorial Duck Shoot", second);
