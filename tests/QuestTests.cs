@@ -5,23 +5,30 @@ using Xunit;
 
 public class QuestTests
 {
-	const string Johnny = "c37757da-616f-4055-96db-1e157395ba64";
+	const string Rose = "(NPC) Ranger Rose";
+
+	// Settling In as a player plays it: Rose's welcome, her patrol, the Hot Dog Stand from the store, and Vendor Johnny
+	// unlocked with the Mustard Jar of her "Count the Birds" task; its reward brings level 2, whose menu is closed.
+	public static readonly string[] SettlingIn = {
+		"wait 10", "screen", "click " + Rose, "wait 2", "screen", "wait 25", "screen",
+		"click " + Rose, "wait 1", "click Task Patrol the Trails/uiUnLocked/StartButton", "wait 70",
+		"click " + Rose, "wait 3", "screen", "click " + Rose, "wait 1", "click Task Count the Birds/uiUnLocked/StartButton",
+		"click QuestMenu/MenuRoot/CloseButton", "click Store Button", "wait 2", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "wait 2",
+		"click Confirm Button", "wait 90", "tapon Hot Dog Stand(Clone)", "wait 220", "click " + Rose, "wait 3", "click 2 Mustard Jar", "wait 3",
+		"click (NPC) Vendor Johnny", "wait 3", "click ItemTemplate(Clone)/SubmitButton", "wait 5", "click LevelUpMenu/MenuRoot/CloseButton", "wait 3", "screen" };
+
+	// Then A Proper Kitchen (the Camp Kitchen built) while Rose counts the birds again, her Mustard Jar collected at the end.
+	public static readonly string[] SettlingInAndAProperKitchen = SettlingIn.Concat(new[] {
+		"click QuestCompletedMenu/MenuRoot/CloseButton", "wait 42", "click " + Rose, "click " + Rose, "click Task Count the Birds/uiUnLocked/StartButton",
+		"wait 22", "click QuestMenu/MenuRoot/CloseButton", "click Store Button", "wait 2", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "wait 2",
+		"click Confirm Button", "wait 150", "tapon Camp Kitchen(Clone)", "wait 3", "click QuestCompletedMenu/MenuRoot/CloseButton", "wait 150",
+		"click QuestMenu/MenuRoot/CloseButton", "click " + Rose, "wait 3", "click 2 Mustard Jar", "wait 3" }).ToArray();
 
 	[Fact]
 	public void AStoryQuestIsAcceptedAdvancedByTheGameCompletedAndComesBackAfterARestart()
 	{
 		using var game = new GameRun();
-		game.Play("wait 20");
-		// Vendor Johnny already owned, as after his unlock (issue 12's job): the quest's "Unlock Character" objective is met on acceptance.
-		game.EditSave(save => save["Quantity_" + Johnny] = "1");
-
-		string run = game.Play(
-			"wait 10", "screen", "click (NPC) Ranger Rose", "wait 2", "screen", "wait 25", "screen",
-			"click (NPC) Ranger Rose", "wait 1", "click Task Patrol the Trails/uiUnLocked/StartButton", "wait 70",
-			"click (NPC) Ranger Rose", "wait 3", "screen", "click QuestMenu/MenuRoot/CloseButton",
-			"click Store Button", "wait 2", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate", "wait 2", "click Confirm Button",
-			"wait 90", "tapon Hot Dog Stand(Clone)", "wait 3", "screen",
-			"click QuestCompletedMenu/MenuRoot/CloseButton", "wait 1", "screen", "wait 30");
+		string run = game.Play(SettlingIn.Concat(new[] { "click QuestCompletedMenu/MenuRoot/CloseButton", "wait 1", "screen", "wait 30" }).ToArray());
 		string[] screens = run.Split("== scene ParkScene").Skip(1).ToArray();
 		Assert.Contains("(NPC) Ranger Rose/UiRoot/exclamation: !", screens[0]);	// her quest marker
 		Assert.Contains("SpeechBubbleText: Welcome to the park!", screens[1]);
@@ -39,7 +46,7 @@ public class QuestTests
 		Assert.Contains("\"questID\":\"qst-settling-in\",\"State\":\"completed\"", quests);
 
 		// After a restart the completed quest stays done and the follow-up is the one offered.
-		string again = game.Play("wait 30", "click (NPC) Ranger Rose", "wait 25", "screen");
+		string again = game.Play("wait 30", "click " + Rose, "wait 25", "screen");
 		Assert.Contains("QuestMenu/MenuRoot/QuestName: A Proper Kitchen", again);
 		Assert.Contains("Build the Camp Kitchen/ItemQuantity: 0/1", again);
 	}
@@ -48,18 +55,9 @@ public class QuestTests
 	public void SubmitHandsInTheObjectivesItemsFromTheInventory()
 	{
 		using var game = new GameRun();
-		game.Play("wait 20");
-		// As after the first two quests and a "Count the Birds" task: Settling In and A Proper Kitchen completed, one Mustard Jar owned.
-		game.EditSave(save =>
-		{
-			save["quests"] = "{\"QuestList\":[{\"characterID\":\"8793dc5f-ab45-461d-a756-e90ad096ee67\",\"questID\":\"qst-settling-in\",\"State\":\"completed\","
-			+ "\"objectivesCompleted\":\"obj-settle-vic,obj-settle-patrol,obj-settle-stand\",\"objectivesAmount\":\"\"},"
-			+ "{\"characterID\":\"8793dc5f-ab45-461d-a756-e90ad096ee67\",\"questID\":\"4f8deb95-b6fa-425c-a2db-9ba2235e380e\",\"State\":\"completed\","
-			+ "\"objectivesCompleted\":\"obj-kitchen-build\",\"objectivesAmount\":\"\"}]}";
-			save["Quantity_itm-mustard"] = "1";
-		});
+		game.Play(SettlingInAndAProperKitchen);
 
-		string run = game.Play("wait 10", "click (NPC) Ranger Rose", "wait 3", "screen",
+		string run = game.Play("wait 10", "click " + Rose, "wait 3", "screen",
 			"click Grid/Stock the Mustard/DoObjectiveButton", "wait 3", "screen");
 		string[] screens = run.Split("== scene ParkScene");
 		Assert.Contains("QuestMenu/MenuRoot/QuestName: Mustard Supply", screens[1]);
