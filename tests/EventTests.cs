@@ -12,7 +12,17 @@ public class EventTests
 	const string MicroMenu = "UI Root/Camera/uiCommon/MicroEventStartMenu/MenuRoot";
 	const string Rose = "(NPC) Ranger Rose";
 
-	// A new game, then its saved level set as the save stores it (level + 213).
+	// Level 3 as a player reaches it: Settling In and A Proper Kitchen (QuestTests), Mustard Supply with the mustard they leave,
+	// then two collections at the Ranger Station (130 XP in all).
+	static string NewGameAtLevelThree(GameRun game)
+	{
+		game.Play(QuestTests.SettlingInAndAProperKitchen);
+		game.Play("wait 10", "click " + Rose, "wait 3", "click Grid/Stock the Mustard/DoObjectiveButton", "wait 3", "click QuestCompletedMenu/MenuRoot/CloseButton",
+			"tapon Ranger Station(Clone)", "wait 300", "tapon Ranger Station(Clone)", "wait 3");
+		return game.SaveFile;
+	}
+
+	// A new game, then its saved level set as the save stores it (level + 213): level 4 needs 290 XP, too long to play.
 	static string NewGameAtLevel(GameRun game, int level)
 	{
 		game.Play("wait 12");
@@ -27,7 +37,7 @@ public class EventTests
 	public void LiveEventStartsPaysEachTierOnceAndShowsItsIntroOnce()
 	{
 		using var game = new GameRun();
-		string save = NewGameAtLevel(game, 3);
+		string save = NewGameAtLevelThree(game);
 
 		string play = game.Play("wait 15", "screen",
 			"click " + EventMenu + "/uiIntro/IntroPanel1/NextButton", "click " + EventMenu + "/uiIntro/IntroPanel2/StartEventButton",
@@ -62,7 +72,7 @@ public class EventTests
 	public void LiveEventEndsWhenItsEndDatePasses()
 	{
 		using var game = new GameRun();
-		string save = NewGameAtLevel(game, 3);
+		string save = NewGameAtLevelThree(game);
 		// The device's clock has moved on to 100 s before the festival's end date.
 		double lead = (new DateTime(2099, 12, 31, 23, 59, 59) - DateTime.Now).TotalSeconds - 100;
 		File.WriteAllText(Path.Combine(game.DataDir, "clock.txt"), lead.ToString(CultureInfo.InvariantCulture));
@@ -71,12 +81,12 @@ public class EventTests
 			"wait 2", "click " + Rose, "wait 30", "click " + Rose, "wait 3", "click Task Gather Acorns/uiUnLocked/StartButton", "wait 3", "screen",
 			"wait 100", "screen", "pause", "wait 1").Split("== scene");
 		Assert.Contains("Task_Start -> Gather Acorns;Ranger Rose", screens[^3]);
-		foreach (string shown in new[] { "(NPC) Festival Host", "CurrencyTemplate/CurrencyAmount: 0", "EventsActiveDisplay/Grid/Template/TimerBar", "NumAcceptedQuests: 2" })
+		foreach (string shown in new[] { "(NPC) Festival Host", "CurrencyTemplate/CurrencyAmount: 0", "EventsActiveDisplay/Grid/Template/TimerBar", "NumAcceptedQuests: 3" })
 		{
 			Assert.Contains(shown, screens[^2]);
 			Assert.DoesNotContain(shown, screens[^1]);   // the end date has passed: the host, the acorns, the timer and the event quest are gone
 		}
-		Assert.Contains("NumAcceptedQuests: 1", screens[^1]);
+		Assert.Contains("NumAcceptedQuests: 2", screens[^1]);	// Offer Food and a recurring quest stay
 		string saved = File.ReadAllText(save);
 		Assert.Contains("\"MainEventData_evt-harvest-festival_Initialized\": \"False\"", saved);
 		Assert.DoesNotContain("tsk-acorn-gathering", saved);
