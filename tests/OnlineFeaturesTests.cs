@@ -99,7 +99,7 @@ public class OnlineFeaturesTests
 	{
 		using var game = new GameRun();
 		game.Play("wait 10");
-		// Level 5 with 395 of the 400 XP it needs; the Ranger Station pays 5 XP every 5 minutes.
+		// Level 5 with 395 of the 400 XP it needs (945 XP from a new game: too long to play); the Ranger Station pays 5 XP every 5 minutes.
 		string save = game.SaveFile;
 		File.WriteAllText(save, File.ReadAllText(save).Replace("\"T Shirts\": \"214\"", "\"T Shirts\": \"218\"").Replace("\"Softballs\": \"159\"", "\"Softballs\": \"554\""));
 

@@ -75,7 +75,7 @@ public class TutorialTests
 		{
 			save.Remove("tutorialComplete_Tutorial_LandExpansion1");
 			save.Remove("tutorialComplete_Tutorial_LandExpansion2");
-			save["T Shirts"] = (int.Parse((string)save["T Shirts"]) + 3).ToString();	// level 4, as the save stores it
+			save["T Shirts"] = (int.Parse((string)save["T Shirts"]) + 3).ToString();	// level 4, as the save stores it (290 XP: too long to play)
 		});
 
 		string[] s = game.Play("wait 20", "screen", "tapon Expansion(Clone)", "wait 2", "click ExpansionMenu/MenuRoot/BuyButton", "wait 2", "screen",
