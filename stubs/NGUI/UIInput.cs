@@ -69,11 +69,14 @@ public class UICamera : MonoBehaviour
 	}
 
 	// Host entry: a tap on go, delivered as NGUI's camera does: the press in one frame, the release and click in the next.
-	public static void Click(GameObject go)
+	public static void Click(GameObject go) => PressAndRelease(go, () => Press(go), true);
+
+	// press in one frame (if go takes input), then the release in the next, with the click when asked for.
+	static void PressAndRelease(GameObject go, Action press, bool click)
 	{
 		bool ready = false;
-		EngineHost.UiEvent(() => { if (ready = Ready(go)) Press(go); });
-		EngineHost.UiEvent(() => { if (ready) { Notify(go, "OnPress", false); Notify(go, "OnClick", null); } });
+		EngineHost.UiEvent(() => { if (ready = Ready(go)) press(); });
+		EngineHost.UiEvent(() => { if (ready) { Notify(go, "OnPress", false); if (click) Notify(go, "OnClick", null); } });
 	}
 
 	// Host entry: press on go, drag by delta screen pixels (moving a draggable panel it sits in), release; no click.
@@ -92,18 +95,12 @@ public class UICamera : MonoBehaviour
 
 	// Host entry: a finger put down on go at `along` of its collider's width (0 its left end, 1 its right end) and lifted,
 	// as NGUI's camera delivers it: the press in one frame, the release in the next (a slider takes the press, not a click).
-	public static void Slide(GameObject go, float along)
+	public static void Slide(GameObject go, float along) => PressAndRelease(go, () =>
 	{
-		bool ready = false;
-		EngineHost.UiEvent(() =>
-		{
-			if (!(ready = Ready(go))) return;
-			BoxCollider box = go.GetComponent<BoxCollider>();
-			lastTouchPosition = NGUITools.FindInParents<Camera>(go).WorldToScreenPoint(go.transform.TransformPoint(box.center + new Vector3((along - 0.5f) * box.size.x, 0f, 0f)));
-			Notify(go, "OnPress", true);
-		});
-		EngineHost.UiEvent(() => { if (ready) Notify(go, "OnPress", false); });
-	}
+		BoxCollider box = go.GetComponent<BoxCollider>();
+		lastTouchPosition = NGUITools.FindInParents<Camera>(go).WorldToScreenPoint(go.transform.TransformPoint(box.center + new Vector3((along - 0.5f) * box.size.x, 0f, 0f)));
+		Notify(go, "OnPress", true);
+	}, false);
 }
 
 // Forwards the UI events its object receives to delegates.
