@@ -5,7 +5,7 @@ public class CraftingTests
 {
 	// From a new game: buy the Camp Kitchen in the store and finish it; open its CraftingMenu and buy the
 	// Camp Burger's ingredients through ItemLocateMenu (2 bread rolls, 1 beef patty: 4 gems of the 10).
-	static readonly string[] KitchenWithIngredients = {
+	internal static readonly string[] KitchenWithIngredients = {
 		"wait 20", "click Store Button", "wait 2", "click StoreMenu/MenuRoot/ScrollParent/Grid/ItemTemplate[2]", "wait 2",
 		"click Confirm Button", "wait 200", "tapon Camp Kitchen(Clone)", "wait 3", "tapon Camp Kitchen(Clone)", "wait 2",
 		"click Camp Burger/uiStateNotStarted/Ingredients/CraftItemTemplate", "wait 1", "click PlusButton", "click BuyButton", "wait 1",
@@ -72,15 +72,15 @@ public class CraftingTests
 		using var game = new GameRun();
 		// Each kitchen row needs one bread roll (1 gem); after a minute both are complete. The hard-currency confirm is off.
 		string output = game.Play(Concat(KitchenWithIngredients[..10],
-			"click Blast Call Kit/uiStateNotStarted/Ingredients/CraftItemTemplate", "wait 1", "click BuyButton", "wait 1", "click Blast Call Kit/uiStateNotStarted/SubmitButton",
+			"click Blast Call/uiStateNotStarted/Ingredients/CraftItemTemplate", "wait 1", "click BuyButton", "wait 1", "click Blast Call/uiStateNotStarted/SubmitButton",
 			"click Camp Buggy/uiStateNotStarted/Ingredients/CraftItemTemplate", "wait 1", "click BuyButton", "wait 1", "click Camp Buggy/uiStateNotStarted/SubmitButton",
 			"wait 70", "click CraftingMenu/MenuRoot/CloseButton", "tapon Camp Kitchen(Clone)", "wait 2",
-			"click Blast Call Kit/uiStateCraftComplete/UseOrRefuelButton", "wait 1", "click Camp Buggy/uiStateCraftComplete/UseOrRefuelButton", "wait 1", "screen",
+			"click Blast Call/uiStateCraftComplete/UseOrRefuelButton", "wait 1", "click Camp Buggy/uiStateCraftComplete/UseOrRefuelButton", "wait 1", "screen",
 			"click ConfirmPurchase", "pause", "resume", "screen"));
 		string[] screens = output.Split("== scene");
 		Assert.True(screens.Length == 3, output);
 		Assert.Contains("HardCurrency/CurrencyAmount: 6", screens[1]);
-		Assert.Contains("Blast Call Kit/uiStateCraftInProgress/Timerbar/Time: 5", screens[1]);
+		Assert.Contains("Blast Call/uiStateCraftInProgress/Timerbar/Time: 5", screens[1]);
 		Assert.Contains("CraftingMenu-Confirmation/Desc: Refuel Camp Buggy?", screens[1]);
 		Assert.Contains("CraftingMenu-Confirmation/Cost: 50", screens[1]);
 		Assert.Contains("SoftCurrency/CurrencyAmount: 250", screens[2]);

@@ -49,20 +49,23 @@ public class MiniGameTests
 		Assert.Equal((1253 + coins).ToString(), (string)save["HandkerchiefID"]);
 	}
 
+	// The Camp Kitchen's Blast Call row unlocked with a bread roll (the unlock gives no call), then crafted twice (2 gems each):
+	// the first craft is left cooking across a restart, the second ends with the menu shut.
 	[Fact]
-	public void ABoostSpendsItsItemAndATappedCrateOpensBeforeCollect()
+	public void CraftedBlastCallsAreTheRoundsBoostsAndATappedCrateOpensBeforeCollect()
 	{
 		using var game = new GameRun();
-		game.Play("wait 30");
-		game.EditSave(save => save["Quantity_itm-call-explosion"] = "1");	// one explosion boost in the inventory
-
-		string output = game.Play("wait 30", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
-			"click StartHunt", "wait 7.3", "screen", "click Explosion", "wait 1", "screen", "click Explosion", "wait 95",
-			"click prizeCrate1", "screen");
-		Assert.Contains("BoostUi/Explosion/Count: 1", output);
+		game.Play([.. CraftingTests.KitchenWithIngredients[..10],
+			"click Blast Call/uiStateNotStarted/Ingredients/CraftItemTemplate", "wait 1", "click BuyButton", "wait 1", "click Blast Call/uiStateNotStarted/SubmitButton",
+			"wait 70", "click CraftingMenu/MenuRoot/CloseButton", "tapon Camp Kitchen(Clone)", "wait 2", "click Blast Call/uiStateCraftComplete/UseOrRefuelButton", "wait 1"]);
+		string output = game.Play("wait 70", "tapon Camp Kitchen(Clone)", "wait 2", "click Blast Call/uiStateCraftComplete/UseOrRefuelButton", "wait 1",
+			"click CraftingMenu/MenuRoot/CloseButton", "wait 70", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
+			"click StartHunt", "wait 7.3", "screen", "click Explosion", "wait 1", "screen",
+			"click Explosion", "wait 1", "click Explosion", "wait 95", "click prizeCrate1", "screen");
+		Assert.Contains("BoostUi/Explosion/Count: 2", output);
 		Assert.Contains("Hunting UI/ScoreLabel: 200", output);	// the two ducks in view exploded
-		Assert.Contains("BoostUi/Explosion/Count: 0", output);
-		Assert.Single(Regex.Matches(output, "Explosion, numDucks in"));	// the second press had nothing to spend
+		Assert.Contains("BoostUi/Explosion/Count: 1", output);
+		Assert.Equal(2, Regex.Matches(output, "Explosion, numDucks in").Count);	// the third press had nothing to spend
 		string results = output.Substring(output.LastIndexOf("== scene"));
 		Assert.Matches(@"Crate1/Reward/TextMesh: \S", results);	// opened by the tap, before Collect
 		Assert.DoesNotContain("Crate2/Reward", results);

@@ -1,11 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using WyrmTale;
 
 /// <summary>
 /// The player's state for one craftable item (recipe, weapon, vehicle): not started, in progress
 /// on a timer, or complete. A "BonusDuration" timer (after consuming a recipe) returns the item to
-/// not started; any other timer (crafting, unlocking) ends in "Complete".
+/// not started; any other timer (crafting, unlocking) ends in "Complete", and a "CraftNew" timer (a
+/// duck call crafted again) also puts one of the item in the inventory.
 /// </summary>
 [Serializable]
 public class CraftItem
@@ -26,7 +28,11 @@ public class CraftItem
 	{
 		get {
 			if (_state == "InProgress" && InternetChecker.dateTimeNow >= finishTime.time)
+			{
 				SetState(timerType == "BonusDuration" ? string.Empty : "Complete");
+				if (timerType == "CraftNew")
+					Inventory.IncrementItemQuantity(ID);
+			}
 			return _state;
 		}
 		set { _state = value; }
@@ -50,8 +56,17 @@ public class CraftItem
 	void SetState(string newState)
 	{
 		_state = newState;
+		if (newState == "InProgress" && timerType == "CraftNew")
+			GameUtil.surrogateMono.StartCoroutine(CraftWhenDue());
 		if (CraftingMenu.Ref != null && CraftingMenu.Ref.OnCraftItemTimerStateChanged != null)
 			CraftingMenu.Ref.OnCraftItemTimerStateChanged(this);
+	}
+
+	// Reads the state each frame, so a crafted item reaches the inventory when its timer ends with no menu showing it.
+	IEnumerator CraftWhenDue()
+	{
+		while (onTimer)
+			yield return null;
 	}
 
 	public static implicit operator JSON(CraftItem value)
@@ -73,6 +88,8 @@ public class CraftItem
 		c.timerType = value.ToString("timerType");
 		c.timerMinutes = value.ToString("timerMinutes").Float();
 		c.finishTime = new DateTimeWrapper(new DateTime(long.Parse(value.ToString("finishTime"))));
+		if (c._state == "InProgress" && c.timerType == "CraftNew")
+			GameUtil.surrogateMono.StartCoroutine(c.CraftWhenDue());
 		return c;
 	}
 
