@@ -32,4 +32,17 @@ public class RoadsTests
 		Assert.Contains("park loaded: 10 objects", again);	// the new game's five and the road's five tiles
 		Assert.Equal(new[] { "51,78:1", "54,78:1", "57,78:1", "60,78:3" }, Road(game));
 	}
+
+	// Escape acts as the editor's Cancel button: a road being laid is dropped, and from delete mode it leaves no tile either.
+	[Fact]
+	public void EscapeCancelsTheRoadEditor()
+	{
+		using var game = new GameRun();
+		string output = game.Play("wait 30", "click Edit Mode Button", "click Edit Paths Button", "wait 1",
+			"click " + Editor + "Confirm Button", "wait 1", "click Arrow1", "key Escape", "wait 1", "click Edit Paths Button", "wait 1",
+			"click " + Editor + "Delete Button", "wait 1", "key Escape", "wait 1", "screen");
+		Assert.Contains("uiEditMode/Anchor Bottom/Confirm Button/Label: Confirm", output);
+		Assert.DoesNotContain(Editor, output.Split("== scene").Last());
+		Assert.Empty(Road(game));
+	}
 }

@@ -190,12 +190,21 @@ public class PathNodesManager : MonoBehaviour {
         MainControlScript.parkSceneController.SetState(ParkSceneScript.ParkSceneStates.Edit);
     }
 
+    // The back button (Escape) reaches the editor only while it is enabled, i.e. while editing.
+    void OnEnable() {
+        GameInputClass.OnGetEscapeKeyUp += OnEscapeKeyUp;
+    }
+
+    void OnDisable() {
+        GameInputClass.OnGetEscapeKeyUp -= OnEscapeKeyUp;
+    }
+
     public void OnEscapeKeyUp() {
         // will behave the same as "Cancel" button
         CancelButton();
-        // CancelButton exits in most states but not in deleteMode, so the explicit exit covers
-        // that case.
-        if (!exiting) ExitEditPaths();// if for whatever reason the nodes editor would still be active, after the cancel button, exit editor
+        // CancelButton exits in most states but not in deleteMode, which it leaves for placement
+        // with a new first tile; a second Cancel discards that tile and exits, as two Cancels do.
+        if (!exiting) CancelButton();
     }
 
     public void SetState(State newState) {
