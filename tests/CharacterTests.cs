@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -38,5 +39,33 @@ public class CharacterTests
 		JsonObject save = game.Save();
 		Assert.Equal("1", (string)save["Quantity_" + JohnnyId]);
 		Assert.Equal("0", (string)save["Quantity_itm-mustard"]);
+	}
+
+	// Rose's patrols (5 XP each) bring level 3 before Johnny is unlocked; his unlock then shows the character-groups notice: the
+	// group's page with Rose and Johnny owned and Cook Clara to get from the store. Escape closes it; the character list's More
+	// button opens it again, its Close button closes it, and the store opens.
+	[Fact]
+	public void AnUnlockAtLevelThreeShowsTheCharacterGroupsNoticeWhichCloses()
+	{
+		using var game = new GameRun();
+		string[] screens = game.Play(QuestTests.SettlingIn.TakeWhile(c => c != "click " + Johnny)
+			.Concat(Enumerable.Range(0, 21).SelectMany(_ => new[] { "click " + Rose, "wait 1", "click Task Patrol the Trails/uiUnLocked/StartButton", "wait 61",
+				"click " + Rose, "wait 3", "click LevelUpMenu/MenuRoot/CloseButton" }))
+			.Concat(new[] { "click EventStartMenu/MenuRoot/CloseButton", "click " + Johnny, "wait 3", "click ItemTemplate(Clone)/SubmitButton", "wait 5", "screen",
+				"key Escape", "wait 1", "screen", "click QuestCompletedMenu/MenuRoot/CloseButton", "click SkipDialogButton", "wait 3", "click Characters Button",
+				"click MoreButton", "screen", "click CharacterUnlockedNoticeMenu/MenuRoot/CloseButton", "click Store Button", "wait 2", "screen" }).ToArray())
+			.Split("== scene");
+		Assert.Contains("TopBar/Level/LevelLabel: 3", screens[^4]);
+		Assert.Contains("[menu] CharacterUnlockedNoticeMenu open", screens[^4]);
+		Assert.Contains("CharacterUnlockedNoticeMenu/MenuRoot/TitleText: NEW CHARACTER UNLOCKED IN: Park Characters", screens[^4]);
+		Assert.Contains("CharacterUnlockedNoticeMenu/MenuRoot/pageNo: 1/1", screens[^4]);
+		// Owned characters show no button; Cook Clara's shows Get Now.
+		Assert.Contains(string.Join("\n", new[] { "CharName: Ranger Rose", "CharName: Vendor Johnny", "CharName: Cook Clara", "ItemButton/ButtonText: Get Now" }
+			.Select(line => "UI Root/Camera/uiCommon/CharacterUnlockedNoticeMenu/MenuRoot/ScrollPanel/GroupGrid/0/holder/ItemTemplate/" + line)), screens[^4]);
+		Assert.DoesNotContain("CharacterUnlockedNoticeMenu open", screens[^3]);
+		Assert.Contains("CharacterUnlockedNoticeMenu/MenuRoot/TitleText: Park Characters", screens[^2]);
+		Assert.DoesNotContain("CharacterUnlockedNoticeMenu open", screens[^1]);
+		Assert.Contains("[menu] StoreMenuScript open", screens[^1]);
+		Assert.DoesNotContain("Exception", string.Concat(screens));
 	}
 }
