@@ -68,4 +68,23 @@ public class QuestTests
 		Assert.Equal("0", save["Quantity_itm-mustard"].ToString());
 		Assert.Contains("\"objectivesCompleted\":\"obj-kitchen-mustard\"", save["quests"].ToString());
 	}
+
+	// Mustard Supply handed in from the quest list with the view panned far from Rose, its giver: its reward labels fly
+	// from the default position to the top bar and are gone.
+	[Fact]
+	public void TheRewardsOfAQuestCompletedWithItsGiverOffScreenFlyToTheTopBar()
+	{
+		using var game = new GameRun();
+		game.Play(SettlingInAndAProperKitchen);
+
+		string run = game.Play("wait 10", "click " + Rose, "wait 3", "click QuestMenu/MenuRoot/CloseButton", "wait 3",
+			"drag 100 650 1200 100", "drag 100 650 1200 100", "click Quest Button", "wait 1", "click Mustard Supply", "wait 1",
+			"click Grid/Stock the Mustard/DoObjectiveButton", "wait 3", "screen", "click QuestCompletedMenu/MenuRoot/CloseButton", "wait 5", "screen");
+		string[] screens = run.Split("== scene ParkScene");
+		Assert.Contains("completed the quest \"Mustard Supply\"", screens[1]);
+		Assert.Contains("Amount: + 30", screens[1]);
+		Assert.DoesNotContain("Amount: +", screens[2]);
+		Assert.Contains("TopBar/Level/XPLabel: 80/90", screens[2]);
+		Assert.Contains("SoftCurrency/CurrencyAmount: 415", screens[2]);
+	}
 }
