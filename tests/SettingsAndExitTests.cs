@@ -58,13 +58,16 @@ public class SettingsAndExitTests
 	public void WhenTheTimeServerStopsAnsweringTheParkSaysSoUntilItAnswersAgain()
 	{
 		using var game = new GameRun();
-		string[] screens = game.Start("--offline", "server start", "wait 30", "server stop", "pause", "resume",
-			"click Store Button", "wait 2", "click CurrencyTab", "wait 1", "screen", "server start", "pause", "resume", "wait 2", "screen").Split("== scene");
+		// The notice takes the Store button's touch; one Escape closes it without the exit question, and the store then opens offline.
+		string[] screens = game.Start("--offline", "server start", "wait 30", "server stop", "pause", "resume", "click Store Button", "wait 2", "screen",
+			"key Escape", "click Store Button", "wait 2", "click CurrencyTab", "wait 1", "screen", "server start", "pause", "resume", "wait 2", "screen").Split("== scene");
 		Assert.Contains("[menu] InternetRequiredMenu open", screens[1]);
 		Assert.Contains("uiConnectionFailed/Desc: Could not connect to server.", screens[1]);
-		Assert.Contains("StoreMenu/MenuRoot/NotificationText: You are offline.", screens[1]);
+		Assert.DoesNotContain("[menu] StoreMenuScript open", screens[1]);
 		Assert.DoesNotContain("InternetRequiredMenu", screens[2]);
-		Assert.DoesNotContain("You are offline.", screens[2]);
-		Assert.Contains("ItemTemplate/NameText: Sack of Coins", screens[2]);
+		Assert.DoesNotContain(ExitQuestion, screens[2]);
+		Assert.Contains("StoreMenu/MenuRoot/NotificationText: You are offline.", screens[2]);
+		Assert.DoesNotContain("You are offline.", screens[3]);
+		Assert.Contains("ItemTemplate/NameText: Sack of Coins", screens[3]);
 	}
 }
