@@ -1,10 +1,12 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// The park's touch input for MainControlScript: two finger slots read from the screen's touches (or the
 /// left mouse button as finger 0). A slot with no finger reports TouchPhase.Canceled. Clearing Touches
-/// makes fingers that are still down count only after they lift. Also raises the back button (Escape).
+/// makes fingers that are still down count only after they lift. A finger that begins over NGUI's UI (a touch
+/// blocker took it) is the UI's, not the park's: its slot stays Canceled until it lifts. Also raises the back button (Escape).
 /// </summary>
 public class GameInputClass
 {
@@ -22,6 +24,7 @@ public class GameInputClass
 	public InputTouch[] Touches;
 
 	bool waitForRelease;
+	HashSet<int> overUI = new HashSet<int>();
 	Vector2 lastMouse;
 	bool mouseDown;
 
@@ -49,6 +52,9 @@ public class GameInputClass
 			for (int i = 0; i < Touches.Length && i < Input.touchCount; i++)
 			{
 				Touch touch = Input.GetTouch(i);
+				if (touch.phase == TouchPhase.Began && UICamera.isOverUI) overUI.Add(touch.fingerId);
+				else if (touch.phase == TouchPhase.Began) overUI.Remove(touch.fingerId);
+				if (overUI.Contains(touch.fingerId)) continue;
 				Touches[i].phase = touch.phase;
 				Touches[i].position = touch.position;
 				Touches[i].deltaPosition = touch.deltaPosition;

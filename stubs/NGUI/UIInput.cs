@@ -12,10 +12,12 @@ public class UICamera : MonoBehaviour
 	public static Vector2 lastTouchPosition;
 	static readonly System.Collections.Generic.Dictionary<int, (GameObject go, Vector2 start, bool dragged)> touches = new();
 
-	// Screen touches, as NGUI's camera turns them into events: OnPress(true) to the nearest collider hit, OnDrag(delta) once the
+	// Screen touches, as NGUI's cameras turn them into events: OnPress(true) to the nearest collider hit, OnDrag(delta) once the
 	// finger moved past the threshold, OnPress(false) on release and OnClick when released on it without dragging.
-	// Widgets are not laid out in screen pixels here (they are reached with Click), so only the main camera's UICamera takes
-	// touches, and its ray skips colliders held under another camera (NGUI keeps those on the UI layer it doesn't render).
+	// A touch meets the UI first. Widgets are not laid out in screen pixels here (they are reached with Click), so of the UI
+	// only a touch blocker counts, a collider covering the whole screen (see TouchBlocker): it takes the touch and nothing in
+	// the world gets it. Otherwise the main camera's UICamera sends it along its ray, which skips colliders held under another
+	// camera (NGUI keeps those on the UI layer it doesn't render).
 	void Update()
 	{
 		Camera cam = GetComponent<Camera>();
@@ -25,7 +27,7 @@ public class UICamera : MonoBehaviour
 			lastTouchPosition = t.position;
 			if (t.phase == TouchPhase.Began)
 			{
-				GameObject hit = TouchedObject(cam, t.position, eventReceiverMask);
+				GameObject hit = TouchBlocker() ?? TouchedObject(cam, t.position, eventReceiverMask);
 				touches[t.fingerId] = (hit, t.position, false);
 				Notify(hit, "OnPress", true);
 			}
@@ -45,6 +47,31 @@ public class UICamera : MonoBehaviour
 	public static GameObject TouchedObject(Camera cam, Vector2 position, int mask = -1) =>
 		Physics.RaycastAll(cam.ScreenPointToRay(position), cam.farClipPlane, cam.cullingMask & mask)
 			.Select(h => h.collider.gameObject).FirstOrDefault(g => { var c = NGUITools.FindInParents<Camera>(g); return c == null || c == cam; });
+
+	// NGUI's isOverUI: whether a touch on the screen meets the UI. Here only a touch blocker counts, so it is the same anywhere
+	// on the screen (worked out when asked, as input read before this camera's Update asks it for the same frame).
+	public static bool isOverUI => TouchBlocker() != null;
+
+	// An active collider under a UI camera (a UICamera's camera other than the main one) whose box covers the screen. This
+	// camera's projection doesn't turn UI units into pixels, so the box is taken as NGUI's UIRoot and camera show it: in
+	// UI units around the camera's centre, the screen being the root's activeHeight units high.
+	static GameObject TouchBlocker()
+	{
+		foreach (UICamera ui in FindObjectsOfType<UICamera>())
+		{
+			Camera cam = ui.GetComponent<Camera>();
+			UIRoot root = NGUITools.FindInParents<UIRoot>(ui.gameObject);
+			if (cam == null || cam == Camera.main || !cam.enabled || !ui.enabled || !ui.useTouch || root == null) continue;
+			float h = root.activeHeight / 2f, w = h * Screen.width / Screen.height;
+			foreach (Collider c in ui.GetComponentsInChildren<Collider>())
+			{
+				Vector3 min = cam.transform.InverseTransformPoint(c.bounds.min), max = cam.transform.InverseTransformPoint(c.bounds.max);
+				if (c.enabled && NGUITools.FindInParents<Camera>(c.gameObject) == cam && min.x <= -w && max.x >= w && min.y <= -h && max.y >= h)
+					return c.gameObject;
+			}
+		}
+		return null;
+	}
 
 	// Input is off when the scene has UI cameras and none of them takes mouse or touch.
 	static bool Ready(GameObject go)
