@@ -50,18 +50,19 @@ public class MiniGameTests
 	}
 
 	// The Camp Kitchen's Blast Call row unlocked with a bread roll (the unlock gives no call), then crafted twice (2 gems each):
-	// the first craft is left cooking across a restart, the second ends with the menu shut.
+	// the first craft ends while the game starts again, the second with the menu shut.
 	[Fact]
 	public void CraftedBlastCallsAreTheRoundsBoostsAndATappedCrateOpensBeforeCollect()
 	{
 		using var game = new GameRun();
 		game.Play([.. CraftingTests.KitchenWithIngredients[..10],
 			"click Blast Call/uiStateNotStarted/Ingredients/CraftItemTemplate", "wait 1", "click BuyButton", "wait 1", "click Blast Call/uiStateNotStarted/SubmitButton",
-			"wait 70", "click CraftingMenu/MenuRoot/CloseButton", "tapon Camp Kitchen(Clone)", "wait 2", "click Blast Call/uiStateCraftComplete/UseOrRefuelButton", "wait 1"]);
+			"wait 70", "click CraftingMenu/MenuRoot/CloseButton", "tapon Camp Kitchen(Clone)", "wait 2", "click Blast Call/uiStateCraftComplete/UseOrRefuelButton", "wait 58"]);
 		string output = game.Play("wait 70", "tapon Camp Kitchen(Clone)", "wait 2", "click Blast Call/uiStateCraftComplete/UseOrRefuelButton", "wait 1",
 			"click CraftingMenu/MenuRoot/CloseButton", "wait 70", "tapon Duck Pond(Clone)", "click LoadMiniGameMenu/MenuRoot/uiUnlocked/Confirm", "wait 10",
 			"click StartHunt", "wait 7.3", "screen", "click Explosion", "wait 1", "screen",
 			"click Explosion", "wait 1", "click Explosion", "wait 95", "click prizeCrate1", "screen");
+		Assert.DoesNotContain("Exception", output);
 		Assert.Contains("BoostUi/Explosion/Count: 2", output);
 		Assert.Contains("Hunting UI/ScoreLabel: 200", output);	// the two ducks in view exploded
 		Assert.Contains("BoostUi/Explosion/Count: 1", output);

@@ -62,11 +62,13 @@ public class CraftItem
 			CraftingMenu.Ref.OnCraftItemTimerStateChanged(this);
 	}
 
-	// Reads the state each frame, so a crafted item reaches the inventory when its timer ends with no menu showing it.
+	// Reads the state each frame from the next one (after a load the menus listening to the inventory have started), so a
+	// crafted item reaches the inventory when its timer ends with no menu showing it.
 	IEnumerator CraftWhenDue()
 	{
-		while (onTimer)
+		do
 			yield return null;
+		while (onTimer);
 	}
 
 	public static implicit operator JSON(CraftItem value)
