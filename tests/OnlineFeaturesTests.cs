@@ -114,7 +114,7 @@ public class OnlineFeaturesTests
 	{
 		using var game = new GameRun();
 		string output = game.Play("wait 10", "click SelectMap", "click AccountButton", "screen", "click AccountInfo/Button1",
-			"click AccountInfo/Back", "click SelectMap", "click FriendsButton", "screen", "click SelectMap", "click MyParkButton", "wait 15", "screen");
+			"click AccountInfo/Back", "click SelectMap", "click FriendsButton", "screen", "click FriendsList/Back", "click SelectMap", "click MyParkButton", "wait 15", "screen");
 
 		Assert.Contains("AccountPopup/AccountInfo/Button1/FbButton: LOGIN", output);
 		Assert.Contains("Facebook login: not available, the account stays signed out", output);

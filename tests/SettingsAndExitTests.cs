@@ -58,16 +58,17 @@ public class SettingsAndExitTests
 	public void WhenTheTimeServerStopsAnsweringTheParkSaysSoUntilItAnswersAgain()
 	{
 		using var game = new GameRun();
-		// The notice takes the touches on Rose (her quest), the ready Ranger Station and the Store button; one Escape closes it
+		// The notice takes the touches on Rose (her quest), the ready Ranger Station, the Store and Main Menu buttons; one Escape closes it
 		// without the exit question, and then the station collects (5 XP) and the store opens offline.
 		string[] screens = game.Start("--offline", "server start", "wait 300", "server stop", "pause", "resume", "tapon (NPC) Ranger Rose",
-			"tapon Ranger Station(Clone)", "click Store Button", "wait 2", "screen", "key Escape", "tapon Ranger Station(Clone)", "wait 2",
+			"tapon Ranger Station(Clone)", "click Store Button", "click Main Menu Button", "wait 2", "screen", "key Escape", "tapon Ranger Station(Clone)", "wait 2",
 			"click Store Button", "wait 2", "click CurrencyTab", "wait 1", "screen", "server start", "pause", "resume", "wait 2", "screen").Split("== scene");
 		Assert.Contains("[menu] InternetRequiredMenu open", screens[1]);
 		Assert.Contains("uiConnectionFailed/Desc: Could not connect to server.", screens[1]);
 		Assert.Contains("NumAcceptedQuests: 0", screens[1]);
 		Assert.Contains("XPLabel: 0/40", screens[1]);
 		Assert.DoesNotContain("[menu] StoreMenuScript open", screens[1]);
+		Assert.DoesNotContain("[menu] MainMenu open", screens[1]);
 		Assert.DoesNotContain("InternetRequiredMenu", screens[2]);
 		Assert.Contains("XPLabel: 5/40", screens[2]);
 		Assert.DoesNotContain(ExitQuestion, screens[2]);

@@ -73,10 +73,12 @@ public class UICamera : MonoBehaviour
 		return null;
 	}
 
-	// Input is off when the scene has UI cameras and none of them takes mouse or touch.
+	// Input is off when the scene has UI cameras and none of them takes mouse or touch; a touch blocker showing takes the
+	// touches meant for what it covers (anything outside its own menu).
 	static bool Ready(GameObject go)
 	{
-		if (go == null || !go.activeInHierarchy) return false;
+		GameObject blocker = TouchBlocker();
+		if (go == null || !go.activeInHierarchy || (blocker != null && !go.transform.IsChildOf(blocker.transform.parent))) return false;
 		var cams = FindObjectsOfType<UICamera>();
 		return cams.Length == 0 || cams.Any(c => c.enabled && (c.useMouse || c.useTouch));
 	}

@@ -16,6 +16,7 @@ namespace UnityEngine
 		public Vector3 localScale = Vector3.one;
 
 		public Transform parent { get { return parentField; } set { SetParent(value, true); } }
+		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentField) if (t == p) return true; return false; }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == parentField || p == this) return;
