@@ -56,14 +56,19 @@ public class CraftItem
 	void SetState(string newState)
 	{
 		_state = newState;
-		if (newState == "InProgress" && timerType == "CraftNew")
-			GameUtil.surrogateMono.StartCoroutine(CraftWhenDue());
+		WatchCraft();
 		if (CraftingMenu.Ref != null && CraftingMenu.Ref.OnCraftItemTimerStateChanged != null)
 			CraftingMenu.Ref.OnCraftItemTimerStateChanged(this);
 	}
 
-	// Reads the state each frame from the next one (after a load the menus listening to the inventory have started), so a
-	// crafted item reaches the inventory when its timer ends with no menu showing it.
+	// A cooking craft (set or loaded) has its state read each frame from the next one (after a load the menus listening to
+	// the inventory have started), so the crafted item reaches the inventory when its timer ends with no menu showing it.
+	void WatchCraft()
+	{
+		if (_state == "InProgress" && timerType == "CraftNew")
+			GameUtil.surrogateMono.StartCoroutine(CraftWhenDue());
+	}
+
 	IEnumerator CraftWhenDue()
 	{
 		do
@@ -90,8 +95,7 @@ public class CraftItem
 		c.timerType = value.ToString("timerType");
 		c.timerMinutes = value.ToString("timerMinutes").Float();
 		c.finishTime = new DateTimeWrapper(new DateTime(long.Parse(value.ToString("finishTime"))));
-		if (c._state == "InProgress" && c.timerType == "CraftNew")
-			GameUtil.surrogateMono.StartCoroutine(c.CraftWhenDue());
+		c.WatchCraft();
 		return c;
 	}
 
