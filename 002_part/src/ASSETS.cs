@@ -25,7 +25,7 @@ public class ASSETS : MonoBehaviour
 
         // The bundle is requested before waiting for priority, so the download proceeds while
         // other loads hold the loading screen.
-        WWW www_bundle = new WWW("file://" + folder + "/" + Bundle_Name + ".unity");
+        WWW www_bundle = new WWW(folder + Bundle_Name + ".unity");
 
         // Wait for LOADING to have the right priorty.
         while (!LOADING.m.PRIORITIES[PRIORITY]) yield return null;
