@@ -330,7 +330,7 @@ public class AUDIO : MonoBehaviour
         if (parentObj != null)
         {
             go.transform.parent = parentObj.transform;
-            transform.position = parentObj.transform.position;
+            go.transform.position = pos;
         }
 
         if (!loop)
