@@ -229,12 +229,11 @@ public class AmbientSoundController2 : MonoBehaviour
 
 
                 float ranPit = (Random.value - 0.5f) * pitchVariation * 2;
-                // The clamp floor of 0.2 forces ranPit to at least 0.2, so the final pitch is
-                // always between 1.2 and 3.5.
-                ranPit = Mathf.Clamp(ranPit, 0.2f, 2.5f);
+                // The final pitch varies around 1 and is clamped to between 0.2 and 2.5.
+                ranPit = Mathf.Clamp(1 + ranPit, 0.2f, 2.5f);
 
 
-                PlaySound(oneShots[randomIndex], pos, 1 + ranPit, volume, false);
+                PlaySound(oneShots[randomIndex], pos, ranPit, volume, false);
             }
 
            
