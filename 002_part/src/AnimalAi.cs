@@ -1759,7 +1759,7 @@ public partial class AnimalAi : MonoBehaviour
 			{
 					Debug.Log("Melee attack := "+currentAnim);
 					animRate = statAttackSpeed;
-					nextStateTimer = anim.GetClip(currentAnim).length / animRate;
+					nextStateTimer = anim.GetClip(currentAnim) != null ? anim.GetClip(currentAnim).length / animRate : 0f;
 			}
 			
 			if(nextStateTimer <= 0f)
@@ -2376,7 +2376,8 @@ public partial class AnimalAi : MonoBehaviour
 		if(string.IsNullOrEmpty(currentAnim))
 			return;
 
-		anim[currentAnim].speed = animRate;
+		if(anim[currentAnim] != null)
+			anim[currentAnim].speed = animRate;
 		if(HuntController.m!=null)
 		{
 			if(HuntController.m.freezeTimer>0f)
