@@ -99,8 +99,10 @@ public class AnimalKillData
 		AnimalKillData killData = new AnimalKillData();
 		killData.animal = animal;
 		killData.killLocation = ConvertToEnum(Client.GetString(GetKey_KillLocation(animal, region)));
+		killData.region = region;
+		killData.weight = Client.GetInt(GetKey_Weight(animal, region));
 		
-		return null;
+		return killData;
 	}
 
 	public static List<AnimalKillData> GetKills(Region region)
