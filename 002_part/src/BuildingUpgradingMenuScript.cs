@@ -91,7 +91,7 @@ public class BuildingUpgradingMenuScript : MenuScript
         selectedBuildingData = cd;
         // The sheet stores minutes; the timer takes total seconds. Example: "2.5" gives 150.
         // float.Parse throws on text that is not a number.
-        TimerBar.SetupTimer(cd.constructionFinishTime, float.Parse(cd.data["Minutes to Complete"]) * 60);
+        TimerBar.SetupTimer(cd.constructionFinishTime, float.Parse(cd.data["Minutes to Complete"], System.Globalization.CultureInfo.InvariantCulture) * 60);
         transform.FindRecursive("FinishText").SetText(string.Format("{0} building construction will finish in", cd.data["Display Name"]));
         TimerSpeedUpMenu.Ref.SetupCompleteNowButton(completeNowBtn, cd.constructionFinishTime, MainControlScript.CurrencyTypes.HardCurrency);
         base.OpenMenu();
