@@ -500,20 +500,27 @@ public class CharacterDialogMenu : MenuScript
 			numTextEntries += 1;
 			ViewableItem activeChar = null;
 			if(!string.IsNullOrEmpty(entry["Text Bubble Direction"]))
-				activeChar = currentChars[entry["Text Bubble Direction"]];
+				currentChars.TryGetValue(entry["Text Bubble Direction"], out activeChar);
 			string speaker = (activeChar != null) ? activeChar["Display Name"] : "Unknown";
 			
 			result.AppendLine(string.Format("   {0}) {1}: {2}", numTextEntries, speaker, entry["Text"]));
 			
 			// The leading comma leaves the first CSV column empty, under the dialog name that
 			// heads the block.
-			csv.AppendLine(string.Format(",{0},{1}", speaker, entry["Text"]));
+			csv.AppendLine(string.Format(",{0},{1}", CsvField(speaker), CsvField(entry["Text"])));
 		}
 		
 		// Produces text such as "Intro (2 entries)" followed by numbered lines "   1) Name: text".
 		formatted = string.Format("{0} ({1} entries)", dialog["Display Name"], numTextEntries) + result.ToString();
 		csvFormatted = dialog["Display Name"] + csv.ToString();
 		return true;
+	}
+
+	private static string CsvField(string value)
+	{
+		if(value == null) return string.Empty;
+		if(value.IndexOfAny(new char[] { ',', '"', '\n', '\r' }) < 0) return value;
+		return "\"" + value.Replace("\"", "\"\"") + "\"";
 	}
 
 	// Dialog validation
