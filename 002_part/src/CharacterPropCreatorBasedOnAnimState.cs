@@ -24,14 +24,22 @@ public class CharacterPropCreatorBasedOnAnimState : MonoBehaviour {
 		
 		internal PropCreationData parentCreationData;
 		internal GameObject spawnedPrefab;
+		internal int createVersion;
 		
 		public void CreateProp(ddCharacterModel Char, ddCharacter ddChar) {
 			if(prefab) {
-				// Creation is deferred by createDelay, so a prop can appear after a DestroyProp
-				// call for the same entry has already run.
+				// Creation is deferred by createDelay; a later CreateProp or DestroyProp call for
+				// the same entry cancels a pending creation.
+				int version = ++createVersion;
 				Char.InvokeOBMELIA(createDelay, ()=>{
+					if(version != createVersion) {
+						return;
+					}
 					Transform propNode = Char.FindRecursive(boneName);
 					if(propNode) {
+						if(spawnedPrefab) {
+							SpawnPrefab.Destroy(spawnedPrefab);
+						}
 						spawnedPrefab = Instantiate(prefab) as GameObject;
 						spawnedPrefab.transform.ParentTo(propNode);
 						spawnedPrefab.transform.localScale = localScale;
@@ -51,6 +59,7 @@ public class CharacterPropCreatorBasedOnAnimState : MonoBehaviour {
 			} 
 		}
 		public void DestroyProp() {
+			createVersion++;
 			if(spawnedPrefab) {
 				SpawnPrefab.Destroy(spawnedPrefab);
 			}
