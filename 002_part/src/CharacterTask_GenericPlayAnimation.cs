@@ -36,13 +36,13 @@ public class CharacterTask_GenericPlayAnimation : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The loop only runs while animations has entries; with an empty array it spins forever
-	/// without yielding.
+	/// The loop only runs while animations has entries; once it ends, the task waits for collection
+	/// and then cleans up.
 	/// </summary>
 	IEnumerator DoAnimation() {
 		bool doingAnim = true;
 		
-		while(doingAnim) {
+		while(doingAnim && animations.Length > 0) {
 			ddAnimData animToDo = null;
 			if(animations.Length > 0) {
 				switch(animSelectionType) {
@@ -139,6 +139,10 @@ public class CharacterTask_GenericPlayAnimation : MonoBehaviour {
 			}
 		}
 		
+		while(!taskCollected) {
+			yield return null;
+		}
+		FinishTaskAnimsAndDestroy();
 		yield break;
 	}
 	
