@@ -194,14 +194,20 @@ public class CharacterTask_WalkSomewhereThenTaskLoop:MonoBehaviour
 	}
 
 	/// <summary>
-	/// Also runs from Setup before a destination exists, so nothing here may depend on
-	/// destinationTrans.
+	/// Also runs from Setup before a destination exists, so anything here that uses
+	/// destinationTrans must check it first.
 	/// </summary>
 	void Destroy()
 	{
 		//this is all or nothing, you can't practially continue with a partial destroy
 		MainControlScript.parkSceneController.OnTaskFinished -= OnTaskFinished;
 		MainControlScript.parkSceneController.OnTaskCollectedCallback -= OnTaskCollected;
+
+		//remove the occupied marker from the attach point
+		if (destinationTrans)
+		{
+			destinationTrans.name = destinationTrans.name.Replace("*", string.Empty);
+		}
 
 		// Unparent first so the snap below uses world space and the character doesn't go with the
 		// decoration if it is destroyed.
