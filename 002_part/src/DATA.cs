@@ -498,14 +498,16 @@ public class DATA : MonoBehaviour
 		{
 			Debug.LogError("Bundle loaded is null: " + bundleName);
 			
+			List<CallbackOnLoad> failedList = null;
+			int failedCount = bundlesLoading.TryGetValue(bundleName, out failedList) ? failedList.Count : 1;
 			if(!bundlesLoading.Remove(bundleName))
 			{
 				Debug.LogError("Could not remove bundle from loading dictionary");
 			}
 			
 			RetrieveNextBundle();
-			// A failed load will never be created, so it is taken off the expected count.
-			bundlesToCreate--;
+			// The requests for a failed load will never be created, so they are taken off the expected count.
+			bundlesToCreate -= failedCount;
 			CheckForAllBundlesLoaded();
 		}
 	}
@@ -904,7 +906,7 @@ public class DATA : MonoBehaviour
 				break;
 			}
 		}
-		else if( animation.clip != null )
+		else if( animation.clip != null && animation[ clipName ] == null )
 		{
 			clipName = animation.clip.name;
 		}
