@@ -320,8 +320,8 @@ public class DepotBuildingMenu : MenuScript
         uiAwardedItems.FindRecursive("TitleText").SetText("Unboxed " + rewardsBox["Display Name"]);
 
         itemTemplateAwardedItems.SetActive(true);
-        // uiData is used unchecked here, so a null result from GiveRewards throws at this loop.
-        foreach (SerializableSortedStrings data in uiData)
+        // A null result from GiveRewards is shown as an empty list.
+        foreach (SerializableSortedStrings data in uiData ?? new List<SerializableSortedStrings>())
         {
             Transform objCopy = itemTemplateAwardedItems.CopyNGUI();
             uiItemsUiAwardedItems.Add(objCopy.gameObject);
