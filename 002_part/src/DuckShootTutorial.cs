@@ -284,7 +284,8 @@ public class DuckShootTutorial : MonoBehaviour
 
 		// Only crate 0 is replaced, with one specific item. Every other crate keeps its normal
 		// reward.
-		Func<int, bool, SerializableSortedStrings, SerializableSortedStrings> OnRevealRewardOverrideItem = (crateID, grantIt, currentReward) =>
+		Func<int, bool, SerializableSortedStrings, SerializableSortedStrings> OnRevealRewardOverrideItem = null;
+		OnRevealRewardOverrideItem = (crateID, grantIt, currentReward) =>
 		{
 	     SerializableSortedStrings ret = currentReward;
 			
@@ -296,6 +297,9 @@ public class DuckShootTutorial : MonoBehaviour
                      "Item", "666c5f44-2b4a-4162-84c1-76e94960fa60"
                  });
             }
+
+            if (grantIt)
+                HuntController.m.OnRevealRewardOverrideItem -= OnRevealRewardOverrideItem;
 
              return ret;
 			
