@@ -27,9 +27,12 @@ public class EditModeScript : MonoBehaviour {
 			}
 			else
 			{
-				// Any object with this script whose turn comes in Update while it is not the
-				// current edit object makes itself the current one.
-				MainControlScript.parkSceneController.SelectEditObject(gameObject);
+				// An object with this script that is not the current edit object makes
+				// itself the current one when a click on it is released.
+				if (ccs.state == ClickControllerScript.ClickStates.Released)
+				{
+					MainControlScript.parkSceneController.SelectEditObject(gameObject);
+				}
 			}
 			
 		}
