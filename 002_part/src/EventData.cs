@@ -114,7 +114,7 @@ public class EventData
 	void OnEventCurrencyAdjusted (string currencyID, int oldAmount, int newAmount)
 	{
 		//Check for currency type match
-		if(currencyID != currencyData.ID)
+		if(currencyData == null || currencyID != currencyData.ID)
 			return;
 
 		//If Event isn't Active, Don't Add Currency
