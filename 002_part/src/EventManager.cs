@@ -160,7 +160,7 @@ public class EventManager : MonoBehaviour
 				return false;
 			
 			// keep if event active and tied to this currency events currency
-			if (IsCurrencyActive(eventData.currencyData))
+			if (IsCurrencyActive(a.data["Event Currency"]))
 				return false;
 			
 			// Should be updated by the isquestactive call
@@ -211,7 +211,7 @@ public class EventManager : MonoBehaviour
 				return false;
 			
 			// keep if event active and tied to this currency events currency
-			if (IsCurrencyActive(eventData.currencyData))
+			if (IsCurrencyActive(a.data["Event Currency"]))
 				return false;
 			
 			// Only accepted quests are removed here. Quests in other states are kept.
