@@ -109,7 +109,7 @@ public class EventStartMenu : MenuScript {
 
         var rUiData = Rewards.GetRewardsUiData(v, true, false, false, null, true);
         // Items with no displayable reward get no row, so row indices can then differ from group
-        // indices; UpdateUiMain indexes rows by group position.
+        // indices; UpdateUiMain skips them the same way.
         if (rUiData == null || rUiData.Count <= 0) continue;
 
         var tr = uiMainRewardTemplate.CopyNGUI();
@@ -358,6 +358,7 @@ public class EventStartMenu : MenuScript {
     List<ViewableItem> group = GenericEditor.GetGroup("Group_EventRewards_" + mCurrentEvent.data.ID);
     if (group != null) {
       group.Sort((x, y) => x["Event Currency Collected"].Int() < y["Event Currency Collected"].Int() ? -1 : 1) ;
+      int row = 0;
       for (int i = 0; i < group.Count; ++i) {
         ViewableItem v = group[i];
         int cc = v["Event Currency Collected"].Int();
@@ -366,9 +367,8 @@ public class EventStartMenu : MenuScript {
         var rUiData = Rewards.GetRewardsUiData(v, true, false, false, null, true);
         if (rUiData == null || rUiData.Count <= 0) continue;
 
-        // Uses the group index directly, so it only matches the rows when no reward item was
-        // skipped in OpenUiMain.
-        var tr = uiMainRewardItems[i];
+        // Counts only items that got a row, matching the rows built in OpenUiMain.
+        var tr = uiMainRewardItems[row++];
         tr.SetActive(true);
         var amountLabel = tr.FindRecursive("Currency Reward Amount");
         amountLabel.SetText(string.Empty);
