@@ -114,9 +114,9 @@ public class FriendsCityItem : MonoBehaviour {
         m_Friend = inInfo;
         Init();
 		
-		// lastName.Substring(0, 1) throws on an empty last name; for "Ann" and "Lee" this shows
+		// Only the first letter of the last name is shown, if there is one; for "Ann" and "Lee" this shows
 		// "Ann L".
-		m_NameLabel.text = inInfo.firstName + " " + inInfo.lastName.Substring(0, 1);
+		m_NameLabel.text = inInfo.firstName + " " + (string.IsNullOrEmpty(inInfo.lastName) ? string.Empty : inInfo.lastName.Substring(0, 1));
 		m_LevelLabel.text = string.Empty;
 		m_PlayerIcon.mainTexture = DefaultImage;
 
