@@ -178,7 +178,7 @@ public class GenericEditor : MonoBehaviour
 		
 	/// <summary>
 	/// Always returns true, since new GameObject never gives null. Loading runs synchronously in
-	/// the calls below. allGroups is not cleared here, unlike ClearAll.
+	/// the calls below. allGroups is cleared here, as in ClearAll.
 	/// </summary>
 	public static bool LoadGameData(string file, bool rawFile = false) {
 		Localizations.Clear();
@@ -189,6 +189,7 @@ public class GenericEditor : MonoBehaviour
 			Debug.Log("[GenericEditor.LoadGameData] clear old items, count = " + allItems.Items.Count);
 			allItems.Items.Clear();
 		}
+		allGroups.Clear();
 		loaded = false;
 		
 		GameObject loadObj = new GameObject("tool obj");
@@ -423,7 +424,10 @@ public class GenericEditor : MonoBehaviour
 					}
 					v.Add(GetItem(dict.UniqueID));
 				}
-				// v stays null for an empty group, and new List(null) on the next line throws.
+				// An empty group is cached as an empty list.
+				if(v == null) {
+					v = new List<ViewableItem>();
+				}
 				allGroups.Add(categoryName, v);
 			}
 
