@@ -185,7 +185,8 @@ public class HuntCamera : MonoBehaviour
         }
 
         player = transform.root.gameObject;
-        pivot  = GameObject.Find("pivot").transform;
+        GameObject pivotObj = GameObject.Find("pivot");
+        pivot  = pivotObj != null ? pivotObj.transform : null;
 
         if (pivot == null)
         {
@@ -1184,7 +1185,7 @@ public class HuntCamera : MonoBehaviour
                 pos -= rightNorm * dist;
                 pos.y += 0.2f;
             }
-            if (xRayView == xRayViews.rightLow)
+            else if (xRayView == xRayViews.rightLow)
             {
                 pos -= dirNorm * dist * 0.95f;
                 pos += rightNorm * dist * 0.7f;
