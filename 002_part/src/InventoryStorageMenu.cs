@@ -54,11 +54,12 @@ public class InventoryStorageMenu : MenuScript
                             items.AddRange(GetEventCurrencyItems(eventCurrencyItem["Currency Type"]));
                         }
 
-                        // Any item listed more than once after merging is removed entirely by this
-                        // predicate, not just its extra copies.
+                        // Any item listed more than once after merging keeps only its first copy;
+                        // the extra copies are removed by this predicate.
+                        var seen = new HashSet<ViewableItem>();
                         items.RemoveAll(new Predicate<ViewableItem>(a =>
                         {
-                            return items.Count(b => a == b) > 1;
+                            return !seen.Add(a);
                         }));
                     }
                     break;
@@ -276,7 +277,7 @@ public class InventoryStorageMenu : MenuScript
 
         currentCategory = category;
 
-        foreach (var item in items)
+        foreach (var item in items ?? new List<ViewableItem>())
         {
             SetupItem(item);
         }
