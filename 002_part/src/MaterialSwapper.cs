@@ -24,8 +24,8 @@ public class MaterialSwapper : MonoBehaviour
         SetSkin(parent, true);
     }
     /// <summary>
-    /// Each entry is looked up as a direct child first, then by recursive search. Reading
-    /// r.materials yields fresh per-renderer instances, so the shared materials are not changed;
+    /// Each entry is looked up as a direct child first, then by recursive search. Fresh
+    /// per-renderer instances are created, so the shared materials are not changed;
     /// their name, shader and properties are copied from the swap set.
     /// </summary>
     public void SetSkin(GameObject parent, bool printIfNotFound)
@@ -51,21 +51,23 @@ public class MaterialSwapper : MonoBehaviour
                 {
                     // Sizes the renderer's array to match the swap list, so submesh slots beyond
                     // it are dropped. A null entry leaves its slot unfilled.
-                    r.materials = new Material[swap.materials.Length];
+                    Material[] mats = new Material[swap.materials.Length];
 
                     for (int i = 0; i < swap.materials.Length; ++i)
                     {
                         if (swap.materials[i] != null)
                         {
-                            r.materials[i].name = swap.materials[i].name;
-                            r.materials[i].shader = swap.materials[i].shader;
-                            r.materials[i].CopyPropertiesFromMaterial(swap.materials[i]);
+                            mats[i] = new Material(swap.materials[i]);
+                            mats[i].name = swap.materials[i].name;
+                            mats[i].shader = swap.materials[i].shader;
+                            mats[i].CopyPropertiesFromMaterial(swap.materials[i]);
                         }
                         else if (printIfNotFound)
                         {
                             Debug.LogWarning(name + " is missing a material for " + swap.rendererObjectName);
                         }
                     }
+                    r.materials = mats;
                 }
                 else if (printIfNotFound)
                 {
