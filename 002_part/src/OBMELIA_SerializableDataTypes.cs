@@ -278,8 +278,8 @@ public class SerializableSortedStrings {
     public class SerializableStringEntry : IComparable<SerializableStringEntry> {
 
         /// <summary>
-        /// The parent link is not serialized, so after deserialization Value dereferences a null
-        /// parent until it is set again.
+        /// The parent link is not serialized, so after deserialization Value returns the stored
+        /// value without any override until it is set again.
         /// </summary>
         [NonSerialized]
         private SerializableSortedStrings parent;
@@ -299,7 +299,7 @@ public class SerializableSortedStrings {
             get {
                 string toReturn = _baseValue;
 
-                if (parent.overrideGetValue != null) {
+                if (parent != null && parent.overrideGetValue != null) {
                     string replacementValue = null;
                     if (parent.overrideGetValue(Key, _baseValue, parent, out replacementValue)) {
                         toReturn = replacementValue;
@@ -343,8 +343,8 @@ public class SerializableSortedStrings {
             }
         }
 
-        // Drops the trailing separator; it also strips any '~' at the end of the last value.
-        return sb.ToString().TrimEnd('~');
+        // Drops the trailing separator.
+        return sb.Length > 0 ? sb.ToString(0, sb.Length - 1) : string.Empty;
     }
 
     public override string ToString() {
@@ -472,7 +472,8 @@ public class SerializableSortedTable {
     }
 
     public IEnumerator<SerializableEntry> GetEnumerator() {
-        // Throws if nothing has been added yet, because Items is still null.
+        // Yields nothing if nothing has been added yet, because Items is still null.
+        if (Items == null) return Enumerable.Empty<SerializableEntry>().GetEnumerator();
         return Items.GetEnumerator();
     }
 
