@@ -286,7 +286,7 @@ public class ParkWalkerScript : MonoBehaviour {
                         else
                         {
                             Debug.LogWarning("cannot reach destination, trying a new random one");
-                            pickNewWanderSpot();
+                            this.InvokeOBMELIA( 0f, () => pickNewWanderSpot() );
                             return;
                         }
 					}
@@ -334,7 +334,7 @@ public class ParkWalkerScript : MonoBehaviour {
 
 
 	public IEnumerator WaitForPathCompleteCR(){
-		while( !AstarScript.waitingOnPathCompleteCallback ){
+		while( AstarScript.waitingOnPathCompleteCallback ){
 			yield return null;
 		}
 	}
