@@ -154,11 +154,11 @@ public class PathNodesManager : MonoBehaviour {
             arrow.SetActive(false);
         }
 
-        // On leaving delete mode, the initial node made on re-entry to initialPlacement is thrown
-        // away, so it doesn't persist as a stray tile.
+        // On exiting during initialPlacement, such as after leaving delete mode, a still pending
+        // initial node is thrown away, so it doesn't persist as a stray tile.
         switch (state) {
-            case State.deleteMode:
-                DestroyPathNode(initialNode, false);
+            case State.initialPlacement:
+                if (MainControlScript.Instance.decorations.Contains(initialNode)) DestroyPathNode(initialNode, false);
                 break;
         }
         DeactivateOverlappingNodes();
@@ -706,9 +706,9 @@ public class PathNodesManager : MonoBehaviour {
     private void OnDragArrowBtn(GameObject go, Vector2 delta) {
         totalDrag += delta;
         float percOfScreenDrag = 0.3f;
-        // Compares the accumulated drag delta with the absolute pointer position against 30% of
-        // screen width. On a 1000-pixel-wide screen the limit is 300.
-        if (arrowBtnDown && Vector2.Distance(totalDrag, Input.mousePosition) > Screen.width * percOfScreenDrag) {// player has forgotten to release, so move on to continuousPlacemnet mode
+        // Compares the length of the accumulated drag delta against 30% of screen width. On a
+        // 1000-pixel-wide screen the limit is 300.
+        if (arrowBtnDown && totalDrag.magnitude > Screen.width * percOfScreenDrag) {// player has forgotten to release, so move on to continuousPlacemnet mode
             if (debug) Debug.Log(Time.realtimeSinceStartup + "\t[PathNodesManager.Update_idle] mouse has moved too far, entering State continuousPlacement");
             arrowBtnDown = false;
             SetState(State.continuousPlacement);
@@ -865,7 +865,6 @@ public class PathNodesManager : MonoBehaviour {
             case RuntimePlatform.IPhonePlayer:
             case RuntimePlatform.Android:
             case RuntimePlatform.NaCl:
-            case RuntimePlatform.LinuxPlayer:
             case RuntimePlatform.WSAPlayerX86:
             case RuntimePlatform.WSAPlayerX64:
             case RuntimePlatform.WSAPlayerARM:
@@ -876,6 +875,7 @@ public class PathNodesManager : MonoBehaviour {
             case RuntimePlatform.OSXEditor:
             case RuntimePlatform.OSXPlayer:
             case RuntimePlatform.WindowsPlayer:
+            case RuntimePlatform.LinuxPlayer:
             case RuntimePlatform.OSXWebPlayer:
             case RuntimePlatform.OSXDashboardPlayer:
             case RuntimePlatform.WindowsWebPlayer:
