@@ -142,7 +142,7 @@ public class PathScript : MonoBehaviour
         // Looks at this tile's own snapped cell; more than one path there means an overlap, and
         // the first one found is destroyed.
         if (LayoutScript.Ref.getDecorationsAtPos(GameUtil.RoundToNearestInterval(thisDec.pos.x, pathNodeSize), GameUtil.RoundToNearestInterval(thisDec.pos.y, pathNodeSize), MainControlScript.Instance.decorations, decs) &&
-        ContainsPath(decs) && decs.Count > 1)
+        decs.FindAll(d => d.toolData.type == DecorationInfo.DecorationType.Path).Count > 1 && ContainsPath(decs))
         {
 
 
