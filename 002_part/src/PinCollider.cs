@@ -29,7 +29,7 @@ public class PinCollider : MonoBehaviour
         else
         {
             Vector3 objPos = col.transform.localPosition;
-            Vector3 worldCenter = objPos + col.bounds.center;
+            Vector3 worldCenter = objPos + col.transform.InverseTransformPoint(col.bounds.center);
             startPos = worldCenter - objPos;
         }
     }
