@@ -174,11 +174,12 @@ public class PlayerData : MonoBehaviour {
 
     public void SwapWeapons(){
         Debug.LogError("playerData SwapWeapons() ENTER");
-        if(currentWeapon==null || currentWeapon.projWeapon==null){
+        if(currentWeapon==null || currentWeapon.projWeapon==null || otherWeapon==null || otherWeapon.projWeapon==null){
             Debug.LogError("currentWeapon==null !!!!!!");
+            return;
         }
-        // Execution continues after the null check above, so a missing current weapon or
-        // projectile weapon throws here.
+        // Execution stops at the null check above when either weapon or its projectile weapon
+        // is missing.
         currentWeapon.projWeapon.activeWeapon=false;
         currentWeapon.gameObject.SetActive(false);
         // Three-way swap: after this the previous current weapon becomes otherWeapon, and both
@@ -294,10 +295,12 @@ public class PlayerData : MonoBehaviour {
             HuntController.m.currentWeapon=weap.GetComponent<projectileWeapon>();
         }
         
-        // Marks all bundles loaded and notifies the controller as soon as the first weapon
-        // arrives, even when a second weapon bundle is still pending.
-        DATA.m.allBundlesLoaded=true;
-        HuntController.m.AllBundlesLoaded();
+        // Marks all bundles loaded and notifies the controller once every requested weapon
+        // bundle has arrived.
+        if(bundlesLoaded>=bundlesWanted){
+            DATA.m.allBundlesLoaded=true;
+            HuntController.m.AllBundlesLoaded();
+        }
     }
 
     public void Weapon2BundleLoaded(GameObject weap){
@@ -306,6 +309,10 @@ public class PlayerData : MonoBehaviour {
         bundlesLoaded++;
         if(HuntController.m.miniGame){
             HuntController.m.otherWeapon=weap.GetComponent<projectileWeapon>();
+        }
+        if(bundlesLoaded>=bundlesWanted){
+            DATA.m.allBundlesLoaded=true;
+            HuntController.m.AllBundlesLoaded();
         }
     }
 
