@@ -1158,11 +1158,12 @@ public class Plugins : MonoBehaviour
 	void PermissionsCallback(string error, List<string> grantedPermissions)
 	{
 		Debug.Log("PermissionsCallback");
-		// Returns early only when the error is exactly empty. A null error falls through to the
-		// permission checks.
-		if (error == string.Empty)
+		// Returns early when an error is reported, after clearing the query flag. A null or empty
+		// error falls through to the permission checks.
+		if (!string.IsNullOrEmpty(error))
 		{
 			Debug.Log("PermissionsCallback Error: " + error);
+			gettingFacebookPermission = false;
 			return;
 		}
 	
@@ -1482,6 +1483,7 @@ public class Plugins : MonoBehaviour
 		}
 		Prime31.EtceteraAndroid.cancelAllNotifications();
 		Prime31.EtceteraAndroid.cancelAllNotifications();
+		lastMessage = "noMessage";
 	}
 
 	public void ScheduleLocalPush(string message, int secondsFromNow)
@@ -1496,9 +1498,8 @@ public class Plugins : MonoBehaviour
 			return;
 		}
 
-		// A message identical to the one just scheduled is dropped, even though the cancel above
-		// has already removed the earlier copy. With a single configured message, only the first
-		// pause in a session schedules a reminder.
+		// A message identical to the one just scheduled is dropped. Cancelling notifications
+		// clears the remembered message, so each pause can schedule a reminder again.
 		if (message == lastMessage)
 		{
 			Debug.LogWarning("sending same push message twice in a row, ignoring = " + message);
