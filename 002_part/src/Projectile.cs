@@ -953,8 +953,8 @@ public class Projectile : MonoBehaviour
 				
 				
 				if (dmg <= 1) { surface = FX.surfaces.generic;  tg = "flesh"; willCrit = false;}
-				// ai is dereferenced here without the null check used above.
-				if (ai.canFly)
+				// A flesh hit with no animal component is treated as a non-flying target.
+				if (ai != null && ai.canFly)
 				{
 					surface = FX.surfaces.bird;
 				}
@@ -987,7 +987,10 @@ public class Projectile : MonoBehaviour
 					if (alwaysCrit)
 					{
 						//move animal backwards so it looks like bullet is pushing it
-						ai.moveBack(bulletTravelTime);
+						if (ai != null)
+						{
+							ai.moveBack(bulletTravelTime);
+						}
 						critObj = hitObj;
 						if (testCrit)
 						{
