@@ -22,9 +22,8 @@ public class Quest
     public System.DateTime timeCompleted;
 
 	/// <summary>
-	/// Comma-separated IDs of completed objectives, e.g. "ObjA,ObjB". Lookups use substring
-	/// Contains, so an ID that is contained in another ID counts as completed whenever the longer
-	/// one is.
+	/// Comma-separated IDs of completed objectives, e.g. "ObjA,ObjB". Lookups match whole IDs
+	/// between the commas.
 	/// </summary>
 	public string objectivesCompleted = string.Empty; // JSON
 	/// <summary>
@@ -175,7 +174,7 @@ public class Quest
         {
             foreach (ViewableItem item in items)
             {
-                if (!objectivesCompleted.Contains(item.ID))
+                if (!IsObjectiveCompleted(item.ID))
                     return false;
             }
         }
@@ -183,10 +182,15 @@ public class Quest
         return true;
     }
 
+    public bool IsObjectiveCompleted(string id)
+    {
+        return objectivesCompleted.Split(',').Contains(id);
+    }
+
     public bool TryIncrementObjective(ViewableItem objective, int amount = 1)
     {
         // A completed objective is never counted again, and the call returns false.
-        bool alreadyComplete = objectivesCompleted.Contains(objective.ID);
+        bool alreadyComplete = IsObjectiveCompleted(objective.ID);
         if (!alreadyComplete)
         {
             bool prereqComplete = PrerequisitesCompletedForObjective(objective);
@@ -213,7 +217,7 @@ public class Quest
 
         // Completing the last objective completes the quest before listeners hear about the
         // objective.
-        if (objectives.All(entry => objectivesCompleted.Contains(entry.ID)))
+        if (objectives.All(entry => IsObjectiveCompleted(entry.ID)))
         {
             CompleteQuest();
         }
@@ -239,7 +243,7 @@ public class Quest
 
         foreach (ViewableItem objective in objectives)
         {
-            bool alreadyComplete = objectivesCompleted.Contains(objective.ID);        
+            bool alreadyComplete = IsObjectiveCompleted(objective.ID);
             if (!alreadyComplete)
             {
                 bool prereqComplete = PrerequisitesCompletedForObjective(objective);

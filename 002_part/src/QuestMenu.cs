@@ -359,7 +359,7 @@ public class QuestMenu : MenuScript
 			// the loop breaks there, so a later collect objective never sets the check.
 			foreach (var objective in quest.objectives)
 			{						
-				if (quest.objectivesCompleted.Contains(objective.ID))
+				if (quest.IsObjectiveCompleted(objective.ID))
 					continue;
 
 				if (objective["Objective"] == "Collect Item" && !string.IsNullOrEmpty(objective["Item"]))
@@ -470,8 +470,8 @@ public class QuestMenu : MenuScript
 			if (xHasPrereqs && !yHasPrereqs) return -1;
 			if (!xHasPrereqs && yHasPrereqs) return 1;
 
-			bool xComplete = quest.objectivesCompleted.Contains(x.ID);
-			bool yComplete = quest.objectivesCompleted.Contains(y.ID);
+			bool xComplete = quest.IsObjectiveCompleted(x.ID);
+			bool yComplete = quest.IsObjectiveCompleted(y.ID);
 
 			if (xComplete && !yComplete) return 1;
 			if (!xComplete && yComplete) return -1;
@@ -536,7 +536,7 @@ public class QuestMenu : MenuScript
 
 		foreach (var objective in orderedObjectives)
 		{
-			bool isComplete = quest.objectivesCompleted.Contains(objective.ID);
+			bool isComplete = quest.IsObjectiveCompleted(objective.ID);
 			bool hasPrereqForObjective = quest.PrerequisitesCompletedForObjective(objective);
 			
 			var obj = ObjectiveTemplate.CopyNGUI();
