@@ -280,7 +280,7 @@ public static class QuestManager
 		}
 
 		// These keys are the only recurring types counted. A quest whose "Recurring Quest Type" is
-		// not listed here makes the indexer at the later filter throw KeyNotFoundException.
+		// not listed here is rejected by the later filter.
 		Dictionary<string, int> questTypesCount = new Dictionary<string, int>()
 		{
 			{"Build Building", 0}, {"Easy Random", 0}, {"Hard Random", 0}, {"Room Service", 0}, {"Accounting", 0},
@@ -368,7 +368,8 @@ public static class QuestManager
 				{
 					return false;
 				}
-				if (questTypesCount[entry["Recurring Quest Type"]] >=
+				if (!questTypesCount.ContainsKey(entry["Recurring Quest Type"]) ||
+				    questTypesCount[entry["Recurring Quest Type"]] >=
 				    ToolHelper.generalSettings["Max Quest Type - " + entry["Recurring Quest Type"]].Int())
 				{
 					return false;
