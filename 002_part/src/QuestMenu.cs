@@ -1187,8 +1187,8 @@ public class QuestMenu : MenuScript
 
 		if (inInventoryAmount >= requiredForObjective)
 		{
-			// The inventory is reduced before the quest is incremented, so a failed increment
-			// still uses up the items and only logs a warning.
+			// The inventory is reduced before the quest is incremented; a failed increment
+			// returns the items and logs a warning.
 			Inventory.IncrementItemQuantity(handInItemID, -requiredForObjective);
 
 			if (!quest.TryIncrementObjective(objective, requiredForObjective))
@@ -1196,6 +1196,7 @@ public class QuestMenu : MenuScript
 				// this might happen since the button is available for multiple frames before it hides, and the player may stupidly
 				//	tap submit as fast as they can...
 				Debug.LogWarning("Possible error for OnClickedSubmitItemForObjective quest = " + quest.name);
+				Inventory.IncrementItemQuantity(handInItemID, requiredForObjective);
 			}
 
 			QuestManager.RefreshQuests(true);
