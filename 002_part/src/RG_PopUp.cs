@@ -379,9 +379,10 @@ public class RG_PopUp : MonoBehaviour
                 break;
             case RG_AsyncMenu.eMenuScreens.FriendListScreen:
                 m_SelectMap.Close();
-                // Activate resets the popup and calls ShowScreen(None), which sets m_preState and
-                // m_fbState to None; m_fbState is then still None after this branch returns.
-                Activate();
+                // The popup is reset and shown directly rather than through Activate, so m_preState
+                // and m_fbState keep the values set above.
+                Reset();
+                gameObject.SetActive(true);
                 SetCurrntObj(OBJSTATE.FriendsList);
                 m_FriendsList.ShowFriendsList();
                 break;
