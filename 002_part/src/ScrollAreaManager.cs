@@ -135,11 +135,13 @@ public class ScrollAreaManager : MonoBehaviour
 	  if (ItemOffset.y != 0f)
 	  {
 		 float positionalDeficit = min.y - max.y;
+		 if (positionalDeficit == 0f) return 0f;
 		 return (min.y - ItemScrollParent.localPosition.y) / positionalDeficit;
 	  }
 	  else if (ItemOffset.x != 0f)
 	  {
 		 float positionalDeficit = min.x - max.x;
+		 if (positionalDeficit == 0f) return 0f;
 		 return (min.x - ItemScrollParent.localPosition.x) / positionalDeficit;
 	  }
 	  Debug.LogError("GetScrollBarScalor shouldn't hit this");
