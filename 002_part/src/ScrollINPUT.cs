@@ -212,6 +212,7 @@ public class ScrollINPUT : MonoBehaviour {
 					{
 						// touched something new
 						tch.touched_object = struck_object.transform.gameObject;
+						tch.touched_object.SendMessage("OnCursorEnter", touch.Key, SendMessageOptions.DontRequireReceiver);
 					}
 					else if (tch.touched_object != struck_object.transform.gameObject) // touched_object updated on finger move between objects
 					{
