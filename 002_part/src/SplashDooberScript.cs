@@ -430,7 +430,7 @@ public class SplashDooberScript : MonoBehaviour
         // as the reward arrives.
         if (currentStateTime > afterArcOnScreenWaitBeforeFlyingOff)
         {
-            if (data != null)
+            if (data != null && MainControlScript.parkSceneController)
             {
                 if (data["metricType"] == "XP")
                     MainControlScript.parkSceneController.RefreshXP();
