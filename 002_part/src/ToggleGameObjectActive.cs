@@ -20,6 +20,8 @@ public class ToggleGameObjectActive : MonoBehaviour
     
     public void ToggleActive()
     {
+        if(go == null)
+            go = gameObject;
         go.SetActive(!go.activeSelf);
     }
 }
