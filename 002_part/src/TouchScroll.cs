@@ -55,10 +55,12 @@ public class TouchScroll : MonoBehaviour
             if (Physics.Raycast(
                 cam.ViewportPointToRay(new Vector3(cursor.last_position.x / Screen.width, cursor.last_position.y / Screen.height, 0)),
                 out origin_hit,
+                Mathf.Infinity,
                 layerMask) &&
                 Physics.Raycast(
                 cam.ViewportPointToRay(new Vector3(cursor.current_position.x / Screen.width, cursor.current_position.y / Screen.height, 0)),
                 out hit,
+                Mathf.Infinity,
                 layerMask) &&
                 hit.collider == touchArea)
             {
