@@ -24,12 +24,17 @@ public class TrailManager : MonoBehaviour
 		if (autoTrail) {
 			trailOn (transform, defaultMat, lifeTime, trailWidth);
 			if (myTrail != null) {
-				Invoke ("trailOff", lifeTime);
+				Invoke ("autoTrailOff", lifeTime);
 				// The trail object is destroyed four seconds after lifeTime, so it outlasts the
 				// trail's own lifetime.
 				Destroy (myTrail, lifeTime + 4);
 			}
 		}
+	}
+
+	private void autoTrailOff ()
+	{
+		trailOff (null);
 	}
 
 	/// <summary>
