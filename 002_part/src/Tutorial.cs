@@ -432,6 +432,7 @@ public class Tutorial : MonoBehaviour
 		if( destroyTimer > 0 && Time.realtimeSinceStartup > destroyTime )
 		{
 			CompleteAndDestroy();
+			return;
 		}
 		
 		if( waitForNoInputBeforeTapToCloseTimer == true )
