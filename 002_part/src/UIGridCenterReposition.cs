@@ -14,6 +14,7 @@ public class UIGridCenterReposition : MonoBehaviour
 	private Vector3 normalPosition;
 	private float normalCellWidth;
 	private float normalCellHeight;
+	private Dictionary<Transform, Vector3> normalScales = new Dictionary<Transform, Vector3>();
 	
 	private bool setup;
 	
@@ -71,7 +72,11 @@ public class UIGridCenterReposition : MonoBehaviour
 			grid.cellHeight = normalCellHeight * data.size;
 			grid.cellWidth = normalCellWidth * data.size;
 			foreach( Transform child in list )
-				child.localScale *= data.size;
+			{
+				if( normalScales.ContainsKey( child ) == false )
+					normalScales[child] = child.localScale;
+				child.localScale = normalScales[child] * data.size;
+			}
 		}
 	}
 	
