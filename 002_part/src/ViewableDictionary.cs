@@ -206,7 +206,7 @@ public class ViewableItem {
 	}
 	
 	public override int GetHashCode() {
-		return base.GetHashCode();
+		return UniqueID == null ? 0 : UniqueID.GetHashCode();
 	}
 
 	/// <summary>
