@@ -141,9 +141,8 @@ using UnityEngine; using System.Collections; using System.Collections.Generic; u
 						if( ! string.IsNullOrEmpty( clipSiz ) ) {		// if tool is a weapon
 							
 					string sprayAng = weapon["Spray Cone"];		// "Spray Cone"
-							// Only the first character of the spray cone is kept, so "12" shows as
-							// "1"; an empty value would throw here.
-							sprayAng = sprayAng.Substring( 0, 1 );
+							// The whole spray cone value is kept; a missing value is shown as empty.
+							if( sprayAng == null ) sprayAng = string.Empty;
 					string percinc = weapon["Score Percent Increase"];	// "Score Percent Increase"
 							
 					string itemPercInc = weapon["Item Drop Percent Increase"];	// "Item Drop Percent Increase"
