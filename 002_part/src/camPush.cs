@@ -42,8 +42,9 @@ public class camPush : MonoBehaviour {
 		}
 		Vector3 predir = node.transform.position - camPos;
 		Vector3 pushdir = predir.normalized * pushDist;
-		// Moves pushDist away from the camera and slideBackDist down the parent's up axis. With
-		// the defaults that is 0.16 away and 0.035 down.
-		transform.position = node.transform.position + pushdir - (slideBackDist * parentTran.up);
+		// Moves pushDist away from the camera and slideBackDist down the parent's up axis (world up
+		// when there is no parent). With the defaults that is 0.16 away and 0.035 down.
+		Vector3 upAxis = parentTran != null ? parentTran.up : Vector3.up;
+		transform.position = node.transform.position + pushdir - (slideBackDist * upAxis);
 	}
 }
