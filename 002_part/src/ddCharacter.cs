@@ -140,9 +140,14 @@ public class ddCharacter : MonoBehaviour
 
 	void OnDestroy()
 	{
+		if (MainControlScript.parkSceneController) {
+			MainControlScript.parkSceneController.OnTaskFinished -= OnTaskFinished;
+			MainControlScript.parkSceneController.OnEditConfirmed -= OnEditConfirmed;
+		}
 		Inventory.OnItemQuantityChanged -= OnItemQuantityChanged;
 		MainControlScript.OnPlayerLevelUp -= OnPlayerLevelUp;
 		QuestManager.OnCompletedCallback -= OnQuestCompleted;
+		MenuScript.OnMenuOpenedCallback -= CharacterMenuOpened;
 	}
 
 	public void RefreshUI(string uiToShow = null)
@@ -587,6 +592,7 @@ public class ddCharacter : MonoBehaviour
 			AudioSource audio = Camera.main.gameObject.GetComponent<AudioSource>();
 			if (audio == null)
 				audio = Camera.main.gameObject.AddComponent<AudioSource>();
+			audio.volume = VOVolume;
 
 			TaskData task = GetCurrentTask();
 
