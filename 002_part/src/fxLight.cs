@@ -25,7 +25,8 @@ public class fxLight : MonoBehaviour {
 				lite.enabled = false;
 			}else{
 				float ratio = timer/timerTotal;
-				float thisIntensity = Mathf.Lerp(initialIntensity,finalIntensity,ratio);
+				float thisIntensity = Mathf.Lerp(finalIntensity,initialIntensity,ratio);
+				lite.intensity = thisIntensity;
 			}
 		}
 	}
@@ -86,6 +87,7 @@ public class fxLight : MonoBehaviour {
 			currentIntensity = initialIntensity = intensity;
 			// timerTotal keeps the full duration so the ratio runs from 1 down to 0.
 			timer = timerTotal = tim;
+			lite.intensity = intensity;
 			lite.enabled = true;
 		}else{
 			timer = 0;
