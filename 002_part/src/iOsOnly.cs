@@ -3,6 +3,10 @@ public class iOsOnly : UnityEngine.MonoBehaviour {
 
     private void Awake()
     {
+        if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.IPhonePlayer)
+        {
+            return;
+        }
         if (destroyIfNotIOS)
         {
             UnityEngine.Object.Destroy(gameObject);
