@@ -32,9 +32,9 @@ public class pulseAlpha : MonoBehaviour {
 	void Update () {
 		
 	 
-	  // rMod runs 0 to 2, so alpha spans minAlpha to minAlpha + 2*addAlpha. The defaults give 0.3
-	  // to 1.1.
-	  float rMod = 1 + Mathf.Sin(Time.time* frequency);
+	  // rMod runs 0 to 1, so alpha spans minAlpha to minAlpha + addAlpha. The defaults give 0.3
+	  // to 0.7.
+	  float rMod = (1 + Mathf.Sin(Time.time* frequency)) * 0.5f;
 	  
 	  if(renderer != null){
 		  for(int i = 0; i < renderer.materials.Length; i ++) {
