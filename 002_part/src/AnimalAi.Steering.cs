@@ -1,8 +1,7 @@
 using UnityEngine;
 using Random = UnityEngine.Random;
 
-// The second half of AnimalAi: steering toward the target point, footsteps and the x-ray organ
-// pulse.
+// AnimalAi's steering toward the target point, its footsteps and the x-ray organ pulse.
 public partial class AnimalAi
 {
 	// Moves toward currentTargetPos (flyers at their height offset): eases the speed toward the

@@ -471,7 +471,7 @@ public static class QuestManager
 					(
 						(entry) =>
 						{
-							return new pc<ViewableItem, Quest>(entry, MainControlScript.Instance.quests.FirstOrDefault(q => q.questID == entry.ID));
+							return new { entry, quest = MainControlScript.Instance.quests.FirstOrDefault(q => q.questID == entry.ID) };
 						}
 					)
 					.Select((a) => $"{a.entry["Display Name"],-10} {"Last completed: ",10} {(a.quest ? a.quest.timeCompleted.ToString() : "never")}")

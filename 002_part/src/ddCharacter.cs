@@ -98,7 +98,7 @@ public class ddCharacter : MonoBehaviour
 
 		List<ViewableItem> group = GenericEditor.GetGroup("Group_Quests_" + data.ID);
 		if (group!=null) {
-			questToolData = group.Select(pointer=>new pf<ViewableItem,ViewableItem>(pointer, GenericEditor.GetItem(pointer["Pointer"]))).Where(a=>a.questEntry!=null).Select(a=>a.questEntry).ToList();
+			questToolData = group.Select(pointer=>new { pointer, questEntry = GenericEditor.GetItem(pointer["Pointer"]) }).Where(a=>a.questEntry!=null).Select(a=>a.questEntry).ToList();
 		}
 
 		// Agregate Tasks that are already assigned to Character
