@@ -450,9 +450,9 @@ public class ddCharacter : MonoBehaviour
 
 		// A release counts as a tap only when the stored pressed state actually changes. A release
 		// after a drag cancel, or a second release, does nothing.
-		bool flag = mPressed != isPressed;
+		bool pressChanged = mPressed != isPressed;
 		mPressed = isPressed;
-		if( flag && !isPressed ) {
+		if( pressChanged && !isPressed ) {
 			if (OnClickReleasedCallback != null) OnClickReleasedCallback (this);
 			if (OnClickReleasedCallbackStatic != null) OnClickReleasedCallbackStatic (this);
 
