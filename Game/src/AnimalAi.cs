@@ -2288,11 +2288,13 @@ public partial class AnimalAi : MonoBehaviour
 
 		if(frozen)
 		{
-			anim[currentAnim].speed = 0f;
+			if(anim[currentAnim]!=null)
+				anim[currentAnim].speed = 0f;
 		}
 		else if(backwards)
 		{
-			anim[currentAnim].speed = -animRate;
+			if(anim[currentAnim]!=null)
+				anim[currentAnim].speed = -animRate;
 			
 		}
 		else
