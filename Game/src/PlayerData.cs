@@ -295,12 +295,7 @@ public class PlayerData : MonoBehaviour {
             HuntController.m.currentWeapon=weap.GetComponent<projectileWeapon>();
         }
         
-        // Marks all bundles loaded and notifies the controller once every requested weapon
-        // bundle has arrived.
-        if(bundlesLoaded>=bundlesWanted){
-            DATA.m.allBundlesLoaded=true;
-            HuntController.m.AllBundlesLoaded();
-        }
+        CheckAllWeaponBundlesLoaded();
     }
 
     public void Weapon2BundleLoaded(GameObject weap){
@@ -310,6 +305,12 @@ public class PlayerData : MonoBehaviour {
         if(HuntController.m.miniGame){
             HuntController.m.otherWeapon=weap.GetComponent<projectileWeapon>();
         }
+        CheckAllWeaponBundlesLoaded();
+    }
+
+    // Marks all bundles loaded and notifies the controller once every requested weapon
+    // bundle has arrived.
+    private void CheckAllWeaponBundlesLoaded(){
         if(bundlesLoaded>=bundlesWanted){
             DATA.m.allBundlesLoaded=true;
             HuntController.m.AllBundlesLoaded();
