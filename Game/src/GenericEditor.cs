@@ -265,7 +265,7 @@ public class GenericEditor : MonoBehaviour
 			allItems.AddFastUnsortedNoDuplicate(newGroup.Name, new ViewableItem(newGroup.Name, newGroup.Name, newGroup.ItemDictByID));
 
 			// The text group goes only into Localizations. Each entry keeps the first Name and
-			// Text it finds. Dictionary.Add throws on a repeated key, which stops the load.
+			// Text it finds; a name repeated by a later entry takes that entry's text.
 			if(group.Name == "Group_Text") {
 				foreach( MainCategoryData mainCatData in group.MainCategoryItems )
 				{
@@ -292,7 +292,7 @@ public class GenericEditor : MonoBehaviour
 							break;
 						}
 					}
-					Localizations.Add(locKey, locText);
+					Localizations[locKey] = locText;
 				}
 				continue;
 			}
