@@ -72,14 +72,16 @@ public class WeaponUpgrade
                 upgradeCap = 0;
                 // Counts how many tiers can be taken before the reduced stat reaches 0.1 or less,
                 // so upgrades never push it below that floor. Example: base 0.5, modifier 0.15
-                // gives values 0.5, 0.35, 0.2, 0.05, so the cap is 3. GetStatValue clamps to
-                // upgradeCap, which is raised step by step here so each probe uses the current
-                // count.
+                // gives values 0.5, 0.35, 0.2, 0.05, so the cap is 2. GetStatValue clamps to
+                // upgradeCap, which is raised to each next tier before it is probed and lowered
+                // again when that tier would reach the floor.
                 while (upgradeCap < defaultUpgradeCap)
                 {
-                    if (GetStatValue(upgradeCap) <= 0.1f)
+                    if (GetStatValue(++upgradeCap) <= 0.1f)
+                    {
+                        upgradeCap--;
                         break;
-                    upgradeCap++;
+                    }
                 }
                 break;
             case WeaponUpgradeTypes.scope:
@@ -92,9 +94,11 @@ public class WeaponUpgrade
                 upgradeCap = 0;
                 while (upgradeCap < defaultUpgradeCap)
                 {
-                    if (GetStatValue(upgradeCap) <= 0.1f)
+                    if (GetStatValue(++upgradeCap) <= 0.1f)
+                    {
+                        upgradeCap--;
                         break;
-                    upgradeCap++;
+                    }
                 }
                 break;
             default:
