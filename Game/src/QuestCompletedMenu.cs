@@ -44,9 +44,11 @@ public class QuestCompletedMenu : MenuScript
     protected override void Start()
     {
         base.Start();
+        // Hidden first: with no other menu open, the menu opens within this call and shows the
+        // unlocked character in it.
+        _3dRoot.SetActive(false);
         if (completedQuestsQueue.Count > 0)
             StartCoroutine(TryOpenMenuCR());
-        _3dRoot.SetActive(false);
     }
 
     internal bool running_TryOpenMenuCR;
