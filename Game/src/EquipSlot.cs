@@ -105,7 +105,13 @@ public class EquipSlot
 			// Setting null deletes the slot key and leaves the slot empty.
 			item = returnItem;
 
+			// put the original id back in the slot key (a single space marks an empty slot), then
 			// remove the stored original id
+			string oldItemID = Client.GetString(key + "_oldItem");
+			if(oldItemID != " ")
+			{
+				Client.SetString(key, oldItemID);
+			}
 			Client.DeleteKey(key + "_oldItem");
 		}
 	}
