@@ -105,7 +105,7 @@ public class RESOURCES : UnityEngine.MonoBehaviour {
                 {
                     case "T":
                         UnityEngine.Texture2D texture = new UnityEngine.Texture2D(512, 512);
-                        texture.LoadImage(System.Text.Encoding.ASCII.GetBytes(parts[1]));
+                        texture.LoadImage(System.Convert.FromBase64String(parts[1]));
                         resource = texture;
                         break;
                     default:
