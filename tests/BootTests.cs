@@ -42,18 +42,15 @@ public class BootTests
 	{
 		using var game = new GameRun();
 		game.ChangeViews();
-		foreach (string asset in new[] { "Server/Game_Data.p", "RemoteData/Game_Data_compressed.txt", "WelvinorGamesData/game_variable_api_files/cdn_files/Game_Data_compressed.txt" })
-		{
-			// The build's asset is base64 of LZF literal runs: a control byte n, then n + 1 plain bytes.
-			string path = Path.Combine(game.ProgramDir, "Resources", asset);
-			byte[] lzf = Convert.FromBase64String(File.ReadAllText(path));
-			var xml = new MemoryStream();
-			for (int i = 0; i < lzf.Length; i += lzf[i] + 2) xml.Write(lzf, i + 1, lzf[i] + 1);
-			string entry = "<MainCategoryData><Name>Welcome</Name>", text = Encoding.UTF8.GetString(xml.ToArray());
-			int start = text.IndexOf(entry), end = text.IndexOf("</MainCategoryData>", start) + "</MainCategoryData>".Length;
-			byte[] data = Encoding.UTF8.GetBytes(text.Insert(end, text[start..end].Replace("txt-welcome", "txt-welcome-back").Replace("Welcome to the park!", "Welcome back!")));
-			File.WriteAllText(path, Convert.ToBase64String(data.Chunk(32).SelectMany(run => run.Prepend((byte)(run.Length - 1))).ToArray()));
-		}
+		// The three copies of the build's asset are the same: base64 of LZF. It is written back as the build writes it, in
+		// literal runs (a control byte n, then n + 1 plain bytes).
+		string[] assets = { "Server/Game_Data.p", "RemoteData/Game_Data_compressed.txt", "WelvinorGamesData/game_variable_api_files/cdn_files/Game_Data_compressed.txt" };
+		string text = Encoding.UTF8.GetString(CLZF2.Decompress(Convert.FromBase64String(File.ReadAllText(Path.Combine(game.ProgramDir, "Resources", assets[0])))));
+		string entry = "<MainCategoryData><Name>Welcome</Name>";
+		int start = text.IndexOf(entry), end = text.IndexOf("</MainCategoryData>", start) + "</MainCategoryData>".Length;
+		byte[] data = Encoding.UTF8.GetBytes(text.Insert(end, text[start..end].Replace("txt-welcome", "txt-welcome-back").Replace("Welcome to the park!", "Welcome back!")));
+		string changed = Convert.ToBase64String(data.Chunk(32).SelectMany(run => run.Prepend((byte)(run.Length - 1))).ToArray());
+		foreach (string asset in assets) File.WriteAllText(Path.Combine(game.ProgramDir, "Resources", asset), changed);
 		string run = game.Play("wait 30", "screen");
 		Assert.DoesNotContain("same key", run);
 		Assert.Contains("TopBar/Level/LevelLabel: 1", run);
